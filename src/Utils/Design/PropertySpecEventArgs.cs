@@ -1,0 +1,11 @@
+using System;
+
+namespace Xceed.Utils.Design
+{
+  /// <summary>
+  /// Data of the events on property specs.
+  /// </summary>
+  internal class PropertySpecEventArgs : EventArgs
+  {
+  }
+}

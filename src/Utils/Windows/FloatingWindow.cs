@@ -1,0 +1,78 @@
+using System;
+
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace Xceed.Utils.Windows
+{
+  /// <summary>
+  /// Borderless window owned by a form that shows without taking the focus, partly transparent by
+  /// its alpha factor. SetLocation places it so that TranslationPoint (a point inside the window)
+  /// falls on the given screen point.
+  /// </summary>
+  internal class FloatingWindow : Form
+  {
+    private Point m_translationPoint = Point.Empty;
+
+    public FloatingWindow( Form owner )
+      : this( 1.0, owner )
+    {
+    }
+
+    public FloatingWindow( double alphaFactor, Form owner )
+    {
+      this.FormBorderStyle = FormBorderStyle.None;
+      this.ShowInTaskbar = false;
+      this.StartPosition = FormStartPosition.Manual;
+      this.ControlBox = false;
+      this.Text = string.Empty;
+      this.AlphaFactor = alphaFactor;
+      this.Owner = owner;
+    }
+
+    public double AlphaFactor
+    {
+      get { return this.Opacity; }
+      set { this.Opacity = value; }
+    }
+
+    public Point TranslationPoint
+    {
+      get { return m_translationPoint; }
+      set { m_translationPoint = value; }
+    }
+
+    protected override bool ShowWithoutActivation
+    {
+      get { return true; }
+    }
+
+    public void ShowWindow()
+    {
+      if( !this.Visible )
+        this.Show();
+    }
+
+    public void HideWindow()
+    {
+      this.HideWindow( false );
+    }
+
+    /// <summary>
+    /// Hides the window; with updateOwner, the owner form repaints at once what the window covered.
+    /// </summary>
+    public void HideWindow( bool updateOwner )
+    {
+      if( this.Visible )
+        this.Hide();
+
+      if( updateOwner && ( this.Owner != null ) )
+        this.Owner.Update();
+    }
+
+    public void SetLocation( Point screenPoint )
+    {
+      this.Location = new Point( screenPoint.X - m_translationPoint.X, screenPoint.Y - m_translationPoint.Y );
+    }
+  }
+}
