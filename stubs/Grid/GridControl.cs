@@ -1,5 +1,4 @@
-// Stand-in of the grid runtime library's GridControl: the design code's host-side grid. It keeps
-// what the design code writes and reads; it leaves out theming, scrolling and data editing.
+// Stand-in of the grid runtime library's GridControl: the design code's host-side grid.
 using Xceed.UI;
 
 namespace Xceed.Grid

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Design;
 using System.Drawing;
-using Xceed.Utils.Raid;
 
 namespace Xceed.Grid.Design
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
-using Xceed.Utils.Collections;
 using System.Security.Permissions;
 using Xceed.Editors;
 

@@ -1,6 +1,5 @@
 using System;
 using Xceed.Editors;
-using Xceed.Utils.Collections;
 
 namespace Xceed.Grid.Design
 {

@@ -8,7 +8,6 @@ using System.Windows.Forms.Design;
 using Xceed.Grid;
 using Xceed.Grid.Collections;
 using Xceed.UI;
-using Xceed.Utils.Collections;
 using Xceed.Utils.Windows;
 
 namespace Xceed.Grid.Design

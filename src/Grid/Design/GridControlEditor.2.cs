@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Collections;
 
 using Xceed.Grid.Collections;
-using Xceed.Grid.Design.Utilities;
-using Xceed.Grid.Designers;
 
 namespace Xceed.Grid.Design
 {
@@ -185,7 +183,7 @@ namespace Xceed.Grid.Design
 				throw new ArgumentOutOfRangeException( "insertionIndex", insertionIndex, "must be between -1 and DataRowTemplateStyles.Count." );
 			}
 
-			bool isMasterGrid = this.IsMasterGrid( targetPersistedDetailGrid );
+			bool isMasterGrid = IsMasterGrid( targetPersistedDetailGrid );
 
 			// If the target grid is the global master grid, we can simply call the internal insert function.
 			// Avoids getting the IDE grid and just delegate the work to the master InsertDataRowStyle function.
@@ -479,7 +477,7 @@ namespace Xceed.Grid.Design
 			DetailGrid persistedDetailGrid = row.ParentGrid;
 			Group parentGroup = row.ParentGroup as Group;
 
-			if( !this.IsMasterGrid( persistedDetailGrid ) && persistedDetailGrid != null )
+			if( !IsMasterGrid( persistedDetailGrid ) && persistedDetailGrid != null )
 			{
 				ideDetailGrid = (DetailGrid)this.GetTemplateEditorOf( persistedDetailGrid );
 
@@ -658,7 +656,7 @@ namespace Xceed.Grid.Design
 
 			DetailGrid equivalentIDEDetailGrid = null;
 
-			bool isMasterGrid = this.IsMasterGrid( persistedParentDetailGrid );
+			bool isMasterGrid = IsMasterGrid( persistedParentDetailGrid );
 
 			if( isMasterGrid )
 			{

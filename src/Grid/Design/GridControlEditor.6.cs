@@ -13,9 +13,6 @@ using System.Reflection;
 using System.Design;
 using Xceed.Editors;
 using Xceed.Grid.Collections;
-using Xceed.Utils.Collections;
-using Xceed.Localization;
-using Xceed.Licensing;
 
 namespace Xceed.Grid.Design
 {

@@ -13,12 +13,8 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Microsoft.Win32;
 using Xceed.Grid.Collections;
-using Xceed.Utils.Data;
-using Xceed.Utils.Serializers;
-using Xceed.Utils.SmartFindDialog;
-using Xceed.Utils.UndoRedoSystem;
 using Xceed.Utils.Windows;
-using Xceed.Grid.Data.Design;
+using Xceed.UI;
 
 namespace Xceed.Grid.Design
 {

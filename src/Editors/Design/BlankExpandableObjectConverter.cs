@@ -1,0 +1,7 @@
+using System.ComponentModel;
+namespace Xceed.Editors.Design
+{
+  internal class BlankExpandableObjectConverter : ExpandableObjectConverter
+  {
+  }
+}

@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+namespace Xceed.Editors.Design
+{
+  internal class BoundColumnAdditionSelector : Form
+  {
+  }
+}

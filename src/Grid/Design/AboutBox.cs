@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+namespace Xceed.Grid.Design
+{
+  internal class AboutBox : Form
+  {
+  }
+}

@@ -1,0 +1,7 @@
+
+namespace Xceed.Grid.Design
+{
+  internal class CellDesigner : GridElementDesigner
+  {
+  }
+}

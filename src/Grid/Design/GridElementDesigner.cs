@@ -1,0 +1,7 @@
+using System.ComponentModel.Design;
+namespace Xceed.Grid.Design
+{
+  internal class GridElementDesigner : ComponentDesigner
+  {
+  }
+}

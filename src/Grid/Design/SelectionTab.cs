@@ -1,0 +1,7 @@
+using Xceed.Utils.Windows;
+namespace Xceed.Grid.Design
+{
+  internal class SelectionTab : FloatingWindow
+  {
+  }
+}

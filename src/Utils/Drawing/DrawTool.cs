@@ -1,0 +1,7 @@
+using System;
+namespace Xceed.Utils.Drawing
+{
+  internal static class DrawTool
+  {
+  }
+}
