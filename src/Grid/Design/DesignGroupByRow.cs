@@ -52,7 +52,7 @@ namespace Xceed.Grid.Design
 
       DetailGridEditor currentDetailGridEditor = detailGrid as DetailGridEditor;
 
-      if( !GridControlEditor.IsMasterGrid( detailGrid ) )
+      if( !ParentGridEditor.IsMasterGrid( detailGrid ) )
       {
         parentDetailGrid = currentDetailGridEditor.PersistedDetailGridTemplate;
       }
@@ -83,7 +83,7 @@ namespace Xceed.Grid.Design
 
       DetailGridEditor currentDetailGridEditor = detailGrid as DetailGridEditor;
 
-      if( !GridControlEditor.IsMasterGrid( detailGrid ) )
+      if( !ParentGridEditor.IsMasterGrid( detailGrid ) )
       {
         parentDetailGrid = currentDetailGridEditor.PersistedDetailGridTemplate;
       }
@@ -99,7 +99,7 @@ namespace Xceed.Grid.Design
     {
       ParentGridEditor.SynchronizeDesignGroupTemplates();
 
-      if( GridControlEditor.IsMasterGrid( detailGrid ) )
+      if( ParentGridEditor.IsMasterGrid( detailGrid ) )
       {
         ParentGridEditor.RemoveGroup(
           ParentGridEditor.PersistedGridControl.RowSelectorPane.ParentGrid,

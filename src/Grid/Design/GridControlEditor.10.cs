@@ -78,7 +78,7 @@ namespace Xceed.Grid.Design
 			if( !( persistedRow is DataRow ) )
 			{
 				PropertyDescriptor rowsProperty = null;
-				this.GetParentRowList( persistedRow, out rowsProperty );
+				this.GetParentRowList( persistedRow, ref rowsProperty );
 
 				object parentComponent;
 
@@ -334,7 +334,7 @@ namespace Xceed.Grid.Design
 				m_floatingRow.SetLocation( dragPoint );
 			}
 			
-			if( this.GetDragTargetRow( dragPoint, out newDropRowList, out newDropRowForDropLine, out newDropBefore, out newDecreasedIndent ) )
+			if( this.GetDragTargetRow( dragPoint, ref newDropRowList, ref newDropRowForDropLine, ref newDropBefore, ref newDecreasedIndent ) )
 			{
 				// Nothing is redrawn when the target row, side and list are unchanged, so repeated
 				// mouse moves over the same spot do not repaint the grid.

@@ -183,7 +183,7 @@ namespace Xceed.Grid.Design
 				throw new ArgumentOutOfRangeException( "insertionIndex", insertionIndex, "must be between -1 and DataRowTemplateStyles.Count." );
 			}
 
-			bool isMasterGrid = IsMasterGrid( targetPersistedDetailGrid );
+			bool isMasterGrid = this.IsMasterGrid( targetPersistedDetailGrid );
 
 			// If the target grid is the global master grid, we can simply call the internal insert function.
 			// Avoids getting the IDE grid and just delegate the work to the master InsertDataRowStyle function.
@@ -477,7 +477,7 @@ namespace Xceed.Grid.Design
 			DetailGrid persistedDetailGrid = row.ParentGrid;
 			Group parentGroup = row.ParentGroup as Group;
 
-			if( !IsMasterGrid( persistedDetailGrid ) && persistedDetailGrid != null )
+			if( !this.IsMasterGrid( persistedDetailGrid ) && persistedDetailGrid != null )
 			{
 				ideDetailGrid = (DetailGrid)this.GetTemplateEditorOf( persistedDetailGrid );
 
@@ -656,7 +656,7 @@ namespace Xceed.Grid.Design
 
 			DetailGrid equivalentIDEDetailGrid = null;
 
-			bool isMasterGrid = IsMasterGrid( persistedParentDetailGrid );
+			bool isMasterGrid = this.IsMasterGrid( persistedParentDetailGrid );
 
 			if( isMasterGrid )
 			{

@@ -20,7 +20,7 @@ namespace Xceed.Grid.Design
     /// </summary>
     private void UpdateEmptyDetailSections( DetailGrid ideDetailGrid )
     {
-      if( GridControlEditor.IsMasterGrid( ideDetailGrid ) )
+      if( this.IsMasterGrid( ideDetailGrid ) )
       {
         this.UpdateEmptySections( this.IDEGridControl.FixedHeaderRows );
         this.UpdateEmptySections( this.IDEGridControl.FixedFooterRows );
@@ -207,7 +207,7 @@ namespace Xceed.Grid.Design
         insertionIndex = parentGroupTemplateEditor.Level;
         parentGroupTemplateEditor.ParentGrid.GroupTemplates.Insert( insertionIndex + 1, newGroupEditor );
       }
-      else if( GridControlEditor.IsMasterGrid( persistedGroupTemplate.ParentGrid ) )
+      else if( this.IsMasterGrid( persistedGroupTemplate.ParentGrid ) )
       {
         // Without a parent group, the editor becomes the outermost group, at index 0.
         this.IDEGridControl.GroupTemplates.Insert( 0, newGroupEditor );
@@ -427,7 +427,7 @@ namespace Xceed.Grid.Design
       else if( selectedGridComponent is GridElement )
       {
         GridElement ge = selectedGridComponent as GridElement;
-        if( GridControlEditor.IsMasterGrid( ge.ParentGrid ) )
+        if( this.IsMasterGrid( ge.ParentGrid ) )
         {
           selectedGridComponent = ge.GridControl;
           persistedTargetGrid = ge.ParentGrid;
@@ -474,7 +474,7 @@ namespace Xceed.Grid.Design
 
       try
       {
-        if( GridControlEditor.IsMasterGrid( persistedTargetGrid ) )
+        if( this.IsMasterGrid( persistedTargetGrid ) )
         {
           ideTargetGrid = this.IDEGridControl.RowSelectorPane.ParentGrid;
         }
@@ -522,7 +522,7 @@ namespace Xceed.Grid.Design
       else if( selectedGridComponent is GridElement )
       {
         GridElement ge = selectedGridComponent as GridElement;
-        if( GridControlEditor.IsMasterGrid( ge.ParentGrid ) )
+        if( this.IsMasterGrid( ge.ParentGrid ) )
         {
           selectedGridComponent = ge.GridControl;
         }
@@ -592,7 +592,7 @@ namespace Xceed.Grid.Design
       // The master grid's styles are kept on the GridControl, so a master DetailGrid is swapped
       // for it.
       if( ( selectedGridComponent is DetailGrid )
-        && GridControlEditor.IsMasterGrid( selectedGridComponent as DetailGrid ) )
+        && this.IsMasterGrid( selectedGridComponent as DetailGrid ) )
         selectedGridComponent = this.PersistedGridControl;
 
       // A style already in the collection is left alone: no preview change and no rebuild.
@@ -625,7 +625,7 @@ namespace Xceed.Grid.Design
       {
         Row row = selectedItem as Row;
         GroupBase gp = ( ( Row )selectedItem ).ParentGroup;
-        if( ( gp == null ) || ( GridControlEditor.IsMasterGrid( gp ) == true ) )
+        if( ( gp == null ) || ( this.IsMasterGrid( gp ) == true ) )
         {
           selectedItem = row.GridControl;
         }
@@ -637,7 +637,7 @@ namespace Xceed.Grid.Design
       else if( selectedItem is Column )
       {
         Column col = selectedItem as Column;
-        if( GridControlEditor.IsMasterGrid( col.ParentGrid ) == true )
+        if( this.IsMasterGrid( col.ParentGrid ) == true )
         {
           selectedItem = col.GridControl;
         }
@@ -723,7 +723,7 @@ namespace Xceed.Grid.Design
 
         DetailGrid parentGrid = GetContainingDetailGridOf( contextStyle );
 
-        if( GridControlEditor.IsMasterGrid( parentGrid ) )
+        if( this.IsMasterGrid( parentGrid ) )
           selectedGridComponent = this.PersistedGridControl.DataRowTemplateStyles.Contains( ( VisualGridElementStyle )selectedGridComponent ) ? this.PersistedGridControl : null;
         else
           selectedGridComponent = parentGrid.DataRowTemplateStyles.Contains( ( VisualGridElementStyle )selectedGridComponent ) ? parentGrid : null;
@@ -763,7 +763,7 @@ namespace Xceed.Grid.Design
               break;
           }
 
-          if( GridControlEditor.IsMasterGrid( row.ParentGrid ) == true )
+          if( this.IsMasterGrid( row.ParentGrid ) == true )
             selectedGridComponent = row.GridControl;
           else
             selectedGridComponent = row.ParentGrid;
@@ -787,7 +787,7 @@ namespace Xceed.Grid.Design
               break;
           }
 
-          if( GridControlEditor.IsMasterGrid( row.ParentGroup ) == true )
+          if( this.IsMasterGrid( row.ParentGroup ) == true )
             selectedGridComponent = row.GridControl;
           else
             selectedGridComponent = row.ParentGroup;
@@ -802,7 +802,7 @@ namespace Xceed.Grid.Design
       {
         Column col = ( Column )selectedGridComponent;
 
-        if( GridControlEditor.IsMasterGrid( col.ParentGrid ) == true )
+        if( this.IsMasterGrid( col.ParentGrid ) == true )
           selectedGridComponent = col.GridControl;
         else
           selectedGridComponent = col.ParentGrid;
@@ -812,7 +812,7 @@ namespace Xceed.Grid.Design
       // Inside a detail-grid group it is looked for among the footer rows first, then the header
       // rows.
       if( ( persistedRow.ParentGroup != null )
-        && ( GridControlEditor.IsMasterGrid( persistedRow.ParentGroup.ParentGrid ) == false ) )
+        && ( this.IsMasterGrid( persistedRow.ParentGroup.ParentGrid ) == false ) )
       {
         index = persistedRow.ParentGroup.FooterRows.IndexOf( persistedRow );
         if( index == -1 )
@@ -978,7 +978,7 @@ namespace Xceed.Grid.Design
 
         // Rows in a master-grid group are completed as master rows. Other rows are completed
         // against their group's detail grid and its editor.
-        if( GridControlEditor.IsMasterGrid( persistedRow.ParentGrid ) == true )
+        if( this.IsMasterGrid( persistedRow.ParentGrid ) == true )
         {
           this.CompleteAddRow( persistedRow );
         }

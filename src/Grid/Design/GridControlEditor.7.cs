@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Xceed.Grid;
 using Xceed.Grid.Collections;
+using Xceed.Utils.Collections;
 using Xceed.UI;
 using Microsoft.Win32;
 
@@ -478,7 +479,7 @@ namespace Xceed.Grid.Design
     /// <summary>
     /// False for null and for any GroupBase that is not a DetailGrid.
     /// </summary>
-    public static bool IsMasterGrid( GroupBase group )
+    public bool IsMasterGrid( GroupBase group )
     {
       return ( group is DetailGrid && ( ( DetailGrid )group ).ParentGrid == null );
     }
@@ -486,7 +487,7 @@ namespace Xceed.Grid.Design
     /// <summary>
     /// A grid with no ParentGrid is the master. Passing null throws NullReferenceException.
     /// </summary>
-    public static bool IsMasterGrid( DetailGrid detailGrid )
+    public bool IsMasterGrid( DetailGrid detailGrid )
     {
       return ( detailGrid.ParentGrid == null );
     }

@@ -208,7 +208,7 @@ namespace Xceed.Grid.Design
 				{
 					if( removeDesignerTransaction != null )
 					{
-						removeDesignerTransaction.Dispose();
+						( ( IDisposable )removeDesignerTransaction ).Dispose();
 					}
 				}
 				#endregion
@@ -279,7 +279,7 @@ namespace Xceed.Grid.Design
 				{
 					if( insertDesignerTransaction != null )
 					{
-						insertDesignerTransaction.Dispose();
+						( ( IDisposable )insertDesignerTransaction ).Dispose();
 					}
 				}
 				#endregion
