@@ -4,7 +4,25 @@ using System.Windows.Forms;
 
 namespace Xceed.UI
 {
+  public enum UIStyle
+  {
+    WindowsClassic,
+    WindowsXP,
+    System
+  }
+
   public class ThemedControl : Control
   {
+    private UIStyle m_uiStyle = UIStyle.System;
+
+    public UIStyle UIStyle
+    {
+      get { return m_uiStyle; }
+      set
+      {
+        m_uiStyle = value;
+        this.Invalidate();
+      }
+    }
   }
 }

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Xceed.Grid;
 using Xceed.Grid.Collections;
-using Xceed.Utils.Collections;
 using Xceed.UI;
 using Microsoft.Win32;
 

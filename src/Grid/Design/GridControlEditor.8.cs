@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using Xceed.Editors.Design;
+using Xceed.Grid.Collections;
 using System.Collections.Generic;
 
 namespace Xceed.Grid.Design
@@ -418,7 +419,7 @@ namespace Xceed.Grid.Design
 					{
 						// We must paint nested selected DataCells because the user expect
 						// The DataRow to be painted when the DataRowTemplateStyles is sets
-						GridControl grid = ( ( DataRow )baseElement ).ParentGrid;
+						DetailGrid grid = ( ( DataRow )baseElement ).ParentGrid;
 
 						if( IsMasterGrid( grid ) )
 						{
@@ -522,7 +523,7 @@ namespace Xceed.Grid.Design
 				}
 				else if( ( m_highlightedElement is DataRow ) && ( ( ( DataRow )m_highlightedElement ).ParentGrid.DataRowTemplateStyles.Count > 0 ) )
 				{
-					GridControl grid = ( ( DataRow )m_highlightedElement ).ParentGrid;
+					DetailGrid grid = ( ( DataRow )m_highlightedElement ).ParentGrid;
 
 					foreach( Row row in grid.DataRows )
 					{

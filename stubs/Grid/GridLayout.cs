@@ -1,0 +1,273 @@
+// Stand-in of the grid runtime library: the GridControl's plain layout, paint and mouse
+// dispatch. Rows are stacked top to bottom in section order (fixed headers, headers, groups and
+// data rows with their detail grids, footers, fixed footers), cells left to right by visible
+// index and column width, row selectors and group margins at the left. No scrolling.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Xceed.Grid.Collections;
+
+namespace Xceed.Grid
+{
+  public partial class GridControl
+  {
+    private const int DetailIndent = 12;
+
+    public event EventHandler SelectedRowsChanged;
+
+    internal void RaiseSelectedRowsChanged()
+    {
+      if( this.SelectedRowsChanged != null )
+        this.SelectedRowsChanged( this, EventArgs.Empty );
+    }
+
+    /// <summary>
+    /// Places every shown element and returns them in paint order (rows before their cells).
+    /// </summary>
+    internal List<VisualGridElement> PerformGridLayout()
+    {
+      m_laidOut = new List<VisualGridElement>();
+      int left = m_rowSelectorPane.Visible ? m_rowSelectorPane.Width : 0;
+      int y = 0;
+
+      this.LayoutRows( m_fixedHeaderRows, m_masterGrid, left, ref y );
+      this.LayoutGridBody( m_masterGrid, left, ref y, false );
+      this.LayoutRows( m_fixedFooterRows, m_masterGrid, left, ref y );
+
+      m_rowSelectorPane.m_bounds = new Rectangle( 0, 0, m_rowSelectorPane.Visible ? m_rowSelectorPane.Width : 0, y );
+      return m_laidOut;
+    }
+
+    private void LayoutGridBody( DetailGrid grid, int left, ref int y, bool detail )
+    {
+      int top = y;
+      if( detail )
+        this.LayoutRow( grid.TopMargin, grid, left, ref y );
+
+      this.LayoutRows( grid.HeaderRows, grid, left, ref y );
+      if( grid.Groups.Count > 0 )
+      {
+        foreach( Group group in grid.Groups )
+          this.LayoutGroup( group, grid, left, ref y );
+      }
+      else
+      {
+        this.LayoutDataRows( grid.DataRows, grid, left, ref y );
+      }
+
+      this.LayoutRows( grid.FooterRows, grid, left, ref y );
+      if( detail )
+        this.LayoutRow( grid.BottomMargin, grid, left, ref y );
+
+      grid.m_bounds = new Rectangle( left, top, this.ColumnsWidth( grid ), y - top );
+    }
+
+    private void LayoutGroup( Group group, DetailGrid grid, int left, ref int y )
+    {
+      int top = y;
+      int margin = group.SideMargin.Visible ? group.SideMargin.Width : 0;
+      this.LayoutRows( group.HeaderRows, grid, left + margin, ref y );
+      if( !group.Collapsed )
+      {
+        if( group.Groups.Count > 0 )
+        {
+          foreach( Group subGroup in group.Groups )
+            this.LayoutGroup( subGroup, grid, left + margin, ref y );
+        }
+        else
+        {
+          this.LayoutDataRows( group.m_dataRows, grid, left + margin, ref y );
+        }
+      }
+
+      this.LayoutRows( group.FooterRows, grid, left + margin, ref y );
+      group.m_bounds = new Rectangle( left, top, margin + this.ColumnsWidth( grid ), y - top );
+      group.SideMargin.m_bounds = new Rectangle( left, top, margin, y - top );
+      if( margin > 0 )
+        m_laidOut.Add( group.SideMargin );
+    }
+
+    private void LayoutDataRows( IEnumerable<DataRow> rows, DetailGrid grid, int left, ref int y )
+    {
+      foreach( DataRow dataRow in rows )
+      {
+        this.LayoutRow( dataRow, grid, left, ref y );
+        foreach( DetailGrid detailGrid in dataRow.DetailGrids )
+        {
+          if( detailGrid.Visible && !detailGrid.Collapsed )
+            this.LayoutGridBody( detailGrid, left + DetailIndent, ref y, true );
+        }
+      }
+    }
+
+    private void LayoutRows( RowList rows, DetailGrid grid, int left, ref int y )
+    {
+      foreach( Row row in rows )
+        this.LayoutRow( row, grid, left, ref y );
+    }
+
+    private void LayoutRow( Row row, DetailGrid grid, int left, ref int y )
+    {
+      if( !row.Visible )
+        return;
+
+      row.m_bounds = new Rectangle( left, y, Math.Max( this.ColumnsWidth( grid ), 40 ), row.Height );
+      m_laidOut.Add( row );
+
+      if( row.RowSelector != null && m_rowSelectorPane.Visible )
+      {
+        row.RowSelector.m_bounds = new Rectangle( 0, y, m_rowSelectorPane.Width, row.Height );
+        m_laidOut.Add( row.RowSelector );
+      }
+
+      CellRow cellRow = row as CellRow;
+      if( cellRow != null )
+      {
+        int x = left;
+        foreach( Column column in this.VisibleColumns( grid ) )
+        {
+          Cell cell = cellRow.Cells[ column ] ?? cellRow.Cells[ column.FieldName ];
+          if( cell == null || !cell.Visible )
+            continue;
+
+          cell.m_bounds = new Rectangle( x, y, column.Width, row.Height );
+          column.m_bounds = new Rectangle( x, column.m_bounds.Y, column.Width, row.Height );
+          m_laidOut.Add( cell );
+          x += column.Width;
+        }
+      }
+
+      y += row.Height;
+    }
+
+    private List<Column> VisibleColumns( DetailGrid grid )
+    {
+      List<Column> columns = new List<Column>();
+      foreach( Column column in grid.Columns )
+      {
+        if( column.Visible )
+          columns.Add( column );
+      }
+
+      columns.Sort( ( a, b ) => a.VisibleIndex.CompareTo( b.VisibleIndex ) );
+      return columns;
+    }
+
+    private int ColumnsWidth( DetailGrid grid )
+    {
+      int width = 0;
+      foreach( Column column in this.VisibleColumns( grid ) )
+        width += column.Width;
+      return width;
+    }
+
+    /// <summary>
+    /// The innermost shown element at a point of the client area, or null.
+    /// </summary>
+    public VisualGridElement GetVisualGridElementAtPoint( Point point )
+    {
+      List<VisualGridElement> elements = this.PerformGridLayout();
+      for( int i = elements.Count - 1; i >= 0; i-- )
+      {
+        if( elements[ i ].m_bounds.Contains( point ) )
+          return elements[ i ];
+      }
+
+      return m_rowSelectorPane.m_bounds.Contains( point ) ? m_rowSelectorPane : null;
+    }
+
+    /// <summary>
+    /// A picture of a row as painted, for dragging.
+    /// </summary>
+    protected Bitmap GetRowSnapshot( Row row )
+    {
+      this.PerformGridLayout();
+      if( row.m_bounds.Width <= 0 || row.m_bounds.Height <= 0 )
+        return null;
+
+      Bitmap bitmap = new Bitmap( row.m_bounds.Width, row.m_bounds.Height );
+      using( Graphics graphics = Graphics.FromImage( bitmap ) )
+      {
+        graphics.TranslateTransform( -row.m_bounds.X, -row.m_bounds.Y );
+        foreach( VisualGridElement element in m_laidOut )
+        {
+          if( element == row || ( element is Cell && ( ( Cell )element ).ParentRow == row ) )
+            element.Paint( graphics );
+        }
+      }
+
+      return bitmap;
+    }
+
+    protected override void OnPaint( PaintEventArgs e )
+    {
+      base.OnPaint( e );
+      foreach( VisualGridElement element in this.PerformGridLayout() )
+        element.Paint( e.Graphics );
+    }
+
+    private VisualGridElement MouseTarget( Point point )
+    {
+      return ( m_capturedElement != null ) ? m_capturedElement : this.GetVisualGridElementAtPoint( point );
+    }
+
+    private static MouseEventArgs ToElement( VisualGridElement element, MouseEventArgs e )
+    {
+      return new MouseEventArgs( e.Button, e.Clicks, e.X - element.m_bounds.X, e.Y - element.m_bounds.Y, e.Delta );
+    }
+
+    protected override void OnMouseDown( MouseEventArgs e )
+    {
+      base.OnMouseDown( e );
+      VisualGridElement element = this.MouseTarget( e.Location );
+      if( element != null )
+        element.RaiseMouseDown( ToElement( element, e ) );
+    }
+
+    protected override void OnMouseUp( MouseEventArgs e )
+    {
+      base.OnMouseUp( e );
+      VisualGridElement element = this.MouseTarget( e.Location );
+      if( element != null )
+      {
+        element.RaiseMouseUp( ToElement( element, e ) );
+        element.RaiseClick();
+      }
+    }
+
+    protected override void OnDoubleClick( EventArgs e )
+    {
+      base.OnDoubleClick( e );
+      if( m_hoveredElement != null )
+        m_hoveredElement.RaiseDoubleClick();
+    }
+
+    protected override void OnMouseMove( MouseEventArgs e )
+    {
+      base.OnMouseMove( e );
+      VisualGridElement element = this.MouseTarget( e.Location );
+      if( element != m_hoveredElement && m_capturedElement == null )
+      {
+        if( m_hoveredElement != null )
+          m_hoveredElement.RaiseMouseLeave();
+        m_hoveredElement = element;
+        if( element != null )
+          element.RaiseMouseEnter();
+      }
+
+      if( element != null )
+        element.RaiseMouseMove( ToElement( element, e ) );
+    }
+
+    protected override void OnMouseLeave( EventArgs e )
+    {
+      base.OnMouseLeave( e );
+      if( m_hoveredElement != null && m_capturedElement == null )
+      {
+        m_hoveredElement.RaiseMouseLeave();
+        m_hoveredElement = null;
+      }
+    }
+  }
+}
