@@ -1,4 +1,5 @@
 // Stand-in of the embedded web browser host control that shows the grid assistant's pages.
+// Compiled into the design assembly, beside the event delegates that it raises (src/Grid/Design/AxHost).
 // Leaves out: rendering, scripting, history and every event but NavigateError. A URL that names an
 // existing file counts as loaded; any other raises NavigateError, as a browser does for a
 // protocol it cannot load.
@@ -8,64 +9,26 @@ using System.Windows.Forms;
 
 namespace Xceed.Grid.Design.AxHost
 {
-  public class AxWebBrowser : Control
+  internal class AxWebBrowser : Control
   {
     private string m_locationURL = string.Empty;
 
-    // The event delegates are declared in the design assembly, which this one cannot reference,
-    // so the handlers are kept as plain delegates, added and removed with += and -=.
-    public BrowserEvent NavigateError;
+    public event DWebBrowserEvents2_NavigateErrorEventHandler NavigateError;
 
     public string LocationURL
     {
       get { return m_locationURL; }
     }
 
-    /// <summary>
-    /// Keeps the URL as the location unless a NavigateError handler cancels the navigation.
-    /// </summary>
     public virtual void Navigate( string uRL, ref object flags, ref object targetFrameName, ref object postData, ref object headers )
     {
-      if( !File.Exists( uRL ) )
-      {
-        DWebBrowserEvents2_NavigateErrorEvent e = new DWebBrowserEvents2_NavigateErrorEvent( uRL );
-        this.NavigateError.Raise( this, e );
-
-        if( e.cancel )
-          return;
-      }
-
       m_locationURL = uRL;
+      if( !File.Exists( uRL ) && this.NavigateError != null )
+        this.NavigateError( this, new DWebBrowserEvents2_NavigateErrorEvent( uRL ) );
     }
   }
 
-  /// <summary>
-  /// Handlers of one browser event; each is called with the browser and the event's arguments.
-  /// </summary>
-  public struct BrowserEvent
-  {
-    private Delegate m_handlers;
-
-    public static BrowserEvent operator +( BrowserEvent browserEvent, Delegate handler )
-    {
-      browserEvent.m_handlers = Delegate.Combine( browserEvent.m_handlers, handler );
-      return browserEvent;
-    }
-
-    public static BrowserEvent operator -( BrowserEvent browserEvent, Delegate handler )
-    {
-      browserEvent.m_handlers = Delegate.Remove( browserEvent.m_handlers, handler );
-      return browserEvent;
-    }
-
-    public void Raise( object sender, object e )
-    {
-      if( m_handlers != null )
-        m_handlers.DynamicInvoke( sender, e );
-    }
-  }
-
-  public class DWebBrowserEvents2_NavigateErrorEvent
+  internal class DWebBrowserEvents2_NavigateErrorEvent
   {
     public object uRL;
     public bool cancel;
@@ -77,33 +40,33 @@ namespace Xceed.Grid.Design.AxHost
   }
 
   // Arguments of the events that the stand-in never raises; the design assembly's delegates name them.
-  public class DWebBrowserEvents2_BeforeNavigate2Event { }
-  public class DWebBrowserEvents2_ClientToHostWindowEvent { }
-  public class DWebBrowserEvents2_CommandStateChangeEvent { }
-  public class DWebBrowserEvents2_DocumentCompleteEvent { }
-  public class DWebBrowserEvents2_FileDownloadEvent { }
-  public class DWebBrowserEvents2_NavigateComplete2Event { }
-  public class DWebBrowserEvents2_NewWindow2Event { }
-  public class DWebBrowserEvents2_NewWindow3Event { }
-  public class DWebBrowserEvents2_OnFullScreenEvent { }
-  public class DWebBrowserEvents2_OnMenuBarEvent { }
-  public class DWebBrowserEvents2_OnStatusBarEvent { }
-  public class DWebBrowserEvents2_OnTheaterModeEvent { }
-  public class DWebBrowserEvents2_OnToolBarEvent { }
-  public class DWebBrowserEvents2_OnVisibleEvent { }
-  public class DWebBrowserEvents2_PrintTemplateInstantiationEvent { }
-  public class DWebBrowserEvents2_PrintTemplateTeardownEvent { }
-  public class DWebBrowserEvents2_PrivacyImpactedStateChangeEvent { }
-  public class DWebBrowserEvents2_ProgressChangeEvent { }
-  public class DWebBrowserEvents2_PropertyChangeEvent { }
-  public class DWebBrowserEvents2_SetSecureLockIconEvent { }
-  public class DWebBrowserEvents2_StatusTextChangeEvent { }
-  public class DWebBrowserEvents2_TitleChangeEvent { }
-  public class DWebBrowserEvents2_UpdatePageStatusEvent { }
-  public class DWebBrowserEvents2_WindowClosingEvent { }
-  public class DWebBrowserEvents2_WindowSetHeightEvent { }
-  public class DWebBrowserEvents2_WindowSetLeftEvent { }
-  public class DWebBrowserEvents2_WindowSetResizableEvent { }
-  public class DWebBrowserEvents2_WindowSetTopEvent { }
-  public class DWebBrowserEvents2_WindowSetWidthEvent { }
+  internal class DWebBrowserEvents2_BeforeNavigate2Event { }
+  internal class DWebBrowserEvents2_ClientToHostWindowEvent { }
+  internal class DWebBrowserEvents2_CommandStateChangeEvent { }
+  internal class DWebBrowserEvents2_DocumentCompleteEvent { }
+  internal class DWebBrowserEvents2_FileDownloadEvent { }
+  internal class DWebBrowserEvents2_NavigateComplete2Event { }
+  internal class DWebBrowserEvents2_NewWindow2Event { }
+  internal class DWebBrowserEvents2_NewWindow3Event { }
+  internal class DWebBrowserEvents2_OnFullScreenEvent { }
+  internal class DWebBrowserEvents2_OnMenuBarEvent { }
+  internal class DWebBrowserEvents2_OnStatusBarEvent { }
+  internal class DWebBrowserEvents2_OnTheaterModeEvent { }
+  internal class DWebBrowserEvents2_OnToolBarEvent { }
+  internal class DWebBrowserEvents2_OnVisibleEvent { }
+  internal class DWebBrowserEvents2_PrintTemplateInstantiationEvent { }
+  internal class DWebBrowserEvents2_PrintTemplateTeardownEvent { }
+  internal class DWebBrowserEvents2_PrivacyImpactedStateChangeEvent { }
+  internal class DWebBrowserEvents2_ProgressChangeEvent { }
+  internal class DWebBrowserEvents2_PropertyChangeEvent { }
+  internal class DWebBrowserEvents2_SetSecureLockIconEvent { }
+  internal class DWebBrowserEvents2_StatusTextChangeEvent { }
+  internal class DWebBrowserEvents2_TitleChangeEvent { }
+  internal class DWebBrowserEvents2_UpdatePageStatusEvent { }
+  internal class DWebBrowserEvents2_WindowClosingEvent { }
+  internal class DWebBrowserEvents2_WindowSetHeightEvent { }
+  internal class DWebBrowserEvents2_WindowSetLeftEvent { }
+  internal class DWebBrowserEvents2_WindowSetResizableEvent { }
+  internal class DWebBrowserEvents2_WindowSetTopEvent { }
+  internal class DWebBrowserEvents2_WindowSetWidthEvent { }
 }

@@ -101,6 +101,11 @@ namespace Xceed.Grid.Collections
       }
     }
 
+    public int IndexOf( string fieldName )
+    {
+      return this.IndexOf( this[ fieldName ] );
+    }
+
     public Column GetColumnAtVisibleIndex( int visibleIndex )
     {
       foreach( Column column in this )

@@ -225,6 +225,7 @@ namespace Xceed.Grid
     private SpacerRow m_topMargin = new SpacerRow();
     private SpacerRow m_bottomMargin = new SpacerRow();
     private string m_dataMember = string.Empty;
+    private object m_dataSource;
     private string m_title = string.Empty;
     internal DataRow m_parentDataRow;
     internal DetailGrid m_template;
@@ -493,6 +494,16 @@ namespace Xceed.Grid
     public SpacerRow BottomMargin
     {
       get { return m_bottomMargin; }
+    }
+
+    /// <summary>
+    /// A detail grid's own source of rows; the stand-in binds detail grids through DataMember.
+    /// </summary>
+    [AttributeProvider( typeof( IListSource ) )]
+    public object DataSource
+    {
+      get { return m_dataSource; }
+      set { m_dataSource = value; }
     }
 
     [Editor( "System.Windows.Forms.Design.DataMemberListEditor, System.Design", typeof( System.Drawing.Design.UITypeEditor ) )]

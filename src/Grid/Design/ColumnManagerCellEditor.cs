@@ -1,7 +1,113 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
 
 namespace Xceed.Grid.Design
 {
+  /// <summary>
+  /// Column manager cell of the designer's own grid. While the mouse is over it, a selection tab
+  /// above it selects the persisted column; a deleted column's tab shows the deleted marker.
+  /// </summary>
   internal class ColumnManagerCellEditor : ColumnManagerCell
   {
+    public ColumnManagerCellEditor( Column parentColumn )
+      : base( parentColumn )
+    {
+    }
+
+    protected ColumnManagerCellEditor( ColumnManagerCellEditor template )
+      : base( template )
+    {
+      m_deleted = template.m_deleted;
+    }
+
+    protected override Cell CreateInstance()
+    {
+      return new ColumnManagerCellEditor( this );
+    }
+
+    private GridControlEditor ParentGridEditor
+    {
+      get
+      {
+        Control parentControl = this.GridControl;
+
+        while( parentControl != null && !( parentControl is GridControlEditor ) )
+        {
+          parentControl = parentControl.Parent;
+        }
+
+        return parentControl as GridControlEditor;
+      }
+    }
+
+    public void SetSelectionTab( bool deleted )
+    {
+      m_deleted = deleted;
+
+      if( m_selectionTab != null )
+        m_selectionTab.Images = new Image[] { this.TabImage };
+    }
+
+    private Image TabImage
+    {
+      get
+      {
+        if( m_deleted )
+          return GridControlEditor.DeletedBitmap;
+
+        return new Bitmap( typeof( GridControlEditor ), "Bitmaps.SelectGrid.bmp" );
+      }
+    }
+
+    protected override void OnMouseEnter( EventArgs e )
+    {
+      base.OnMouseEnter( e );
+
+      if( this.GridControl == null || this.ParentColumn == null )
+        return;
+
+      if( m_selectionTab == null )
+      {
+        m_selectionTab = new SelectionTab( this.GridControl.FindForm() );
+        m_selectionTab.ToolTips = new string[] { "Select the column" };
+        m_selectionTab.Images = new Image[] { this.TabImage };
+        m_selectionTab.TabMouseDown += new TabEventHandler( m_selectionTab_TabMouseDown );
+      }
+
+      Rectangle cellScreenLocation = this.RectangleToScreen( this.ClientRectangle );
+
+      // The tab sits just above the cell, at its left edge.
+      m_selectionTab.Left = cellScreenLocation.Left;
+      m_selectionTab.Top = cellScreenLocation.Top - m_selectionTab.Height;
+
+      if( Control.MouseButtons == MouseButtons.None )
+        m_selectionTab.ShowWindow();
+    }
+
+    protected override void OnMouseLeave( EventArgs e )
+    {
+      base.OnMouseLeave( e );
+
+      // The tab stays while the mouse moves onto it.
+      if( m_selectionTab != null && !m_selectionTab.Bounds.Contains( Control.MousePosition ) )
+        m_selectionTab.HideWindow( false );
+    }
+
+    private void m_selectionTab_TabMouseDown( object sender, TabEventArgs e )
+    {
+      m_selectionTab.HideWindow( false );
+
+      GridControlEditor editor = this.ParentGridEditor;
+      if( editor == null )
+        return;
+
+      object persistedColumn = editor.GetComponentOfEditor( this.ParentColumn );
+      if( persistedColumn != null )
+        editor.SelectComponent( persistedColumn, false );
+    }
+
+    private SelectionTab m_selectionTab;
+    private bool m_deleted;
   }
 }
