@@ -1,0 +1,88 @@
+// Does the forms designer host's part: a window with the design surface, a property grid that
+// shows the selected components, and a menu of the selected component's designer verbs.
+using System;
+using System.ComponentModel.Design;
+using System.Windows.Forms;
+using Xceed.Editors;
+using Xceed.Grid;
+
+namespace Example
+{
+  public static class Program
+  {
+    [STAThread]
+    public static void Main()
+    {
+      Application.EnableVisualStyles();
+      Application.Run( CreateMainForm( new DesignHost() ) );
+    }
+
+    public static Form CreateMainForm( DesignHost host )
+    {
+      Form mainForm = new Form();
+      mainForm.Text = "Design host";
+      mainForm.Size = new System.Drawing.Size( 900, 600 );
+
+      PropertyGrid propertyGrid = new PropertyGrid();
+      propertyGrid.Dock = DockStyle.Right;
+      propertyGrid.Width = 300;
+      propertyGrid.Site = new PropertyGridSite( host );
+
+      Control view = ( Control )host.Surface.View;
+      view.Dock = DockStyle.Fill;
+
+      MenuStrip menu = new MenuStrip();
+      ToolStripMenuItem verbsMenu = new ToolStripMenuItem( "Verbs" );
+      verbsMenu.DropDownOpening += delegate
+      {
+        verbsMenu.DropDownItems.Clear();
+        foreach( DesignerVerb verb in host.VerbsOf( host.Selection.PrimarySelection ) )
+        {
+          DesignerVerb chosen = verb;
+          verbsMenu.DropDownItems.Add( verb.Text, null, delegate { chosen.Invoke(); } );
+        }
+      };
+      verbsMenu.DropDownItems.Add( "(none)" );
+      menu.Items.Add( verbsMenu );
+
+      mainForm.Controls.Add( view );
+      mainForm.Controls.Add( propertyGrid );
+      mainForm.Controls.Add( menu );
+      mainForm.MainMenuStrip = menu;
+
+      host.Selection.SelectionChanged += delegate
+      {
+        object[] selected = new object[ host.Selection.SelectionCount ];
+        host.Selection.GetSelectedComponents().CopyTo( selected, 0 );
+        propertyGrid.SelectedObjects = selected;
+      };
+
+      host.Add( typeof( GridControl ) );
+      host.Add( typeof( WinComboBox ) );
+      return mainForm;
+    }
+
+    /// <summary>
+    /// Gives the property grid the host's services, as a designer's property window has them.
+    /// </summary>
+    private class PropertyGridSite : System.ComponentModel.ISite
+    {
+      private readonly DesignHost m_host;
+
+      public PropertyGridSite( DesignHost host )
+      {
+        m_host = host;
+      }
+
+      public System.ComponentModel.IComponent Component { get { return null; } }
+      public System.ComponentModel.IContainer Container { get { return null; } }
+      public bool DesignMode { get { return false; } }
+      public string Name { get; set; }
+
+      public object GetService( Type serviceType )
+      {
+        return m_host.Surface.GetService( serviceType );
+      }
+    }
+  }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.ComponentModel.Design;
+using System.Linq;
+using System.Windows.Forms;
+using Example;
+
+namespace Tests
+{
+  /// <summary>
+  /// What the tests share: the example host, a verb invoked by its text, and a modal dialog closed
+  /// from a timer.
+  /// </summary>
+  internal static class HostTests
+  {
+    public static void Invoke( DesignHost host, object component, string verbText )
+    {
+      DesignerVerb verb = host.VerbsOf( component ).Cast<DesignerVerb>().FirstOrDefault( v => v.Text == verbText );
+      if( verb == null )
+        throw new InvalidOperationException( "No verb " + verbText );
+      verb.Invoke();
+    }
+
+    public static string[] VerbTexts( DesignHost host, object component )
+    {
+      return host.VerbsOf( component ).Cast<DesignerVerb>().Select( v => v.Text ).ToArray();
+    }
+
+    /// <summary>
+    /// Runs the action; the first modal form it opens is handed to onShown, then closed.
+    /// </summary>
+    public static Form WithDialog( Action action, Action<Form> onShown )
+    {
+      Form shown = null;
+      Timer timer = new Timer();
+      timer.Interval = 100;
+      timer.Tick += delegate
+      {
+        Form form = Application.OpenForms.Cast<Form>().LastOrDefault( f => f.Modal );
+        if( form == null )
+          return;
+        timer.Stop();
+        shown = form;
+        try
+        {
+          onShown( form );
+        }
+        finally
+        {
+          if( form.Visible )
+            form.Close();
+        }
+      };
+      timer.Start();
+      try
+      {
+        action();
+      }
+      finally
+      {
+        timer.Stop();
+        timer.Dispose();
+      }
+
+      return shown;
+    }
+  }
+}
