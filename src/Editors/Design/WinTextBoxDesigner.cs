@@ -1,7 +1,116 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.ComponentModel.Design.Serialization;
+using System.Globalization;
 using System.Windows.Forms.Design;
+
 namespace Xceed.Editors.Design
 {
+  /// <summary>
+  /// Designer for the text box, and base of the combo box's designer: it offers the text box verbs
+  /// and names the components that derived designers create.
+  /// </summary>
   internal class WinTextBoxDesigner : ControlDesigner
   {
+    #region Constructors
+
+    public WinTextBoxDesigner()
+    {
+    }
+
+    #endregion
+
+    /// <summary>
+    /// A new verb collection is built on every read, so a derived designer can insert its own verbs
+    /// into the one it gets. "About..." is always the last verb.
+    /// </summary>
+    public override DesignerVerbCollection Verbs
+    {
+      get
+      {
+        DesignerVerbCollection verbs = new DesignerVerbCollection();
+
+        verbs.Add( new DesignerVerb( "Clear text", new EventHandler( WinTextBoxDesigner_ClearText ) ) );
+        verbs.Add( new DesignerVerb( "About...", new EventHandler( WinTextBoxDesigner_About ) ) );
+
+        return verbs;
+      }
+    }
+
+    #region Protected Methods
+
+    /// <summary>
+    /// Returns a name that no component of the designer host's container uses: the base name with
+    /// a lowered first letter, then a number. With trailingNumber, numbering starts at 1 (for
+    /// example "dropDownButton1"); without it, the bare name is tried first.
+    /// </summary>
+    protected string CreateComponentName( string baseName, bool trailingNumber )
+    {
+      if( baseName == null )
+        throw new ArgumentNullException( "baseName" );
+
+      IDesignerHost host = ( IDesignerHost )this.GetService( typeof( IDesignerHost ) );
+
+      if( host == null )
+        throw new InvalidOperationException( "The designer host is not available." );
+
+      string validName = baseName;
+
+      if( ( validName.Length > 0 ) && Char.IsUpper( validName, 0 ) )
+      {
+        validName = validName.Substring( 0, 1 ).ToLower( CultureInfo.InvariantCulture ) + validName.Substring( 1 );
+      }
+
+      INameCreationService nameService = ( INameCreationService )this.GetService( typeof( INameCreationService ) );
+
+      // The name service, when the host has one, decides whether the base name may name a
+      // component at all.
+      if( ( nameService != null ) && !nameService.IsValidName( validName ) )
+        throw new ArgumentException( "'" + baseName + "' cannot name a component.", "baseName" );
+
+      string componentName = validName;
+      int i = 0;
+
+      if( trailingNumber )
+      {
+        i = 1;
+        componentName = validName + i.ToString( CultureInfo.InvariantCulture );
+      }
+
+      while( host.Container.Components[ componentName ] != null )
+      {
+        i++;
+        componentName = validName + i.ToString( CultureInfo.InvariantCulture );
+      }
+
+      return componentName;
+    }
+
+    #endregion
+
+    #region Private Methods
+
+    /// <summary>
+    /// Empties the text through its property descriptor, so the change is recorded and serialized.
+    /// </summary>
+    private void WinTextBoxDesigner_ClearText( object sender, EventArgs e )
+    {
+      PropertyDescriptor textProperty = TypeDescriptor.GetProperties( this.Component )[ "Text" ];
+
+      if( textProperty != null )
+      {
+        textProperty.SetValue( this.Component, string.Empty );
+      }
+    }
+
+    private void WinTextBoxDesigner_About( object sender, EventArgs e )
+    {
+      Xceed.Grid.Design.AboutBox box = new Xceed.Grid.Design.AboutBox();
+
+      box.ShowDialog();
+    }
+
+    #endregion
   }
 }

@@ -1,0 +1,32 @@
+// Stand-in of the grid runtime library's numeric cell editor and of its numeric text box: a
+// component holding the text box that serves as the template of its cell editors. Left out: all
+// cell editing, and the meaning of the constructor's flag (it is only kept).
+using System.ComponentModel;
+using Xceed.Editors;
+
+namespace Xceed.Grid.Editors
+{
+  public class NumericEditor : Component
+  {
+    public NumericEditor( bool option )
+    {
+      m_option = option;
+      m_templateControl = new GridNumericTextBox();
+    }
+
+    public GridNumericTextBox TemplateControl
+    {
+      get
+      {
+        return m_templateControl;
+      }
+    }
+
+    private bool m_option;
+    private GridNumericTextBox m_templateControl;
+  }
+
+  public class GridNumericTextBox : WinNumericTextBox
+  {
+  }
+}
