@@ -41,6 +41,14 @@ namespace Xceed.Editors
       }
     }
 
+    // Lays out the text area and side buttons once shown, also when the size was set while the
+    // layout was suspended and resumed without performing it.
+    protected override void OnCreateControl()
+    {
+      base.OnCreateControl();
+      this.PerformLayout();
+    }
+
     private void TextBoxArea_TextChanged( object sender, EventArgs e )
     {
       this.OnTextChanged( EventArgs.Empty );
