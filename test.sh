@@ -2,7 +2,7 @@
 # Builds everything, then runs the tests under Mono inside Xvfb; prints "N passed, N failed".
 set -o pipefail
 cd "$(dirname "$0")"
-dotnet build All.slnx -c Release -nologo -v quiet || exit 1
+dotnet build All.slnx -c Release -nologo -v quiet -clp:ErrorsOnly || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)

@@ -4,6 +4,8 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.ComponentModel.Design.Serialization;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
@@ -12,13 +14,30 @@ namespace Example
   public class DesignHost : IDisposable
   {
     private readonly DesignSurface m_surface;
+    private readonly Form m_rootForm;
+
+    /// <summary>
+    /// An exception in a window's message handling is reported, as a designer host does, rather
+    /// than ending the application; Mono's control designers throw on some messages.
+    /// </summary>
+    static DesignHost()
+    {
+      Application.ThreadException += delegate( object sender, System.Threading.ThreadExceptionEventArgs e )
+      {
+        Console.Error.WriteLine( e.Exception );
+      };
+    }
 
     public DesignHost()
     {
-      m_surface = new DesignSurface();
-      m_surface.ServiceContainer.AddService( typeof( IUIService ), new UIService() );
-      m_surface.ServiceContainer.AddService( typeof( IMenuCommandService ), new MenuCommandService( m_surface ) );
+      ServiceContainer services = new ServiceContainer();
+      services.AddService( typeof( IUIService ), new UIService() );
+      services.AddService( typeof( INameCreationService ), new NameCreationService() );
+      m_surface = new DesignSurface( services );
+      services.AddService( typeof( IMenuCommandService ), new MenuCommandService( m_surface ) );
       m_surface.BeginLoad( typeof( Form ) );
+      m_rootForm = ( Form )this.Host.RootComponent;
+      this.DetachMonoSelectionFrames();
       this.RootForm.Size = new System.Drawing.Size( 520, 420 );
     }
 
@@ -34,7 +53,7 @@ namespace Example
 
     public Form RootForm
     {
-      get { return ( Form )this.Host.RootComponent; }
+      get { return m_rootForm; }
     }
 
     public ISelectionService Selection
@@ -49,9 +68,13 @@ namespace Example
     public IComponent Add( Type componentType )
     {
       IComponent component = this.Host.CreateComponent( componentType );
-      IComponentInitializer initializer = this.Host.GetDesigner( component ) as IComponentInitializer;
-      if( initializer != null )
-        initializer.InitializeNewComponent( new Hashtable() );
+      // Mono's designers leave InitializeNewComponent out; what it does for a new component is
+      // OnSetComponentDefaults.
+      ComponentDesigner designer = this.Host.GetDesigner( component ) as ComponentDesigner;
+      if( designer != null )
+#pragma warning disable 618
+        designer.OnSetComponentDefaults();
+#pragma warning restore 618
 
       Control control = component as Control;
       if( control != null )
@@ -73,9 +96,76 @@ namespace Example
       return ( designer != null ) ? designer.Verbs : new DesignerVerbCollection();
     }
 
+    /// <summary>
+    /// Mono's form designer draws a frame around each selected component and takes every one for
+    /// a control; the grid's rows, columns and cells are not. Its handler is taken off the
+    /// selection, so the host shows no frames.
+    /// </summary>
+    private void DetachMonoSelectionFrames()
+    {
+      Type frameServiceType = typeof( ComponentDesigner ).Assembly.GetType( "System.Windows.Forms.Design.IUISelectionService" );
+      object frameService = ( frameServiceType == null ) ? null : m_surface.GetService( frameServiceType );
+      MethodInfo handler = ( frameService == null ) ? null : frameService.GetType().GetMethod( "OnSelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public );
+      if( handler != null )
+        this.Selection.SelectionChanged -= ( EventHandler )Delegate.CreateDelegate( typeof( EventHandler ), frameService, handler );
+    }
+
+    /// <summary>
+    /// Removes the controls on the form (their designers go with them), then disposes the
+    /// surface. Mono's form designer does not implement its own disposal, which ends the
+    /// surface's.
+    /// </summary>
     public void Dispose()
     {
-      m_surface.Dispose();
+      foreach( Control control in new ArrayList( this.RootForm.Controls ) )
+      {
+        if( control.Site != null )
+          this.Host.Container.Remove( control );
+      }
+
+      try
+      {
+        m_surface.Dispose();
+      }
+      catch( NotImplementedException )
+      {
+      }
+    }
+
+    /// <summary>
+    /// The host's names: the type's name in camel case with the first number unused.
+    /// </summary>
+    private class NameCreationService : INameCreationService
+    {
+      public string CreateName( IContainer container, Type dataType )
+      {
+        string baseName = char.ToLowerInvariant( dataType.Name[ 0 ] ) + dataType.Name.Substring( 1 );
+        for( int i = 1; ; i++ )
+        {
+          if( container == null || container.Components[ baseName + i ] == null )
+            return baseName + i;
+        }
+      }
+
+      public bool IsValidName( string name )
+      {
+        if( string.IsNullOrEmpty( name ) || !( char.IsLetter( name[ 0 ] ) || name[ 0 ] == '_' ) )
+          return false;
+
+        foreach( char c in name )
+        {
+          if( !char.IsLetterOrDigit( c ) && c != '_' )
+            return false;
+        }
+
+        return true;
+      }
+
+      public void ValidateName( string name )
+      {
+        if( !this.IsValidName( name ) )
+          throw new ArgumentException( "Invalid name: " + name );
+      }
     }
 
     /// <summary>

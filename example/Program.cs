@@ -13,8 +13,11 @@ namespace Example
     [STAThread]
     public static void Main()
     {
-      Application.EnableVisualStyles();
-      Application.Run( CreateMainForm( new DesignHost() ) );
+      DesignHost host = new DesignHost();
+      Form mainForm = CreateMainForm( host );
+      host.Add( typeof( GridControl ) );
+      host.Add( typeof( WinComboBox ) );
+      Application.Run( mainForm );
     }
 
     public static Form CreateMainForm( DesignHost host )
@@ -57,8 +60,6 @@ namespace Example
         propertyGrid.SelectedObjects = selected;
       };
 
-      host.Add( typeof( GridControl ) );
-      host.Add( typeof( WinComboBox ) );
       return mainForm;
     }
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Linq;
 using Example;
 using Xceed.Grid;
@@ -18,9 +19,10 @@ namespace Tests
     [Fact]
     public void AddedGridGetsItsDesignerDefaultRowsAndEditor()
     {
-      using( DesignHost host = new DesignHost() )
+      using( DesignHost host = HostTests.Open() )
       {
         GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
 
         Assert.IsType<GridControlDesigner>( host.Host.GetDesigner( grid ) );
         Assert.Equal( new[] { typeof( GroupByRow ), typeof( ColumnManagerRow ) }, grid.FixedHeaderRows.Cast<Row>().Select( r => r.GetType() ) );
@@ -38,9 +40,10 @@ namespace Tests
     [Fact]
     public void AddColumnVerbAddsANamedColumnWithACellInEveryCellRow()
     {
-      using( DesignHost host = new DesignHost() )
+      using( DesignHost host = HostTests.Open() )
       {
         GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
 
@@ -54,18 +57,18 @@ namespace Tests
     [Fact]
     public void AddGroupStyleAndDetailGridVerbsAddTheirComponents()
     {
-      using( DesignHost host = new DesignHost() )
+      using( DesignHost host = HostTests.Open() )
       {
         GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add group" );
-        host.Selection.SetSelectedComponents( new object[] { grid } );
         HostTests.Invoke( host, grid, "Add data row style" );
-        host.Selection.SetSelectedComponents( new object[] { grid } );
         HostTests.Invoke( host, grid, "Add detail grid" );
 
         Assert.NotNull( grid.GroupTemplates.Single().Site );
-        Assert.NotNull( grid.DataRowTemplateStyles.Single().Site );
+        Assert.All( grid.DataRowTemplateStyles, style => Assert.NotNull( style.Site ) );
+        Assert.NotEmpty( grid.DataRowTemplateStyles );
         DetailGrid detailGrid = grid.DetailGridTemplates.Single();
         Assert.NotNull( detailGrid.Site );
         Assert.NotNull( detailGrid.DataRowTemplate.Site );

@@ -12,12 +12,43 @@ namespace Tests
   /// </summary>
   internal static class HostTests
   {
+    /// <summary>
+    /// The example host's window, shown, with its design surface.
+    /// </summary>
+    public static DesignHost Open()
+    {
+      DesignHost host = new DesignHost();
+      Form window = Program.CreateMainForm( host );
+      window.Show();
+      host.Surface.Disposed += delegate { window.Dispose(); };
+      Settle();
+      return host;
+    }
+
+    /// <summary>
+    /// Lets the message loop run, so the designers' idle work is done.
+    /// </summary>
+    public static void Settle()
+    {
+      for( int i = 0; i < 3; i++ )
+      {
+        Application.DoEvents();
+        Application.RaiseIdle( EventArgs.Empty );
+      }
+    }
+
+    /// <summary>
+    /// Selects the component, as a user does before choosing one of its verbs, and invokes the
+    /// verb.
+    /// </summary>
     public static void Invoke( DesignHost host, object component, string verbText )
     {
+      host.Selection.SetSelectedComponents( new object[] { component } );
       DesignerVerb verb = host.VerbsOf( component ).Cast<DesignerVerb>().FirstOrDefault( v => v.Text == verbText );
       if( verb == null )
         throw new InvalidOperationException( "No verb " + verbText );
       verb.Invoke();
+      Settle();
     }
 
     public static string[] VerbTexts( DesignHost host, object component )

@@ -70,7 +70,7 @@ namespace Xceed.Grid
     }
 
     [Browsable( false )]
-    public new RowLocation Location
+    public RowLocation Location
     {
       get { return m_location; }
     }
@@ -311,6 +311,11 @@ namespace Xceed.Grid
     {
     }
 
+    public ValueRow( RowSelector rowSelector )
+      : base( rowSelector )
+    {
+    }
+
     protected ValueRow( ValueRow template )
       : base( template )
     {
@@ -330,6 +335,11 @@ namespace Xceed.Grid
   public class InsertionRow : CellRow
   {
     public InsertionRow()
+    {
+    }
+
+    public InsertionRow( RowSelector rowSelector )
+      : base( rowSelector )
     {
     }
 
@@ -356,6 +366,11 @@ namespace Xceed.Grid
     private bool m_allowColumnResize = true;
 
     public ColumnManagerRow()
+    {
+    }
+
+    public ColumnManagerRow( RowSelector rowSelector )
+      : base( rowSelector )
     {
     }
 
@@ -388,6 +403,11 @@ namespace Xceed.Grid
     {
     }
 
+    public SummaryRow( RowSelector rowSelector )
+      : base( rowSelector )
+    {
+    }
+
     protected SummaryRow( SummaryRow template )
       : base( template )
     {
@@ -411,6 +431,11 @@ namespace Xceed.Grid
     private int m_maxHeight = int.MaxValue;
 
     public TextRow()
+    {
+    }
+
+    public TextRow( RowSelector rowSelector )
+      : base( rowSelector )
     {
     }
 
@@ -535,6 +560,11 @@ namespace Xceed.Grid
     {
     }
 
+    public GroupManagerRow( RowSelector rowSelector )
+      : base( rowSelector )
+    {
+    }
+
     protected GroupManagerRow( GroupManagerRow template )
       : base( template )
     {
@@ -559,6 +589,11 @@ namespace Xceed.Grid
   public class SpacerRow : Row
   {
     public SpacerRow()
+    {
+    }
+
+    public SpacerRow( RowSelector rowSelector )
+      : base( rowSelector )
     {
     }
 

@@ -39,6 +39,19 @@ namespace Xceed.Grid.Design
 
     #region ControlDesigner Members
 
+    /// <summary>
+    /// Asks the host's inheritance service, as the component designer does; Mono's control
+    /// designer does not implement this property.
+    /// </summary>
+    protected override InheritanceAttribute InheritanceAttribute
+    {
+      get
+      {
+        IInheritanceService inheritanceService = ( IInheritanceService )this.GetService( typeof( IInheritanceService ) );
+        return ( inheritanceService == null ) ? InheritanceAttribute.Default : inheritanceService.GetInheritanceAttribute( this.Component );
+      }
+    }
+
     public override DesignerVerbCollection Verbs
     {
       get

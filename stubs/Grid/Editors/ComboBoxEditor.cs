@@ -7,7 +7,7 @@ using Xceed.Editors;
 
 namespace Xceed.Grid.Editors
 {
-  public class ComboBoxEditor : Component
+  public class ComboBoxEditor : CellEditorManager
   {
     public ComboBoxEditor()
     {

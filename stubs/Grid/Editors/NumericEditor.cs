@@ -6,7 +6,7 @@ using Xceed.Editors;
 
 namespace Xceed.Grid.Editors
 {
-  public class NumericEditor : Component
+  public class NumericEditor : CellEditorManager
   {
     public NumericEditor( bool option )
     {
