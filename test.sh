@@ -6,7 +6,7 @@ dotnet build All.slnx -c Release -nologo -v quiet -clp:ErrorsOnly || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
-xvfb-run -a mono "$runner" tests/bin/Release/net48/Tests.dll -parallel none "$@" 2>&1 | tee "$log"
+xvfb-run -a mono "$runner" tests/bin/Release/net48/Tests.dll -parallel none -noappdomain "$@" 2>&1 | tee "$log"
 status=$?
 summary=$(grep -E 'Total: [0-9]+' "$log" | tail -n 1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')

@@ -2,6 +2,8 @@ using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Example;
 using Xceed.Grid;
 using Xceed.Grid.Design;
@@ -73,6 +75,109 @@ namespace Tests
         Assert.NotNull( detailGrid.Site );
         Assert.NotNull( detailGrid.DataRowTemplate.Site );
         Assert.NotEmpty( detailGrid.HeaderRows );
+      }
+    }
+  
+    [Fact]
+    public void AddRowMenuItemsAddTheirSevenKindsOfRow()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
+        AddRowContextMenu menu = ( AddRowContextMenu )typeof( GridControlDesigner ).GetField( "m_addRowMenu", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( host.Host.GetDesigner( grid ) );
+        Assert.Equal( 7, menu.MenuItems.Count );
+        foreach( MenuItem item in menu.MenuItems )
+        {
+          host.Selection.SetSelectedComponents( new object[] { grid } );
+          item.PerformClick();
+          HostTests.Settle();
+        }
+
+        Row[] rows = grid.FixedHeaderRows.Cast<Row>().Concat( grid.HeaderRows.Cast<Row>() ).Concat( grid.FooterRows.Cast<Row>() ).Concat( grid.FixedFooterRows.Cast<Row>() ).ToArray();
+        foreach( System.Type kind in new[] { typeof( TextRow ), typeof( ValueRow ), typeof( InsertionRow ), typeof( GroupManagerRow ), typeof( SummaryRow ) } )
+          Assert.Contains( rows, r => r.GetType() == kind && r.Site != null );
+        Assert.Equal( 2, rows.Count( r => r is GroupByRow ) );
+        Assert.Equal( 2, rows.Count( r => r is ColumnManagerRow ) );
+      }
+    }
+
+    [Fact]
+    public void AssistantAndEmptySectionVerbsToggleAndAreKeptForTheNextGrid()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
+        bool assistantShown = EditorOf( grid ).GridAssistant.Visible;
+        bool sectionsShown = EditorOf( grid ).EmptySectionsVisible;
+        HostTests.Invoke( host, grid, ( assistantShown ? "Hide" : "Show" ) + " Grid Assistant" );
+        HostTests.Invoke( host, grid, ( sectionsShown ? "Hide" : "Show" ) + " empty sections" );
+        Assert.Contains( ( assistantShown ? "Show" : "Hide" ) + " Grid Assistant", HostTests.VerbTexts( host, grid ) );
+        Assert.Contains( ( sectionsShown ? "Show" : "Hide" ) + " empty sections", HostTests.VerbTexts( host, grid ) );
+
+        GridControl next = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
+        Assert.Equal( !assistantShown, EditorOf( next ).GridAssistant.Visible );
+        Assert.Equal( !sectionsShown, EditorOf( next ).EmptySectionsVisible );
+
+        HostTests.Invoke( host, next, ( assistantShown ? "Show" : "Hide" ) + " Grid Assistant" );
+        HostTests.Invoke( host, next, ( sectionsShown ? "Show" : "Hide" ) + " empty sections" );
+      }
+    }
+
+    [Fact]
+    public void DeletedDataRowTemplateIsRestoredByItsVerb()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
+        Assert.DoesNotContain( "Restore DataRowTemplate component", HostTests.VerbTexts( host, grid ) );
+        host.Host.DestroyComponent( grid.DataRowTemplate );
+        HostTests.Settle();
+
+        HostTests.Invoke( host, grid, "Restore DataRowTemplate component" );
+
+        Assert.NotNull( grid.DataRowTemplate.Site );
+        Assert.DoesNotContain( "Restore DataRowTemplate component", HostTests.VerbTexts( host, grid ) );
+      }
+    }
+
+    [Fact]
+    public void AboutVerbOpensTheAboutBox()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
+        Form shown = HostTests.WithDialog( () => HostTests.Invoke( host, grid, "About..." ), form => { } );
+        Assert.IsType<AboutBox>( shown );
+      }
+    }
+
+    [Fact]
+    public void RemovedColumnAndChangedGroupByReachTheEditor()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
+        HostTests.Invoke( host, grid, "Add column (unbound)" );
+        HostTests.Invoke( host, grid, "Add column (unbound)" );
+        HostTests.Invoke( host, grid, "Add group" );
+        Column first = grid.Columns[ 0 ];
+
+        host.Host.DestroyComponent( first );
+        HostTests.Settle();
+        TypeDescriptor.GetProperties( grid.GroupTemplates[ 0 ] )[ "GroupBy" ].SetValue( grid.GroupTemplates[ 0 ], "column2" );
+        HostTests.Settle();
+
+        GridControl ideGrid = EditorOf( grid ).IDEGridControl;
+        Assert.Null( grid.DataRowTemplate.Cells[ "column1" ] );
+        Assert.Null( ideGrid.DataRowTemplate.Cells[ "column1" ] );
+        Assert.Equal( new[] { "column2" }, ideGrid.Columns.Cast<Column>().Select( c => c.FieldName ) );
+        Assert.Equal( "column2", ideGrid.GroupTemplates[ 0 ].GroupBy );
       }
     }
   }

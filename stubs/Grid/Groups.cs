@@ -69,10 +69,11 @@ namespace Xceed.Grid
       this.Invalidate();
     }
 
+    /// <summary>
+    /// A removed row keeps its parent group and grid.
+    /// </summary>
     internal void DetachRow( Row row )
     {
-      if( row.m_parentGroup == this )
-        row.m_parentGroup = null;
       this.Invalidate();
     }
 
