@@ -79,6 +79,7 @@ namespace Example
       Control control = component as Control;
       if( control != null )
       {
+        UnhookChildControls( control );
         control.Parent = this.RootForm;
         control.SetBounds( 8, 8 + 210 * ( this.RootForm.Controls.Count - 1 ), 480, 200 );
       }
@@ -94,6 +95,22 @@ namespace Example
     {
       IDesigner designer = ( component is IComponent ) ? this.Host.GetDesigner( ( IComponent )component ) : null;
       return ( designer != null ) ? designer.Verbs : new DesignerVerbCollection();
+    }
+
+    /// <summary>
+    /// Mono's ControlDesigner.HookChildControls routes the messages of a designer's child controls
+    /// to the designer, whose DefWndProc then hands them to the designer's own control, not to the
+    /// child: the child is never sized nor painted. Each child gets its own window target back.
+    /// </summary>
+    private static void UnhookChildControls( Control parent )
+    {
+      foreach( Control child in parent.Controls )
+      {
+        PropertyInfo oldTarget = child.WindowTarget.GetType().GetProperty( "OldWindowTarget" );
+        if( oldTarget != null && child.WindowTarget.GetType().Name == "WndProcRouter" )
+          child.WindowTarget = ( IWindowTarget )oldTarget.GetValue( child.WindowTarget, null );
+        UnhookChildControls( child );
+      }
     }
 
     /// <summary>

@@ -3,6 +3,7 @@
 // are left out.
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Xceed.Grid
@@ -122,8 +123,9 @@ namespace Xceed.Grid
 
     protected override void PaintForeground( GridPaintEventArgs e )
     {
-      string text = ( m_value == null ) ? m_nullText : m_value.ToString();
-      TextRenderer.DrawText( e.Graphics, text, this.Font, e.DisplayRectangle, this.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter );
+      object value = this.Value;
+      string text = ( value == null ) ? m_nullText : value.ToString();
+      TextRenderer.DrawText( e.Graphics, text, this.Font, e.DisplayRectangle, this.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine );
     }
   }
 
@@ -195,10 +197,15 @@ namespace Xceed.Grid
   }
 
   /// <summary>
-  /// Column header cell: shows its column's title.
+  /// Column header cell: shows its column's title. Dragged onto another header of its grid, it
+  /// moves its column there; dropped on its grid's group-by row, it groups by its column.
   /// </summary>
   public class ColumnManagerCell : Cell
   {
+    private bool m_pressed;
+    private bool m_dragging;
+    private Point m_pressPoint;
+
     public ColumnManagerCell()
     {
     }
@@ -222,6 +229,50 @@ namespace Xceed.Grid
     {
       get { return ( this.ParentColumn != null ) ? this.ParentColumn.Title : base.Value; }
       set { base.Value = value; }
+    }
+
+    internal override bool IsHeader
+    {
+      get { return true; }
+    }
+
+    protected override void OnMouseDown( MouseEventArgs e )
+    {
+      base.OnMouseDown( e );
+      m_pressed = ( e.Button == MouseButtons.Left );
+      m_dragging = false;
+      m_pressPoint = e.Location;
+      if( m_pressed )
+        this.Capture = true;
+    }
+
+    protected override void OnMouseMove( MouseEventArgs e )
+    {
+      base.OnMouseMove( e );
+      if( m_pressed && ( ( Math.Abs( e.X - m_pressPoint.X ) > 3 ) || ( Math.Abs( e.Y - m_pressPoint.Y ) > 3 ) ) )
+        m_dragging = true;
+    }
+
+    protected override void OnMouseUp( MouseEventArgs e )
+    {
+      base.OnMouseUp( e );
+      bool dragging = m_dragging;
+      m_pressed = false;
+      m_dragging = false;
+      this.Capture = false;
+      if( !dragging || this.GridControl == null || this.ParentColumn == null )
+        return;
+
+      Point point = new Point( this.Bounds.X + e.X, this.Bounds.Y + e.Y );
+      VisualGridElement target = this.GridControl.GetVisualGridElementAtPoint( point );
+      ColumnManagerCell header = target as ColumnManagerCell;
+      GroupByRow groupByRow = target as GroupByRow;
+      ColumnManagerRow row = this.ParentRow as ColumnManagerRow;
+
+      if( header != null && header.ParentGrid == this.ParentGrid && header.ParentColumn != this.ParentColumn && row != null && row.AllowColumnReorder )
+        this.ParentColumn.VisibleIndex = header.ParentColumn.VisibleIndex;
+      else if( groupByRow != null && groupByRow.ParentGrid == this.ParentGrid && this.ParentColumn.CanBeGrouped )
+        groupByRow.InsertGroup( this.ParentGrid, groupByRow.GetInsertionIndex( point.X - groupByRow.Bounds.X ), this.FieldName );
     }
   }
 

@@ -1,7 +1,8 @@
 // Stand-in of the grid runtime library: the base elements. A grid element is a component that
 // knows its grid control, parent grid and parent group, and keeps the values written to it.
 // Visual elements get their bounds from the stand-in's plain layout (GridControl.PerformLayout);
-// theming, scrolling and editing are left out.
+// one made from a template raises its mouse events to the template's handlers. Theming,
+// scrolling and editing are left out.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -135,6 +136,14 @@ namespace Xceed.Grid
     public virtual void EndInit()
     {
     }
+
+    /// <summary>
+    /// The element's type name.
+    /// </summary>
+    public override string ToString()
+    {
+      return this.GetType().FullName;
+    }
   }
 
   public class VisualGridElement : GridElement
@@ -158,6 +167,15 @@ namespace Xceed.Grid
       m_visible = template.m_visible;
       m_backgroundImage = template.m_backgroundImage;
       m_backgroundImageAlignment = template.m_backgroundImageAlignment;
+
+      // An element made from a template raises its events to the template's handlers.
+      this.MouseDown = template.MouseDown;
+      this.MouseUp = template.MouseUp;
+      this.MouseMove = template.MouseMove;
+      this.MouseEnter = template.MouseEnter;
+      this.MouseLeave = template.MouseLeave;
+      this.Click = template.Click;
+      this.DoubleClick = template.DoubleClick;
     }
 
     public event MouseEventHandler MouseDown;
@@ -341,10 +359,21 @@ namespace Xceed.Grid
       if( m_bounds.Width <= 0 || m_bounds.Height <= 0 )
         return;
 
-      using( Brush brush = new SolidBrush( this.BackColor ) )
+      Color backColor = ( this.IsHeader && this.IsBackColorAmbient ) ? SystemColors.Control : this.BackColor;
+      using( Brush brush = new SolidBrush( backColor ) )
         graphics.FillRectangle( brush, m_bounds );
 
       this.PaintForeground( new GridPaintEventArgs( graphics, m_bounds ) );
+      graphics.DrawRectangle( SystemPens.ControlDark, m_bounds.X, m_bounds.Y, m_bounds.Width - 1, m_bounds.Height - 1 );
+    }
+
+    /// <summary>
+    /// Headers (row selectors, column and group-by headers) are painted in the control colour
+    /// unless given their own.
+    /// </summary>
+    internal virtual bool IsHeader
+    {
+      get { return false; }
     }
 
     protected virtual void PaintForeground( GridPaintEventArgs e )

@@ -1,7 +1,8 @@
 // Stand-in of the grid runtime library: the GridControl's plain layout, paint and mouse
 // dispatch. Rows are stacked top to bottom in section order (fixed headers, headers, groups and
 // data rows with their detail grids, footers, fixed footers), cells left to right by visible
-// index and column width, row selectors and group margins at the left. No scrolling.
+// index and column width, row selectors and group margins at the left; a group-by row spans the
+// client width. No scrolling.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -112,7 +113,10 @@ namespace Xceed.Grid
       if( !row.Visible )
         return;
 
-      row.m_bounds = new Rectangle( left, y, Math.Max( this.ColumnsWidth( grid ), 40 ), row.Height );
+      int width = Math.Max( this.ColumnsWidth( grid ), 40 );
+      if( row is GroupByRow )
+        width = Math.Max( width, this.ClientSize.Width - left );
+      row.m_bounds = new Rectangle( left, y, width, row.Height );
       m_laidOut.Add( row );
 
       if( row.RowSelector != null && m_rowSelectorPane.Visible )
@@ -200,11 +204,14 @@ namespace Xceed.Grid
       return bitmap;
     }
 
+    /// <summary>
+    /// Paints the elements, then raises Paint, so its handlers draw over them.
+    /// </summary>
     protected override void OnPaint( PaintEventArgs e )
     {
-      base.OnPaint( e );
       foreach( VisualGridElement element in this.PerformGridLayout() )
         element.Paint( e.Graphics );
+      base.OnPaint( e );
     }
 
     private VisualGridElement MouseTarget( Point point )

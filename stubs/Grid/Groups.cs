@@ -345,6 +345,7 @@ namespace Xceed.Grid
     internal void MoveColumn( Column column, int visibleIndex )
     {
       this.Renumber( column, visibleIndex );
+      this.Invalidate();
     }
 
     private void Renumber( Column moved, int visibleIndex )

@@ -135,6 +135,7 @@ namespace Xceed.Grid
     private CellList m_cells;
     private bool m_beingEdited;
     private bool m_fitHeightToEditors;
+    private int m_initLevel;
 
     public CellRow()
       : this( new RowSelector() )
@@ -232,6 +233,20 @@ namespace Xceed.Grid
     {
       get { return m_fitHeightToEditors; }
       set { m_fitHeightToEditors = value; }
+    }
+
+    public override void BeginInit()
+    {
+      m_initLevel++;
+    }
+
+    /// <summary>
+    /// The outermost EndInit gives the row a cell again for each column of its grid that has none.
+    /// </summary>
+    public override void EndInit()
+    {
+      if( m_initLevel > 0 && --m_initLevel == 0 )
+        this.SyncCells( m_parentGrid );
     }
 
     public void BeginEdit()
@@ -473,10 +488,13 @@ namespace Xceed.Grid
   }
 
   /// <summary>
-  /// Row of group-by cells, one per group template of its grid. Dropping a field inserts a group.
+  /// Row of group-by cells, one per group template of its grid. Dropping a field inserts a group;
+  /// a group cell dragged along the row moves its group, dragged off the row removes it.
   /// </summary>
   public class GroupByRow : Row
   {
+    private int m_draggedGroup = -1;
+
     public GroupByRow()
     {
     }
@@ -496,6 +514,11 @@ namespace Xceed.Grid
       return new GroupByRow( this );
     }
 
+    internal override bool IsHeader
+    {
+      get { return true; }
+    }
+
     public GroupByCell[] GetCells()
     {
       DetailGrid grid = m_parentGrid;
@@ -503,15 +526,29 @@ namespace Xceed.Grid
         return new GroupByCell[ 0 ];
 
       GroupByCell[] cells = new GroupByCell[ grid.GroupTemplates.Count ];
-      int left = this.Bounds.Left + 4;
       for( int i = 0; i < cells.Length; i++ )
       {
-        cells[ i ] = new GroupByCell( grid.GroupTemplates[ i ] );
-        cells[ i ].m_bounds = new Rectangle( left, this.Bounds.Top + 2, 80, Math.Max( 0, this.Bounds.Height - 4 ) );
-        left += 84;
+        cells[ i ] = new GroupByCell( grid.GroupTemplates[ i ], new Rectangle( 4 + 84 * i, 2, 80, Math.Max( 0, this.Height - 4 ) ) );
+        cells[ i ].m_bounds = this.ClientRectangleToGrid( cells[ i ].DisplayRectangle );
       }
 
       return cells;
+    }
+
+    /// <summary>
+    /// Where a point of the row falls among the group cells: the number of cells whose middle is
+    /// left of it.
+    /// </summary>
+    internal int GetInsertionIndex( int x )
+    {
+      int index = 0;
+      foreach( GroupByCell cell in this.GetCells() )
+      {
+        if( cell.DisplayRectangle.Left + cell.DisplayRectangle.Width / 2 < x )
+          index++;
+      }
+
+      return index;
     }
 
     public void InsertGroup( DetailGrid detailGrid, int index, string fieldName )
@@ -526,31 +563,95 @@ namespace Xceed.Grid
       detailGrid.GroupTemplates.Insert( index, group );
     }
 
+    /// <summary>
+    /// Moves the group at index before the one at insertAt (the end when insertAt is the count).
+    /// </summary>
     protected virtual void MoveGroupCore( DetailGrid detailGrid, int index, int insertAt )
     {
       Group group = detailGrid.GroupTemplates[ index ];
+      Group before = ( insertAt < detailGrid.GroupTemplates.Count ) ? detailGrid.GroupTemplates[ insertAt ] : null;
       detailGrid.GroupTemplates.RemoveAt( index );
-      detailGrid.GroupTemplates.Insert( Math.Min( insertAt, detailGrid.GroupTemplates.Count ), group );
+      detailGrid.GroupTemplates.Insert( ( before == null ) ? detailGrid.GroupTemplates.Count : detailGrid.GroupTemplates.IndexOf( before ), group );
     }
 
     protected virtual void RemoveGroupCore( DetailGrid detailGrid, int index )
     {
       detailGrid.GroupTemplates.RemoveAt( index );
     }
+
+    protected override void OnMouseDown( MouseEventArgs e )
+    {
+      base.OnMouseDown( e );
+      m_draggedGroup = -1;
+      if( e.Button != MouseButtons.Left )
+        return;
+
+      GroupByCell[] cells = this.GetCells();
+      for( int i = 0; i < cells.Length; i++ )
+      {
+        if( cells[ i ].DisplayRectangle.Contains( e.X, e.Y ) )
+          m_draggedGroup = i;
+      }
+
+      if( m_draggedGroup >= 0 )
+        this.Capture = true;
+    }
+
+    protected override void OnMouseUp( MouseEventArgs e )
+    {
+      base.OnMouseUp( e );
+      int index = m_draggedGroup;
+      m_draggedGroup = -1;
+      if( index < 0 )
+        return;
+
+      this.Capture = false;
+      if( !this.ClientRectangle.Contains( e.X, e.Y ) )
+      {
+        this.RemoveGroupCore( m_parentGrid, index );
+        return;
+      }
+
+      int insertAt = this.GetInsertionIndex( e.X );
+      if( insertAt != index && insertAt != index + 1 )
+        this.MoveGroupCore( m_parentGrid, index, insertAt );
+    }
+
+    protected override void PaintForeground( GridPaintEventArgs e )
+    {
+      foreach( GroupByCell cell in this.GetCells() )
+      {
+        Column column = m_parentGrid.Columns[ cell.Group.GroupBy ];
+        e.Graphics.FillRectangle( SystemBrushes.Window, cell.Bounds );
+        e.Graphics.DrawRectangle( SystemPens.ControlDark, cell.Bounds.X, cell.Bounds.Y, cell.Bounds.Width - 1, cell.Bounds.Height - 1 );
+        TextRenderer.DrawText( e.Graphics, ( column != null ) ? column.Title : cell.Group.GroupBy, this.Font, cell.Bounds, this.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter );
+      }
+    }
   }
 
   public class GroupByCell : VisualGridElement
   {
     private readonly Group m_group;
+    private readonly Rectangle m_displayRectangle;
 
-    internal GroupByCell( Group group )
+    internal GroupByCell( Group group, Rectangle displayRectangle )
     {
       m_group = group;
+      m_displayRectangle = displayRectangle;
     }
 
     public Group Group
     {
       get { return m_group; }
+    }
+
+    /// <summary>
+    /// The cell's place in its group-by row, in the row's client coordinates (those of the row's
+    /// mouse events).
+    /// </summary>
+    public new Rectangle DisplayRectangle
+    {
+      get { return m_displayRectangle; }
     }
   }
 
@@ -659,6 +760,11 @@ namespace Xceed.Grid
     public RowSelectorMouseState MouseState
     {
       get { return m_mouseState; }
+    }
+
+    internal override bool IsHeader
+    {
+      get { return true; }
     }
   }
 

@@ -33,6 +33,14 @@ namespace Xceed.Grid
       clone.m_overrideUIStyle = m_overrideUIStyle;
       return clone;
     }
+
+    /// <summary>
+    /// The style's type name.
+    /// </summary>
+    public override string ToString()
+    {
+      return this.GetType().FullName;
+    }
   }
 
   [Designer( "Xceed.Grid.Design.VisualGridElementStyleDesigner, Xceed.Grid.Design" )]

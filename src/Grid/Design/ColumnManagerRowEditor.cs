@@ -3,12 +3,13 @@ using System;
 namespace Xceed.Grid.Design
 {
   /// <summary>
-  /// Column manager row of the designer's own grid; its cells carry the column selection tabs.
+  /// Column manager row of the designer's own grid; its cells carry the column selection tabs, and
+  /// its row selector selects and moves it as those of the other rows do.
   /// </summary>
   internal class ColumnManagerRowEditor : ColumnManagerRow
   {
     public ColumnManagerRowEditor()
-      : base()
+      : base( new DesignRowSelector() )
     {
     }
 

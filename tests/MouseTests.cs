@@ -1,0 +1,144 @@
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Example;
+using Xceed.Grid;
+using Xceed.Grid.Design;
+using Xceed.Grid.Design.AxHost;
+using Xunit;
+
+namespace Tests
+{
+  public class MouseTests
+  {
+    private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+    private static void Mouse( Control control, string what, Point point, MouseButtons button = MouseButtons.None )
+    {
+      typeof( Control ).GetMethod( "OnMouse" + what, Private, null, new[] { typeof( MouseEventArgs ) }, null ).Invoke( control, new object[] { new MouseEventArgs( button, 1, point.X, point.Y, 0 ) } );
+    }
+
+    private static Point Mid( VisualGridElement element )
+    {
+      return new Point( element.Bounds.X + element.Bounds.Width / 2, element.Bounds.Y + element.Bounds.Height / 2 );
+    }
+
+    private static void Drag( GridControl grid, Point from, Point to )
+    {
+      Mouse( grid, "Move", from );
+      Mouse( grid, "Down", from, MouseButtons.Left );
+      Mouse( grid, "Move", from + new Size( 5, 5 ), MouseButtons.Left );
+      Mouse( grid, "Move", to, MouseButtons.Left );
+      Mouse( grid, "Up", to, MouseButtons.Left );
+      HostTests.Settle();
+    }
+
+    private static GridControlEditor Open( DesignHost host, int columns )
+    {
+      GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+      HostTests.Settle();
+      for( int i = 0; i < columns; i++ )
+        HostTests.Invoke( host, grid, "Add column (unbound)" );
+      return ( GridControlEditor )AllEditors.Editors[ grid ];
+    }
+
+    private static void PressTab( object owner )
+    {
+      Form tab = ( Form )owner.GetType().GetField( "m_selectionTab", Private ).GetValue( owner );
+      Assert.True( tab.Visible );
+      Mouse( tab, "Down", new Point( 2, 2 ), MouseButtons.Left );
+    }
+
+    [Fact]
+    public void HoverHighlightsWithATooltipAndAClickSelectsTheComponentOrTheRowOfADeletedCell()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControlEditor editor = Open( host, 2 );
+        GridControl grid = editor.PersistedGridControl, ide = editor.IDEGridControl;
+        Cell cell = ide.DataRows[ 0 ].Cells[ 0 ];
+        Mouse( ide, "Move", Mid( cell ) );
+        ToolTip toolTip = ( ToolTip )typeof( GridControlEditor ).GetField( "m_gridToolTip", Private ).GetValue( editor );
+        Assert.Same( cell, editor.HighlightedElement );
+        Assert.StartsWith( "[celldataRowTemplate1column1]" + System.Environment.NewLine + "The DataCell", toolTip.GetToolTip( ide ) );
+
+        Mouse( ide, "Down", Mid( cell ), MouseButtons.Left );
+        Mouse( ide, "Up", Mid( cell ), MouseButtons.Left );
+        Assert.Same( grid.DataRowTemplate.Cells[ 0 ], host.Selection.PrimarySelection );
+
+        host.Host.DestroyComponent( grid.DataRowTemplate.Cells[ 1 ] );
+        HostTests.Settle();
+        Mouse( ide, "Down", Mid( ide.DataRows[ 0 ].Cells[ 1 ] ), MouseButtons.Left );
+        Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
+      }
+    }
+
+    [Fact]
+    public void SelectionTabsSelectTheColumnAndTheDataRowTemplate()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControlEditor editor = Open( host, 1 );
+        GridControl grid = editor.PersistedGridControl, ide = editor.IDEGridControl;
+        Cell header = ( ( CellRow )ide.FixedHeaderRows[ 1 ] ).Cells[ 0 ];
+        Mouse( ide, "Move", Mid( header ) );
+        PressTab( header );
+        Assert.Same( grid.Columns[ 0 ], host.Selection.PrimarySelection );
+
+        HostTests.Invoke( host, grid, "Add data row style" );
+        Mouse( ide, "Move", Mid( ide.DataRows[ 0 ].RowSelector ) );
+        PressTab( ide.DataRows[ 0 ].RowSelector );
+        Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
+      }
+    }
+
+    [Fact]
+    public void DraggingMovesColumnsGroupsAndRowsAndAColumnDroppedOnTheGroupByRowGroups()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControlEditor editor = Open( host, 2 );
+        GridControl grid = editor.PersistedGridControl, ide = editor.IDEGridControl;
+        CellRow headers = ( CellRow )ide.FixedHeaderRows[ 1 ];
+        Drag( ide, Mid( headers.Cells[ 0 ] ), Mid( headers.Cells[ 1 ] ) );
+        Assert.Equal( new[] { 1, 0 }, grid.Columns.Cast<Column>().Select( c => c.VisibleIndex ) );
+
+        GroupByRow groupByRow = ( GroupByRow )ide.FixedHeaderRows[ 0 ];
+        Drag( ide, Mid( headers.Cells[ "column1" ] ), Mid( groupByRow ) );
+        Drag( ide, Mid( headers.Cells[ "column2" ] ), Mid( groupByRow ) );
+        GroupByCell[] cells = groupByRow.GetCells();
+        Drag( ide, Mid( cells[ 0 ] ), new Point( cells[ 1 ].Bounds.Right - 2, cells[ 1 ].Bounds.Y + 2 ) );
+        Assert.Equal( new[] { "column2", "column1" }, grid.GroupTemplates.Select( g => g.GroupBy ) );
+
+        Drag( ide, Mid( ide.FixedHeaderRows[ 0 ].RowSelector ), new Point( 2, ide.FixedHeaderRows[ 1 ].Bounds.Bottom - 2 ) );
+        Assert.IsType<GroupByRow>( grid.FixedHeaderRows[ 1 ] );
+        Assert.Same( grid.FixedHeaderRows[ 1 ], host.Selection.PrimarySelection );
+      }
+    }
+
+    [Fact]
+    public void AssistantLinkClosesTheAssistantAndAnUnknownActionShowsAMessage()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridAssistant assistant = Open( host, 0 ).GridAssistant;
+        bool shown = assistant.Visible;
+        assistant.Visible = true;
+        object none = null;
+        Form message = HostTests.WithDialog( () => Browser( assistant ).Navigate( "gridaction://closeassistant", ref none, ref none, ref none, ref none ), form => { } );
+        Assert.Contains( "Invalid action", ( string )message.GetType().GetField( "msgbox_text", Private ).GetValue( message ) );
+
+        Browser( assistant ).Navigate( "gridaction://CloseAssistant/", ref none, ref none, ref none, ref none );
+        Assert.False( assistant.Visible );
+        Assert.Same( assistant.Parent.Parent, host.Selection.PrimarySelection );
+        assistant.Visible = shown;
+      }
+    }
+
+    private static AxWebBrowser Browser( GridAssistant assistant )
+    {
+      return ( AxWebBrowser )typeof( GridAssistant ).GetField( "webBrowser", Private ).GetValue( assistant );
+    }
+  }
+}
