@@ -1,13 +1,14 @@
-// Stand-in of the grid runtime library's columns. A column keeps its field name, data type,
-// title, width, visible index, sort state and fixed state, and raises the change events that the
-// design code subscribes to. Cell formatting and data conversion are left out.
+// Stand-in of the grid runtime library's columns. A column (a grid element, not a visual one)
+// keeps its field name, data type, title, width, visibility, visible index, sort state and fixed
+// state, and raises the change events that the design code subscribes to. Cell formatting and
+// data conversion are left out.
 using System;
 using System.ComponentModel;
 using Xceed.Grid.Editors;
 
 namespace Xceed.Grid
 {
-  public class Column : VisualGridElement
+  public class Column : GridElement
   {
     private string m_fieldName = string.Empty;
     private Type m_dataType = typeof( object );
@@ -18,6 +19,7 @@ namespace Xceed.Grid
     internal int m_visibleIndex = -1;
     internal SortDirection m_sortDirection = SortDirection.None;
     private bool m_fixed;
+    private bool m_visible = true;
     private bool m_canBeSorted = true;
     private bool m_canBeGrouped = true;
     private string m_formatSpecifier = string.Empty;
@@ -51,6 +53,7 @@ namespace Xceed.Grid
       m_maxWidth = template.m_maxWidth;
       m_visibleIndex = template.m_visibleIndex;
       m_fixed = template.m_fixed;
+      m_visible = template.m_visible;
       m_canBeSorted = template.m_canBeSorted;
       m_canBeGrouped = template.m_canBeGrouped;
       m_formatSpecifier = template.m_formatSpecifier;
@@ -126,6 +129,16 @@ namespace Xceed.Grid
     {
       get { return m_maxWidth; }
       set { m_maxWidth = value; }
+    }
+
+    public bool Visible
+    {
+      get { return m_visible; }
+      set
+      {
+        m_visible = value;
+        this.Invalidate();
+      }
     }
 
     /// <summary>

@@ -59,9 +59,11 @@ namespace Xceed.Grid
 
       this.LayoutRows( grid.FooterRows, grid, left, ref y );
       if( detail )
+      {
         this.LayoutRow( grid.BottomMargin, grid, left, ref y );
-
-      grid.m_bounds = new Rectangle( left, top, this.ColumnsWidth( grid ), y - top );
+        grid.SideMargin.m_bounds = new Rectangle( left - DetailIndent, top, DetailIndent, y - top );
+        m_laidOut.Add( grid.SideMargin );
+      }
     }
 
     private void LayoutGroup( Group group, DetailGrid grid, int left, ref int y )
@@ -83,7 +85,6 @@ namespace Xceed.Grid
       }
 
       this.LayoutRows( group.FooterRows, grid, left + margin, ref y );
-      group.m_bounds = new Rectangle( left, top, margin + this.ColumnsWidth( grid ), y - top );
       group.SideMargin.m_bounds = new Rectangle( left, top, margin, y - top );
       if( margin > 0 )
         m_laidOut.Add( group.SideMargin );
@@ -136,7 +137,6 @@ namespace Xceed.Grid
             continue;
 
           cell.m_bounds = new Rectangle( x, y, column.Width, row.Height );
-          column.m_bounds = new Rectangle( x, column.m_bounds.Y, column.Width, row.Height );
           m_laidOut.Add( cell );
           x += column.Width;
         }

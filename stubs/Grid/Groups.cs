@@ -2,6 +2,7 @@
 // header and footer rows, a data row template, data row styles, group templates and detail grid
 // templates; data rows are made from the template, groups from the group templates by the
 // GroupBy values, detail grids from the detail grid templates, each through CreateInstance.
+// Groups and detail grids are grid elements, not visual ones: their margins and rows are shown.
 // Sorting of data rows, summaries and virtualization are left out.
 using System;
 using System.Collections;
@@ -13,12 +14,13 @@ using Xceed.Grid.Collections;
 
 namespace Xceed.Grid
 {
-  public abstract class GroupBase : VisualGridElement
+  public abstract class GroupBase : GridElement
   {
     private RowList m_headerRows;
     private RowList m_footerRows;
     private GroupMargin m_sideMargin;
     private bool m_collapsed;
+    private bool m_visible = true;
 
     protected GroupBase()
     {
@@ -30,6 +32,7 @@ namespace Xceed.Grid
     {
       this.InitializeLists();
       m_collapsed = template.m_collapsed;
+      m_visible = template.m_visible;
       m_sideMargin.Width = template.m_sideMargin.Width;
       m_sideMargin.Visible = template.m_sideMargin.Visible;
     }
@@ -100,6 +103,16 @@ namespace Xceed.Grid
     public GroupMargin SideMargin
     {
       get { return m_sideMargin; }
+    }
+
+    public bool Visible
+    {
+      get { return m_visible; }
+      set
+      {
+        m_visible = value;
+        this.Invalidate();
+      }
     }
 
     [ApplyToDesigner( true )]
