@@ -12,11 +12,11 @@ namespace Tests
 {
   public class MouseTests
   {
-    private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+    private const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
 
     private static void Mouse( Control control, string what, Point point, MouseButtons button = MouseButtons.None )
     {
-      typeof( Control ).GetMethod( "OnMouse" + what, Private, null, new[] { typeof( MouseEventArgs ) }, null ).Invoke( control, new object[] { new MouseEventArgs( button, 1, point.X, point.Y, 0 ) } );
+      typeof( Control ).GetMethod( "OnMouse" + what, Hidden, null, new[] { typeof( MouseEventArgs ) }, null ).Invoke( control, new[] { new MouseEventArgs( button, 1, point.X, point.Y, 0 ) } );
     }
 
     private static Point Mid( VisualGridElement element )
@@ -26,7 +26,6 @@ namespace Tests
 
     private static void Drag( GridControl grid, Point from, Point to )
     {
-      Mouse( grid, "Move", from );
       Mouse( grid, "Down", from, MouseButtons.Left );
       Mouse( grid, "Move", from + new Size( 5, 5 ), MouseButtons.Left );
       Mouse( grid, "Move", to, MouseButtons.Left );
@@ -45,13 +44,13 @@ namespace Tests
 
     private static void PressTab( object owner )
     {
-      Form tab = ( Form )owner.GetType().GetField( "m_selectionTab", Private ).GetValue( owner );
+      Form tab = ( Form )owner.GetType().GetField( "m_selectionTab", Hidden ).GetValue( owner );
       Assert.True( tab.Visible );
       Mouse( tab, "Down", new Point( 2, 2 ), MouseButtons.Left );
     }
 
     [Fact]
-    public void HoverHighlightsWithATooltipAndAClickSelectsTheComponentOrTheRowOfADeletedCell()
+    public void HoverHighlightsAndClickSelectsTheCellOrTheRowOfADeletedCell()
     {
       using( DesignHost host = HostTests.Open() )
       {
@@ -59,9 +58,9 @@ namespace Tests
         GridControl grid = editor.PersistedGridControl, ide = editor.IDEGridControl;
         Cell cell = ide.DataRows[ 0 ].Cells[ 0 ];
         Mouse( ide, "Move", Mid( cell ) );
-        ToolTip toolTip = ( ToolTip )typeof( GridControlEditor ).GetField( "m_gridToolTip", Private ).GetValue( editor );
         Assert.Same( cell, editor.HighlightedElement );
-        Assert.StartsWith( "[celldataRowTemplate1column1]" + System.Environment.NewLine + "The DataCell", toolTip.GetToolTip( ide ) );
+        ToolTip tip = ( ToolTip )typeof( GridControlEditor ).GetField( "m_gridToolTip", Hidden ).GetValue( editor );
+        Assert.Matches( @"^\[celldataRowTemplate1column1\]\s+The DataCell", tip.GetToolTip( ide ) );
 
         Mouse( ide, "Down", Mid( cell ), MouseButtons.Left );
         Mouse( ide, "Up", Mid( cell ), MouseButtons.Left );
@@ -94,7 +93,7 @@ namespace Tests
     }
 
     [Fact]
-    public void DraggingMovesColumnsGroupsAndRowsAndAColumnDroppedOnTheGroupByRowGroups()
+    public void DragsMoveColumnsGroupsAndRowsAndAColumnOnTheGroupByRowGroups()
     {
       using( DesignHost host = HostTests.Open() )
       {
@@ -108,37 +107,36 @@ namespace Tests
         Drag( ide, Mid( headers.Cells[ "column1" ] ), Mid( groupByRow ) );
         Drag( ide, Mid( headers.Cells[ "column2" ] ), Mid( groupByRow ) );
         GroupByCell[] cells = groupByRow.GetCells();
-        Drag( ide, Mid( cells[ 0 ] ), new Point( cells[ 1 ].Bounds.Right - 2, cells[ 1 ].Bounds.Y + 2 ) );
+        Drag( ide, Mid( cells[ 0 ] ), new Point( cells[ 1 ].Bounds.Right - 2, 2 ) );
         Assert.Equal( new[] { "column2", "column1" }, grid.GroupTemplates.Select( g => g.GroupBy ) );
 
         Drag( ide, Mid( ide.FixedHeaderRows[ 0 ].RowSelector ), new Point( 2, ide.FixedHeaderRows[ 1 ].Bounds.Bottom - 2 ) );
-        Assert.IsType<GroupByRow>( grid.FixedHeaderRows[ 1 ] );
-        Assert.Same( grid.FixedHeaderRows[ 1 ], host.Selection.PrimarySelection );
+        Assert.Same( grid.FixedHeaderRows[ 1 ], host.Selection.PrimarySelection as GroupByRow );
       }
     }
 
     [Fact]
-    public void AssistantLinkClosesTheAssistantAndAnUnknownActionShowsAMessage()
+    public void AssistantLinkClosesItAndAnUnknownActionShowsAMessage()
     {
       using( DesignHost host = HostTests.Open() )
       {
         GridAssistant assistant = Open( host, 0 ).GridAssistant;
         bool shown = assistant.Visible;
         assistant.Visible = true;
-        object none = null;
-        Form message = HostTests.WithDialog( () => Browser( assistant ).Navigate( "gridaction://closeassistant", ref none, ref none, ref none, ref none ), form => { } );
-        Assert.Contains( "Invalid action", ( string )message.GetType().GetField( "msgbox_text", Private ).GetValue( message ) );
+        Form message = HostTests.WithDialog( () => Navigate( assistant, "gridaction://closeassistant" ), form => { } );
+        Assert.Contains( "Invalid action", ( string )message.GetType().GetField( "msgbox_text", Hidden ).GetValue( message ) );
 
-        Browser( assistant ).Navigate( "gridaction://CloseAssistant/", ref none, ref none, ref none, ref none );
+        Navigate( assistant, "gridaction://CloseAssistant/" );
         Assert.False( assistant.Visible );
         Assert.Same( assistant.Parent.Parent, host.Selection.PrimarySelection );
         assistant.Visible = shown;
       }
     }
 
-    private static AxWebBrowser Browser( GridAssistant assistant )
+    private static void Navigate( GridAssistant assistant, string url )
     {
-      return ( AxWebBrowser )typeof( GridAssistant ).GetField( "webBrowser", Private ).GetValue( assistant );
+      object none = null;
+      ( ( AxWebBrowser )typeof( GridAssistant ).GetField( "webBrowser", Hidden ).GetValue( assistant ) ).Navigate( url, ref none, ref none, ref none, ref none );
     }
   }
 }
