@@ -79,8 +79,12 @@ namespace Example
       Control control = component as Control;
       if( control != null )
       {
+        int top = 8;
+        foreach( Control other in this.RootForm.Controls )
+          top = Math.Max( top, other.Bottom + 8 );
+
         control.Parent = this.RootForm;
-        control.SetBounds( 8, 8 + 210 * ( this.RootForm.Controls.Count - 1 ), 480, 200 );
+        control.SetBounds( 8, top, 480, control.Height );
       }
 
       this.Selection.SetSelectedComponents( new object[] { component } );

@@ -11,6 +11,11 @@ namespace Xceed.Editors
   [Designer( "Xceed.Editors.Design.WinTextBoxDesigner, Xceed.Grid.Design" )]
   public class WinTextBox : Xceed.UI.ThemedControl
   {
+    protected override System.Drawing.Size DefaultSize
+    {
+      get { return new System.Drawing.Size( 120, 20 ); }
+    }
+
     public WinTextBox()
     {
       m_textBoxArea = new TextBoxArea();

@@ -64,6 +64,11 @@ namespace Xceed.Grid
       this.SetStyle( ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint, true );
     }
 
+    protected override Size DefaultSize
+    {
+      get { return new Size( 400, 260 ); }
+    }
+
     #region Master grid
 
     [Browsable( false )]
