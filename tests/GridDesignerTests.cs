@@ -171,6 +171,7 @@ namespace Tests
         host.Host.DestroyComponent( first );
         HostTests.Settle();
         TypeDescriptor.GetProperties( grid.GroupTemplates[ 0 ] )[ "GroupBy" ].SetValue( grid.GroupTemplates[ 0 ], "column2" );
+        TypeDescriptor.GetProperties( grid.Columns[ 0 ] )[ "Title" ].SetValue( grid.Columns[ 0 ], "Renamed" );
         HostTests.Settle();
 
         GridControl ideGrid = EditorOf( grid ).IDEGridControl;
@@ -178,6 +179,7 @@ namespace Tests
         Assert.Null( ideGrid.DataRowTemplate.Cells[ "column1" ] );
         Assert.Equal( new[] { "column2" }, ideGrid.Columns.Cast<Column>().Select( c => c.FieldName ) );
         Assert.Equal( "column2", ideGrid.GroupTemplates[ 0 ].GroupBy );
+        Assert.Equal( "Renamed", ideGrid.Columns[ 0 ].Title );
       }
     }
   }

@@ -88,18 +88,21 @@ namespace Xceed.Grid
     }
 
     [TypeConverter( "Xceed.Grid.Design.FormatSpecifierConverter, Xceed.Grid.Design" )]
+    [ApplyToDesigner( true )]
     public string FormatSpecifier
     {
       get { return m_formatSpecifier; }
       set { m_formatSpecifier = value; }
     }
 
+    [ApplyToDesigner( true )]
     public string Title
     {
       get { return ( m_title == null ) ? m_fieldName : m_title; }
       set { m_title = value; this.Invalidate(); }
     }
 
+    [ApplyToDesigner( true )]
     public int Width
     {
       get { return m_width; }

@@ -1,6 +1,6 @@
 // Stand-in of the grid runtime library: the base elements. A grid element is a component that
 // knows its grid control, parent grid and parent group, and keeps the values written to it.
-// Visual elements get their bounds from the stand-in's plain layout (GridControl.PerformLayout);
+// Visual elements get their bounds from the stand-in's plain layout (GridControl.PerformGridLayout);
 // theming, scrolling and editing are left out.
 using System;
 using System.ComponentModel;
@@ -59,6 +59,7 @@ namespace Xceed.Grid
       get { return ( GridElement )m_parentGroup ?? m_parentGrid; }
     }
 
+    [ApplyToDesigner( true )]
     public Color BackColor
     {
       get
@@ -90,6 +91,7 @@ namespace Xceed.Grid
       this.BackColor = Color.Empty;
     }
 
+    [ApplyToDesigner( true )]
     public Color ForeColor
     {
       get
@@ -106,6 +108,7 @@ namespace Xceed.Grid
       set { m_foreColor = value; }
     }
 
+    [ApplyToDesigner( true )]
     public Font Font
     {
       get
@@ -169,6 +172,7 @@ namespace Xceed.Grid
     public event EventHandler DoubleClick;
     public event EventHandler VisibleChanged;
 
+    [ApplyToDesigner( true )]
     public virtual bool Visible
     {
       get { return m_visible; }

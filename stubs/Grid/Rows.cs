@@ -1,6 +1,6 @@
 // Stand-in of the grid runtime library's rows, row selectors and margins. Each row knows its
 // grid, group and section (Location); cell rows hold one cell per column of their grid. Row
-// editing ends at once (no edit state) and auto-height measures nothing.
+// editing only keeps its state and auto-height measures nothing.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -86,6 +86,7 @@ namespace Xceed.Grid
       get { return 18; }
     }
 
+    [ApplyToDesigner( true )]
     public int Height
     {
       get { return ( m_height < 0 ) ? this.DefaultHeight : m_height; }
@@ -457,6 +458,7 @@ namespace Xceed.Grid
       return new TextRow( this );
     }
 
+    [ApplyToDesigner( true )]
     public string Text
     {
       get { return m_text; }
