@@ -69,6 +69,7 @@ namespace Tests
         host.Host.DestroyComponent( grid.DataRowTemplate.Cells[ 1 ] );
         HostTests.Settle();
         Mouse( ide, "Down", Mid( ide.DataRows[ 0 ].Cells[ 1 ] ), MouseButtons.Left );
+        Mouse( ide, "Up", Point.Empty, MouseButtons.Left );
         Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
       }
     }

@@ -105,6 +105,7 @@ namespace Xceed.Grid
       get { return m_sideMargin; }
     }
 
+    [ApplyToDesigner( true )]
     public bool Visible
     {
       get { return m_visible; }
