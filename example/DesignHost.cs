@@ -104,14 +104,15 @@ namespace Example
     /// <summary>
     /// Mono's ControlDesigner.HookChildControls routes the messages of a designer's child controls
     /// to the designer, whose DefWndProc then hands them to the designer's own control, not to the
-    /// child: the child is never sized nor painted. Each child gets its own window target back.
+    /// child: the child is never sized nor painted. Each such child (not a component, which has its
+    /// own designer) gets its own window target back.
     /// </summary>
     private static void UnhookChildControls( Control parent )
     {
       foreach( Control child in parent.Controls )
       {
         PropertyInfo oldTarget = child.WindowTarget.GetType().GetProperty( "OldWindowTarget" );
-        if( oldTarget != null && child.WindowTarget.GetType().Name == "WndProcRouter" )
+        if( child.Site == null && oldTarget != null && child.WindowTarget.GetType().Name == "WndProcRouter" )
           child.WindowTarget = ( IWindowTarget )oldTarget.GetValue( child.WindowTarget, null );
         UnhookChildControls( child );
       }

@@ -130,6 +130,8 @@ namespace Tests
         Navigate( assistant, "gridaction://CloseAssistant/" );
         Assert.False( assistant.Visible );
         Assert.Same( assistant.Parent.Parent, host.Selection.PrimarySelection );
+        assistant.Visible = true;
+        Assert.True( assistant.Visible );
         assistant.Visible = shown;
       }
     }

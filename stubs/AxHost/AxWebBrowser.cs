@@ -2,7 +2,7 @@
 // Compiled into the design assembly, beside the event delegates that it raises (src/Grid/Design/AxHost).
 // Leaves out: rendering, scripting, history and every event but NavigateError. A URL that names an
 // existing file counts as loaded; any other raises NavigateError, as a browser does for a
-// protocol it cannot load.
+// protocol it cannot load, and a cancelled navigation leaves the location as it was.
 using System;
 using System.IO;
 using System.Windows.Forms;
@@ -20,11 +20,16 @@ namespace Xceed.Grid.Design.AxHost
       get { return m_locationURL; }
     }
 
+    /// <summary>
+    /// Goes to the URL, unless a NavigateError handler cancels it.
+    /// </summary>
     public virtual void Navigate( string uRL, ref object flags, ref object targetFrameName, ref object postData, ref object headers )
     {
-      m_locationURL = uRL;
+      DWebBrowserEvents2_NavigateErrorEvent error = new DWebBrowserEvents2_NavigateErrorEvent( uRL );
       if( !File.Exists( uRL ) && this.NavigateError != null )
-        this.NavigateError( this, new DWebBrowserEvents2_NavigateErrorEvent( uRL ) );
+        this.NavigateError( this, error );
+      if( !error.cancel )
+        m_locationURL = uRL;
     }
   }
 
