@@ -695,7 +695,7 @@ namespace Xceed.Grid
 
     /// <summary>
     /// Sets the sheet's colours and fonts on the grid's elements and rebuilds the data row
-    /// styles from the sheet.
+    /// styles from the sheet; detail grids are left to the caller, who walks them.
     /// </summary>
     public void ApplyStyleSheet( StyleSheet styleSheet )
     {
@@ -703,8 +703,6 @@ namespace Xceed.Grid
         throw new ArgumentNullException( "styleSheet" );
 
       styleSheet.ApplyTo( this );
-      foreach( DetailGrid detailGrid in m_detailGridTemplates )
-        detailGrid.ApplyStyleSheet( styleSheet );
     }
   }
 }

@@ -1,0 +1,115 @@
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Example;
+using Xceed.Grid;
+using Xceed.Grid.Design;
+using Xunit;
+
+namespace Tests
+{
+  public class DetailDesignerTests
+  {
+    private static GridControl AddGrid( DesignHost host )
+    {
+      GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+      HostTests.Settle();
+      return grid;
+    }
+
+    /// <summary>
+    /// "Add row..." on the detail grid, choosing an item of the menu it shows. Mono's menu runs its
+    /// own loop, where only posted calls run: the item is clicked there, after the menu is closed
+    /// as a click on it closes it.
+    /// </summary>
+    private static void AddRow( DesignHost host, DetailGrid detailGrid, int item )
+    {
+      host.RootForm.BeginInvoke( ( MethodInvoker )delegate
+      {
+        object designer = host.Host.GetDesigner( detailGrid );
+        Menu menu = ( Menu )designer.GetType().GetField( "m_addRowMenu", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( designer );
+        typeof( ContextMenu ).GetMethod( "Hide", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( menu, null );
+        menu.MenuItems[ item ].PerformClick();
+      } );
+      HostTests.Invoke( host, detailGrid, "Add row..." );
+    }
+
+    [Fact]
+    public void DetailGridVerbsActOnTheDetailGrid()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = AddGrid( host );
+        HostTests.Invoke( host, grid, "Add detail grid" );
+        DetailGrid detailGrid = grid.DetailGridTemplates.Single();
+        Assert.IsType<DetailGridDesigner>( host.Host.GetDesigner( detailGrid ) );
+        Assert.DoesNotContain( "Restore DataRowTemplate component", HostTests.VerbTexts( host, detailGrid ) );
+
+        HostTests.Invoke( host, detailGrid, "Add column (unbound)" );
+        HostTests.Invoke( host, detailGrid, "Add data row style" );
+        HostTests.Invoke( host, detailGrid, "Add group" );
+        HostTests.Invoke( host, detailGrid, "Add detail grid" );
+        AddRow( host, detailGrid, 1 );
+
+        Assert.Empty( grid.Columns );
+        Assert.Empty( grid.GroupTemplates );
+        Assert.NotNull( detailGrid.Columns.Single().Site );
+        Assert.NotEmpty( detailGrid.DataRowTemplateStyles );
+        Assert.NotNull( detailGrid.GroupTemplates.Single().Site );
+        DetailGrid nested = detailGrid.DetailGridTemplates.Single();
+        ValueRow valueRow = detailGrid.FooterRows.OfType<ValueRow>().Single();
+        object[] associated = ( ( ComponentDesigner )host.Host.GetDesigner( detailGrid ) ).AssociatedComponents.Cast<object>().ToArray();
+        Assert.Contains( detailGrid.Columns[ 0 ], associated );
+        Assert.Contains( detailGrid.DataRowTemplate, associated );
+        Assert.Contains( nested, associated );
+        Assert.Contains( valueRow, associated );
+        Assert.Subset( TypeDescriptor.GetProperties( detailGrid )[ "DataSource" ].Attributes.Cast<object>().ToHashSet(),
+          typeof( IListSource ).GetCustomAttributes( false ).ToHashSet() );
+
+        host.Host.DestroyComponent( detailGrid.DataRowTemplate );
+        HostTests.Settle();
+        HostTests.Invoke( host, detailGrid, "Restore DataRowTemplate component" );
+        Assert.NotNull( detailGrid.DataRowTemplate.Site );
+        Assert.DoesNotContain( "Restore DataRowTemplate component", HostTests.VerbTexts( host, detailGrid ) );
+      }
+    }
+
+    [Fact]
+    public void InsertDataRowStyleInsertsANewStyleBeforeTheChosenOne()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = AddGrid( host );
+        HostTests.Invoke( host, grid, "Add data row style" );
+        VisualGridElementStyle[] styles = grid.DataRowTemplateStyles.ToArray();
+        HostTests.Invoke( host, styles[ 1 ], "Insert data row style" );
+
+        Assert.Equal( styles.Length + 1, grid.DataRowTemplateStyles.Count );
+        Assert.Same( styles[ 0 ], grid.DataRowTemplateStyles[ 0 ] );
+        Assert.Same( styles[ 1 ], grid.DataRowTemplateStyles[ 2 ] );
+        Assert.NotNull( grid.DataRowTemplateStyles[ 1 ].Site );
+      }
+    }
+
+    [Fact]
+    public void ValueCellValueIsALocalizableStringInAppearanceAndNeverNull()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = AddGrid( host );
+        HostTests.Invoke( host, grid, "Add column (unbound)" );
+        ( ( GridControlEditor )AllEditors.Editors[ grid ] ).AddRow( typeof( ValueRow ), false, false );
+        ValueCell cell = ( ValueCell )( ( ValueRow )grid.FooterRows.Single() ).Cells[ 0 ];
+        PropertyDescriptor value = TypeDescriptor.GetProperties( cell )[ "Value" ];
+
+        Assert.IsType<ValueCellDesigner>( host.Host.GetDesigner( cell ) );
+        Assert.Equal( "", cell.Value );
+        Assert.True( value.IsBrowsable && value.IsLocalizable );
+        Assert.Equal( "Appearance", value.Category );
+        Assert.IsType<StringConverter>( value.Converter );
+      }
+    }
+  }
+}
