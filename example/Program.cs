@@ -1,7 +1,9 @@
 // Does the forms designer host's part: a window with the design surface, a property grid that
 // shows the selected components, and a menu of the selected component's designer verbs.
 using System;
+using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Globalization;
 using System.Windows.Forms;
 using Xceed.Editors;
 using Xceed.Grid;
@@ -58,6 +60,24 @@ namespace Example
         object[] selected = new object[ host.Selection.SelectionCount ];
         host.Selection.GetSelectedComponents().CopyTo( selected, 0 );
         propertyGrid.SelectedObjects = selected;
+      };
+
+      // Mono's property grid stores the text picked or typed for a string property as it is;
+      // .NET's passes it through the property's converter (a format name becomes its code).
+      propertyGrid.PropertyValueChanged += delegate( object sender, PropertyValueChangedEventArgs e )
+      {
+        PropertyDescriptor property = e.ChangedItem.PropertyDescriptor;
+        ITypeDescriptorContext context = e.ChangedItem as ITypeDescriptorContext;
+        if( property == null || context == null || property.PropertyType != typeof( string ) || !( e.ChangedItem.Value is string ) )
+          return;
+
+        object value = property.Converter.ConvertFrom( context, CultureInfo.CurrentCulture, e.ChangedItem.Value );
+        if( object.Equals( value, e.ChangedItem.Value ) )
+          return;
+
+        foreach( object owner in ( context.Instance == propertyGrid.SelectedObject ) ? propertyGrid.SelectedObjects : new object[] { context.Instance } )
+          property.SetValue( owner, value );
+        propertyGrid.Refresh();
       };
 
       return mainForm;

@@ -36,6 +36,7 @@ namespace Xceed.Grid
       m_value = template.m_value;
       m_nullText = template.m_nullText;
       m_readOnly = template.m_readOnly;
+      this.ValueChanged = template.ValueChanged;
     }
 
     protected virtual Cell CreateInstance()

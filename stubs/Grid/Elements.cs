@@ -158,6 +158,8 @@ namespace Xceed.Grid
       m_visible = template.m_visible;
       m_backgroundImage = template.m_backgroundImage;
       m_backgroundImageAlignment = template.m_backgroundImageAlignment;
+      // Handlers on a template (the data row template's cells) go to the elements made from it.
+      this.Click = template.Click;
     }
 
     public event MouseEventHandler MouseDown;

@@ -7,6 +7,7 @@ using System.Drawing;
 
 namespace Xceed.Grid
 {
+  [TypeConverter( typeof( ExpandableObjectConverter ) )]
   public class GradientMap
   {
     private GradientStopList m_gradientStops = new GradientStopList();

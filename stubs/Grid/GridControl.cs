@@ -38,6 +38,8 @@ namespace Xceed.Grid
     private Column m_currentColumn;
     private List<VisualGridElement> m_laidOut = new List<VisualGridElement>();
     private VisualGridElement m_hoveredElement;
+    private GradientMap m_gradientMap = new GradientMap();
+    private ErrorBehaviors m_errorBehaviors;
     internal VisualGridElement m_capturedElement;
     private int m_initLevel;
 
@@ -244,6 +246,10 @@ namespace Xceed.Grid
     public BorderStyle BorderStyle { get { return m_borderStyle; } set { m_borderStyle = value; this.Invalidate(); } }
     public SelectionMode SelectionMode { get { return m_selectionMode; } set { m_selectionMode = value; } }
     public UIVirtualizationMode UIVirtualizationMode { get { return m_virtualizationMode; } set { m_virtualizationMode = value; } }
+    public GradientMap GradientMap { get { return m_gradientMap; } }
+
+    [Editor( "Xceed.Grid.Design.ErrorBehaviorsUIEditor, Xceed.Grid.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
+    public ErrorBehaviors ErrorBehaviors { get { return m_errorBehaviors; } set { m_errorBehaviors = value; } }
 
     [Browsable( false )]
     public new bool CanSelect
