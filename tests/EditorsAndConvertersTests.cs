@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using Example;
 using Xceed.Editors;
 using Xceed.Grid;
@@ -44,10 +45,31 @@ namespace Tests
     /// Clicks the selected item's editor button: the property grid calls the editor with the item
     /// as context and itself as the editor service, and stores the value returned.
     /// </summary>
-    private static void Edit( DesignHost host )
+    /// <summary>
+    /// Clicks the selected item's editor button: the property grid calls the editor with the item
+    /// as context and itself as the editor service, and stores the value returned. A drop-down
+    /// is handed to onDropDown once shown (Mono's drop-down loop runs no timers), then closed.
+    /// </summary>
+    private static void Edit( DesignHost host, Action onDropDown = null )
     {
-      object view = typeof( PropertyGrid ).GetField( "property_grid_view", Hidden ).GetValue( PropertyGridOf( host ) );
+      IWindowsFormsEditorService view = ( IWindowsFormsEditorService )typeof( PropertyGrid ).GetField( "property_grid_view", Hidden ).GetValue( PropertyGridOf( host ) );
+      EventHandler idle = null;
+      idle = delegate
+      {
+        Application.Idle -= idle;
+        try
+        {
+          onDropDown();
+        }
+        finally
+        {
+          view.CloseDropDown();
+        }
+      };
+      if( onDropDown != null )
+        Application.Idle += idle;
       view.GetType().GetMethod( "DialogButtonClicked", Hidden ).Invoke( view, new object[] { view, EventArgs.Empty } );
+      Application.Idle -= idle;
     }
 
     private static void Click( object control )
@@ -114,6 +136,29 @@ namespace Tests
         Assert.Equal( new[] { "GradientStops 1,0", "GradientStops 0,0.5" }, changes );
         Assert.Equal( new[] { 0, 0.5 }, stops.Cast<GradientStop>().Select( s => s.Offset ) );
         Assert.Equal( new[] { Color.FromArgb( 128, Color.Red ).ToArgb(), Color.FromArgb( 64, picked ).ToArgb() }, stops.Cast<GradientStop>().Select( s => s.Color.ToArgb() ) );
+      }
+    }
+
+    [Fact]
+    public void ErrorBehaviorsDropDownShowsACheckBoxPerFlagAndReturnsTheCheckedFlags()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        grid.ErrorBehaviors = ErrorBehaviors.ShowErrorIcon | ErrorBehaviors.CancelEdit;
+        Item( host, "ErrorBehaviors", grid );
+        string shown = null;
+
+        Edit( host, () =>
+        {
+          CheckedListBox list = Application.OpenForms.Cast<Form>().SelectMany( All ).OfType<ErrorBehaviorsSelector>().Single().Controls.OfType<CheckedListBox>().Single();
+          shown = string.Join( ",", list.Items.Cast<string>().Select( ( name, i ) => name + ( list.GetItemChecked( i ) ? "+" : "-" ) ) );
+          list.SetItemChecked( 1, true );
+          list.SetItemChecked( 2, false );
+        } );
+
+        Assert.Equal( "ShowErrorIcon+,ShowErrorText-,CancelEdit+", shown );
+        Assert.Equal( ErrorBehaviors.ShowErrorIcon | ErrorBehaviors.ShowErrorText, grid.ErrorBehaviors );
       }
     }
   }
