@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
@@ -20,56 +21,50 @@ namespace Tests
   {
     private const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
 
-    private static PropertyGrid PropertyGridOf( DesignHost host )
+    // Selects the component and returns its property grid item at the path ("A.B").
+    private static GridItem Item( DesignHost host, object component, string path )
     {
-      return ( ( Control )host.Surface.View ).FindForm().Controls.OfType<PropertyGrid>().Single();
-    }
-
-    /// <summary>
-    /// Selects the components and returns the property grid's item at the path ("A.B").
-    /// </summary>
-    private static GridItem Item( DesignHost host, string path, params object[] components )
-    {
-      host.Selection.SetSelectedComponents( components );
-      PropertyGrid grid = PropertyGridOf( host );
-      GridItem item = grid.SelectedGridItem;
+      host.Selection.SetSelectedComponents( new[] { component } );
+      GridItem item = Grid( host ).SelectedGridItem;
       while( item.Parent != null )
         item = item.Parent;
       foreach( string label in path.Split( '.' ) )
         item = item.GridItems.Cast<GridItem>().SelectMany( i => i.GridItemType == GridItemType.Category ? i.GridItems.Cast<GridItem>() : new[] { i } ).First( i => i.Label == label );
-      grid.SelectedGridItem = item;
-      return item;
+      return Grid( host ).SelectedGridItem = item;
     }
 
-    /// <summary>
-    /// Clicks the selected item's editor button: the property grid calls the editor with the item
-    /// as context and itself as the editor service, and stores the value returned.
-    /// </summary>
-    /// <summary>
-    /// Clicks the selected item's editor button: the property grid calls the editor with the item
-    /// as context and itself as the editor service, and stores the value returned. A drop-down
-    /// is handed to onDropDown once shown (Mono's drop-down loop runs no timers), then closed.
-    /// </summary>
+    private static PropertyGrid Grid( DesignHost host )
+    {
+      return ( ( Control )host.Surface.View ).FindForm().Controls.OfType<PropertyGrid>().Single();
+    }
+
+    // Clicks the selected item's editor button; a drop-down is handed to onDropDown when shown
+    // (Mono's drop-down loop runs no timers), then closed.
     private static void Edit( DesignHost host, Action onDropDown = null )
     {
-      IWindowsFormsEditorService view = ( IWindowsFormsEditorService )typeof( PropertyGrid ).GetField( "property_grid_view", Hidden ).GetValue( PropertyGridOf( host ) );
+      IWindowsFormsEditorService view = ( IWindowsFormsEditorService )typeof( PropertyGrid ).GetField( "property_grid_view", Hidden ).GetValue( Grid( host ) );
       EventHandler idle = null;
-      idle = delegate
-      {
-        Application.Idle -= idle;
-        try
-        {
-          onDropDown();
-        }
-        finally
-        {
-          view.CloseDropDown();
-        }
-      };
+      idle = delegate { Application.Idle -= idle; try { onDropDown(); } finally { view.CloseDropDown(); } };
       if( onDropDown != null )
         Application.Idle += idle;
       view.GetType().GetMethod( "DialogButtonClicked", Hidden ).Invoke( view, new object[] { view, EventArgs.Empty } );
       Application.Idle -= idle;
+    }
+
+    // The item's drop-down texts; a text picked; the text .NET's grid shows (Mono's shows strings as they are).
+    private static string[] Listed( GridItem item )
+    {
+      return ( ( IEnumerable )item.GetType().GetProperty( "AcceptedValues" ).GetValue( item ) ).Cast<string>().ToArray();
+    }
+
+    private static void Pick( GridItem item, string text )
+    {
+      item.GetType().GetMethod( "SetValue" ).Invoke( item, new object[] { text, null } );
+    }
+
+    private static string Shown( GridItem item )
+    {
+      return item.PropertyDescriptor.Converter.ConvertToString( ( ITypeDescriptorContext )item, item.Value );
     }
 
     private static void Click( object control )
@@ -77,14 +72,27 @@ namespace Tests
       control.GetType().GetMethod( "OnClick", Hidden ).Invoke( control, new object[] { EventArgs.Empty } );
     }
 
+    private static void Press( Form form, string text )
+    {
+      Click( All( form ).Single( c => c.Text == text ) );
+    }
+
     private static IEnumerable<Control> All( Control parent )
     {
       return parent.Controls.Cast<Control>().SelectMany( c => new[] { c }.Concat( All( c ) ) );
     }
 
-    private static Control Find( Form form, string name )
+    // The context .NET's grid gives for several selected objects (Mono's gives the first one).
+    private class Selection : ITypeDescriptorContext
     {
-      return form.Controls.Find( name, true ).Single();
+      private readonly object[] m_objects;
+      public Selection( params object[] objects ) { m_objects = objects; }
+      public object Instance { get { return m_objects; } }
+      public IContainer Container { get { return null; } }
+      public PropertyDescriptor PropertyDescriptor { get { return null; } }
+      public void OnComponentChanged() { }
+      public bool OnComponentChanging() { return true; }
+      public object GetService( Type serviceType ) { return null; }
     }
 
     [Fact]
@@ -97,45 +105,43 @@ namespace Tests
         stops.Add( new GradientStop( 1, Color.Blue ) );
         stops.Add( new GradientStop( 0, Color.FromArgb( 128, Color.Red ) ) );
         List<string> changes = new List<string>();
-        IComponentChangeService changeService = ( IComponentChangeService )host.Host.GetService( typeof( IComponentChangeService ) );
-        ComponentChangingEventHandler changing = ( s, e ) => changes.Add( e.Member.Name + " " + string.Join( ",", stops.Cast<GradientStop>().Select( stop => stop.Offset ) ) );
-        changeService.ComponentChanging += changing;
-        changeService.ComponentChanged += ( s, e ) => changing( s, new ComponentChangingEventArgs( e.Component, e.Member ) );
-        Item( host, "GradientMap.GradientStops", grid );
+        IComponentChangeService service = ( IComponentChangeService )host.Host.GetService( typeof( IComponentChangeService ) );
+        Action<MemberDescriptor> log = m => changes.Add( m.Name + " " + string.Join( ",", stops.Cast<GradientStop>().Select( s => s.Offset ) ) );
+        service.ComponentChanging += ( s, e ) => log( e.Member );
+        service.ComponentChanged += ( s, e ) => log( e.Member );
+        Item( host, grid, "GradientMap.GradientStops" );
         string shown = null;
         Color right = Color.Empty, picked = Color.Empty;
 
         HostTests.WithDialog( () => Edit( host ), form =>
         {
-          GridControl stopsGrid = ( GridControl )Find( form, "gridControl1" );
-          shown = string.Join( ";", stopsGrid.GetSortedDataRows( true ).Select( r => r.Cells[ "Offset" ].Value + " " + r.Cells[ "Alpha" ].Value + " " + r.Cells[ "Color" ].BackColor.Name ) );
-          Control preview = Find( form, "groupBoxPreview" );
-          using( Bitmap bitmap = new Bitmap( preview.Width, preview.Height ) )
-          {
-            preview.DrawToBitmap( bitmap, new Rectangle( Point.Empty, bitmap.Size ) );
-            right = bitmap.GetPixel( preview.Width - 7, preview.Height / 2 + 5 );
-          }
-          Click( Find( form, "buttonAdd" ) );
-          DataRow added = stopsGrid.DataRows[ 2 ];
+          GridControl rows = All( form ).OfType<GridControl>().Single();
+          shown = string.Join( ";", rows.GetSortedDataRows( true ).Select( r => r.Cells[ "Offset" ].Value + " " + r.Cells[ "Alpha" ].Value + " " + r.Cells[ "Color" ].BackColor.Name ) );
+          Control preview = All( form ).OfType<GroupBox>().Single();
+          Bitmap bitmap = new Bitmap( preview.Width, preview.Height );
+          preview.DrawToBitmap( bitmap, preview.ClientRectangle );
+          right = bitmap.GetPixel( preview.Width - 7, 35 );
+          Press( form, "Add" );
+          DataRow added = rows.DataRows[ 2 ];
           added.Cells[ "Offset" ].Value = 0.5;
           added.Cells[ "Alpha" ].Value = 64;
-          HostTests.WithDialog( () => Click( added.Cells[ "Color" ] ), colorDialog =>
+          HostTests.WithDialog( () => Click( added.Cells[ "Color" ] ), colors =>
           {
-            Control swatch = All( colorDialog ).Last( c => c.GetType().Name == "SmallColorControl" );
+            Control swatch = All( colors ).Last( c => c.GetType().Name == "SmallColorControl" );
             picked = ( Color )swatch.GetType().GetProperty( "InternalColor" ).GetValue( swatch );
             Click( swatch );
-            All( colorDialog ).OfType<Button>().Single( b => b.Text == "OK" ).PerformClick();
+            Press( colors, "OK" );
           } );
-          stopsGrid.CurrentRow = stopsGrid.DataRows[ 0 ];
-          Click( Find( form, "buttonRemove" ) );
-          Click( Find( form, "winButtonOK" ) );
+          rows.CurrentRow = rows.DataRows[ 0 ];
+          Press( form, "Remove" );
+          Press( form, "OK" );
         } );
 
         Assert.Equal( "0 128 ffff0000;1 255 ff0000ff", shown );
         Assert.True( right.B > 240 && right.R < 16, right.ToString() );
         Assert.Equal( new[] { "GradientStops 1,0", "GradientStops 0,0.5" }, changes );
         Assert.Equal( new[] { 0, 0.5 }, stops.Cast<GradientStop>().Select( s => s.Offset ) );
-        Assert.Equal( new[] { Color.FromArgb( 128, Color.Red ).ToArgb(), Color.FromArgb( 64, picked ).ToArgb() }, stops.Cast<GradientStop>().Select( s => s.Color.ToArgb() ) );
+        Assert.Equal( new[] { Color.FromArgb( 128, Color.Red ), Color.FromArgb( 64, picked ) }, stops.Cast<GradientStop>().Select( s => s.Color ) );
       }
     }
 
@@ -146,7 +152,7 @@ namespace Tests
       {
         GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
         grid.ErrorBehaviors = ErrorBehaviors.ShowErrorIcon | ErrorBehaviors.CancelEdit;
-        Item( host, "ErrorBehaviors", grid );
+        Item( host, grid, "ErrorBehaviors" );
         string shown = null;
 
         Edit( host, () =>
@@ -160,6 +166,68 @@ namespace Tests
         Assert.Equal( "ShowErrorIcon+,ShowErrorText-,CancelEdit+", shown );
         Assert.Equal( ErrorBehaviors.ShowErrorIcon | ErrorBehaviors.ShowErrorText, grid.ErrorBehaviors );
       }
+    }
+
+    [Fact]
+    public void ConvertersListDataTypesFormatNamesAndGroupFieldsAndTurnNamesIntoValues()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+        HostTests.Settle();
+        HostTests.Invoke( host, grid, "Add column (unbound)" );
+        HostTests.Invoke( host, grid, "Add column (unbound)" );
+        HostTests.Invoke( host, grid, "Add group" );
+        Column column = grid.Columns[ 0 ];
+        Group group = grid.GroupTemplates[ 0 ];
+        group.GroupBy = column.FieldName = "zeta";
+        grid.Columns[ 1 ].FieldName = "Alpha";
+
+        string[] types = Listed( Item( host, column, "DataType" ) );
+        Pick( Item( host, column, "DataType" ), "System.DateTime" );
+        string[] formats = Listed( Item( host, column, "FormatSpecifier" ) );
+        Pick( Item( host, column, "FormatSpecifier" ), "Long date" );
+        string[] fields = Listed( Item( host, group, "GroupBy" ) );
+        Pick( Item( host, group, "GroupBy" ), "(none)" );
+
+        Assert.Equal( new[] { 16, 0, 15 }, new[] { types.Length, Array.IndexOf( types, "System.Boolean" ), Array.IndexOf( types, "System.Drawing.Image" ) } );
+        Assert.Equal( typeof( DateTime ), column.DataType );
+        Assert.Equal( new[] { "Short date", "Long date", "General date", "Full date", "MonthDay", "YearMonth", "Short time", "Long time" }, formats );
+        Assert.Equal( new[] { "D", "Long date" }, new[] { column.FormatSpecifier, Shown( Item( host, column, "FormatSpecifier" ) ) } );
+        Assert.Equal( new[] { "(none)", "Alpha", "zeta" }, fields );
+        Assert.Equal( new[] { "", "(none)" }, new[] { group.GroupBy, Shown( Item( host, group, "GroupBy" ) ) } );
+      }
+    }
+
+    [Fact]
+    public void FormatNamesNeedOneDataTypeAndGroupFieldsAParentGrid()
+    {
+      Column number = new Column( "a", typeof( int ) ), date = new Column( "b", typeof( DateTime ) );
+      TypeConverter converter = TypeDescriptor.GetProperties( number )[ "FormatSpecifier" ].Converter;
+
+      Assert.Equal( new[] { "Decimal", "Short date", "d" }, new[] { new Selection( number, number ), new Selection( date ), new Selection( number, date ) }.Select( c => converter.ConvertToString( c, "d" ) ) );
+      Assert.Equal( "0.00", converter.ConvertFrom( new Selection( number ), null, "0.00" ) );
+      Assert.Equal( "Decimal", converter.ConvertFrom( new Selection( number, date ), null, "Decimal" ) );
+      Assert.False( converter.GetStandardValuesSupported( new Selection( number, date ) ) );
+      Assert.Null( converter.GetStandardValues( new Selection( number, date ) ) );
+      Assert.Equal( new[] { "(none)" }, new GroupByConverter().GetStandardValues( new Selection( new Group() ) ).Cast<string>() );
+    }
+
+    [Fact]
+    public void ColumnInfoExpandsAndIsWrittenAsItsConstructorCall()
+    {
+      ColumnInfo info = new ColumnInfo( "Price", typeof( decimal ), 80, 0, ColumnSortDirection.Descending, false );
+      TypeConverter converter = TypeDescriptor.GetConverter( info );
+      Hashtable values = new Hashtable();
+      foreach( PropertyDescriptor property in converter.GetProperties( info ) )
+        values[ property.Name ] = property.GetValue( info );
+      InstanceDescriptor code = ( InstanceDescriptor )converter.ConvertTo( info, typeof( InstanceDescriptor ) );
+      ColumnInfo created = ( ColumnInfo )converter.CreateInstance( null, values );
+
+      Assert.Equal( typeof( ColumnInfo ).GetConstructor( new[] { typeof( string ), typeof( Type ), typeof( int ), typeof( int ), typeof( ColumnSortDirection ), typeof( bool ) } ), code.MemberInfo );
+      // Mono's Invoke, unlike .NET's, takes no enum for another enum type: the arguments are compared.
+      Assert.Equal( new object[] { "Price", typeof( decimal ), 80, 0, SortDirection.Descending, false }, code.Arguments.Cast<object>() );
+      Assert.Equal( "Price System.Decimal 80 0 Descending False", string.Join( " ", created.Name, created.DataType, created.Width, created.SortIndex, created.SortDirection, created.Visible ) );
     }
   }
 }

@@ -246,6 +246,8 @@ namespace Xceed.Grid
     public BorderStyle BorderStyle { get { return m_borderStyle; } set { m_borderStyle = value; this.Invalidate(); } }
     public SelectionMode SelectionMode { get { return m_selectionMode; } set { m_selectionMode = value; } }
     public UIVirtualizationMode UIVirtualizationMode { get { return m_virtualizationMode; } set { m_virtualizationMode = value; } }
+
+    // Kept only: the stand-in paints no gradient and shows no errors.
     public GradientMap GradientMap { get { return m_gradientMap; } }
 
     [Editor( "Xceed.Grid.Design.ErrorBehaviorsUIEditor, Xceed.Grid.Design", typeof( System.Drawing.Design.UITypeEditor ) )]
