@@ -171,7 +171,7 @@ namespace Xceed.Grid
       m_backgroundImage = template.m_backgroundImage;
       m_backgroundImageAlignment = template.m_backgroundImageAlignment;
 
-      // An element made from a template raises its events to the template's handlers.
+      // Handlers on a template (the data row template's cells) go to the elements made from it.
       this.MouseDown = template.MouseDown;
       this.MouseUp = template.MouseUp;
       this.MouseMove = template.MouseMove;
