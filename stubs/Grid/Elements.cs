@@ -92,6 +92,14 @@ namespace Xceed.Grid
       this.BackColor = Color.Empty;
     }
 
+    /// <summary>
+    /// Only a colour set on the element itself is kept; an ambient one is not.
+    /// </summary>
+    private bool ShouldSerializeBackColor()
+    {
+      return !m_backColor.IsEmpty;
+    }
+
     [ApplyToDesigner( true )]
     public Color ForeColor
     {
