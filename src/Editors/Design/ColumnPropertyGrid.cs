@@ -26,6 +26,7 @@ namespace Xceed.Editors.Design
       set
       {
         m_editedColumn = value;
+        m_editedName = ( value == null ) ? null : value.Name;
         this.SelectedObject = value;
       }
     }
@@ -105,7 +106,9 @@ namespace Xceed.Editors.Design
         return;
 
       string propertyName = e.ChangedItem.PropertyDescriptor.Name;
-      string oldName = ( propertyName == "Name" ) ? ( string )e.OldValue : info.Name;
+      // The grid column still has the name the description was shown with; Mono's property grid
+      // gives the new value as the old one.
+      string oldName = m_editedName;
       Column column = m_gridControl.Columns[ oldName ];
 
       if( column == null )
@@ -223,6 +226,7 @@ namespace Xceed.Editors.Design
     #region Attributes
 
     private ColumnInfo m_editedColumn;
+    private string m_editedName;
     private ItemsSelector m_itemsSelector;
     private WinComboBox m_winComboBox;
     private GridControl m_gridControl;

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Example;
+using Xceed.Editors;
+using Xceed.Editors.Design;
+using Xceed.Grid;
+using Xceed.Grid.Editors;
+using Xunit;
+
+namespace Tests
+{
+  public class ComboBoxDesignerTests
+  {
+    private static IEnumerable<Control> All( Control root )
+    {
+      return root.Controls.Cast<Control>().SelectMany( c => new[] { c }.Concat( All( c ) ) );
+    }
+
+    private static T Find<T>( Control root, string name ) where T : Control
+    {
+      return ( T )All( root ).Single( c => c.Name == name );
+    }
+
+    // Clicks a dialog's button as a user does: only an enabled one.
+    private static void Click( Control root, string name )
+    {
+      Control button = Find<Control>( root, name );
+      Assert.True( button.Enabled, name );
+      typeof( Control ).GetMethod( "OnClick", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( button, new object[] { EventArgs.Empty } );
+    }
+
+    private static GridItem Item( PropertyGrid grid, string label )
+    {
+      GridItem root = grid.SelectedGridItem;
+      while( root.Parent != null )
+        root = root.Parent;
+      Func<GridItem, IEnumerable<GridItem>> all = null;
+      all = i => new[] { i }.Concat( i.GridItems.Cast<GridItem>().SelectMany( all ) );
+      return all( root ).First( i => i.Label == label );
+    }
+
+    // Sets a property as the property grid does when the user enters a value.
+    private static void Set( PropertyGrid grid, string label, object value )
+    {
+      GridItem item = Item( grid, label );
+      Assert.True( ( bool )item.GetType().GetMethod( "SetValue" ).Invoke( item, new object[] { value, null } ) );
+    }
+
+    private static void SetItems( DesignHost host, object component, Action<Form> onShown )
+    {
+      HostTests.WithDialog( () => HostTests.Invoke( host, component, "Set items..." ), onShown );
+    }
+
+    private static string Choices( WinComboBox combo )
+    {
+      return string.Join( ",", combo.Columns.Cast<ColumnInfo>().Select( c => c.Name + ":" + c.DataType.Name ) ) + " "
+        + string.Join( ",", combo.Items.Cast<ComboBoxItem>().Select( i => string.Join( "|", i.Values ) ) );
+    }
+
+    [Fact]
+    public void AddedComboBoxGetsADropDownButtonAColumnAndVerbsAndFollowsItsDataSource()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        WinComboBox combo = ( WinComboBox )host.Add( typeof( WinComboBox ) );
+        WinComboBox other = ( WinComboBox )host.Add( typeof( WinComboBox ) );
+        Assert.Equal( "dropDownButton2", other.DropDownButton.Site.Name );
+        Assert.Same( combo.DropDownButton, combo.SideButtons.Single() );
+        Assert.Equal( "Column1:String ", Choices( combo ) );
+        Assert.Equal( new[] { "Clear text", "Set items...", "About..." }, HostTests.VerbTexts( host, combo ) );
+
+        DataSet data = new DataSet();
+        data.Tables.Add( "Fruits" ).Columns.Add( "Name" );
+        TypeDescriptor.GetProperties( combo )[ "DataSource" ].SetValue( combo, data );
+        Assert.Empty( combo.Columns );
+        combo.Columns.Add( new ColumnInfo() );
+        TypeDescriptor.GetProperties( combo )[ "DataMember" ].SetValue( combo, "Fruits" );
+        Assert.Empty( combo.Columns );
+        Assert.Single( other.Columns );
+        host.Host.DestroyComponent( combo.DropDownButton );
+        Assert.Null( combo.DropDownButton );
+        Assert.NotNull( other.DropDownButton );
+      }
+    }
+
+    [Fact]
+    public void SetItemsWritesAddedColumnsAndMovedItemsOnOkAsOneChange()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        WinComboBox combo = ( WinComboBox )host.Add( typeof( WinComboBox ) );
+        List<string> changes = new List<string>();
+        IComponentChangeService service = ( IComponentChangeService )host.Host.GetService( typeof( IComponentChangeService ) );
+        service.ComponentChanging += ( s, e ) => changes.Add( "-" + e.Member.Name );
+        service.ComponentChanged += ( s, e ) => changes.Add( "+" + e.Member.Name + combo.Items.Count );
+        SetItems( host, combo, dialog =>
+        {
+          GridControl grid = Find<ItemsSelectorGridControl>( dialog, "gridControl1" );
+          Click( dialog, "btnPlus" );
+          Click( dialog, "btnAddItem" );
+          Click( dialog, "btnAddItem" );
+          grid.DataRows[ 0 ].Cells[ 0 ].Value = "a";
+          grid.DataRows[ 1 ].Cells[ 0 ].Value = "b";
+          grid.DataRows[ 1 ].Cells[ 1 ].Value = "2";
+          grid.SelectedRows.Add( grid.DataRows[ 1 ] );
+          grid.CurrentRow = grid.DataRows[ 1 ];
+          Click( dialog, "btnMoveUp" );
+          Click( dialog, "btnOK" );
+        } );
+
+        Assert.Equal( "Column1:String,Column2:String b|2,a|", Choices( combo ) );
+        Assert.Equal( new[] { "-Columns", "-Items", "+Columns2", "+Items2" }, changes );
+      }
+    }
+
+    [Fact]
+    public void ItemsEditorOfAComboBoxEditorLeavesItsTemplateOnCancelAndWritesItOnOk()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        ComboBoxEditor editor = ( ComboBoxEditor )host.Add( typeof( ComboBoxEditor ) );
+        editor.TemplateControl.Columns.Add( new ColumnInfo( "A", typeof( string ) ) );
+        editor.Items.Add( "x" );
+        foreach( string button in new[] { "btnCancel", "btnOK" } )
+        {
+          // The property grid's "..." button opens the editor.
+          host.Selection.SetSelectedComponents( new[] { editor } );
+          PropertyGrid grid = Application.OpenForms.Cast<Form>().SelectMany( f => f.Controls.OfType<PropertyGrid>() ).Last();
+          grid.SelectedGridItem = Item( grid, "Items" );
+          HostTests.WithDialog( All( grid ).OfType<Button>().Single( b => b.Visible ).PerformClick, dialog =>
+          {
+            HostTests.WithDialog( () => Click( dialog, "btnMinus" ), removal =>
+            {
+              Find<CheckedListBox>( removal, "checkedListBoxColumns" ).SetItemChecked( 0, true );
+              Click( removal, "btnOK" );
+            } );
+            Click( dialog, button );
+          } );
+          Assert.Equal( ( button == "btnOK" ) ? " " : "A:String x", Choices( editor.TemplateControl ) );
+        }
+      }
+    }
+
+    [Fact]
+    public void ColumnPropertyEditsRetypeAndRenameTheColumnButRefuseAUsedName()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        WinComboBox combo = ( WinComboBox )host.Add( typeof( WinComboBox ) );
+        SetItems( host, combo, dialog =>
+        {
+          GridControl grid = Find<ItemsSelectorGridControl>( dialog, "gridControl1" );
+          PropertyGrid properties = Find<ColumnPropertyGrid>( dialog, "columnPropertyGrid1" );
+          Click( dialog, "btnAddItem" );
+          Click( dialog, "btnAddItem" );
+          grid.DataRows[ 0 ].Cells[ 0 ].Value = "7";
+          grid.DataRows[ 1 ].Cells[ 0 ].Value = "x";
+          Set( properties, "DataType", "System.Int32" );
+          Set( properties, "Name", "Code" );
+          Click( dialog, "btnPlus" );
+          Assert.NotNull( HostTests.WithDialog( () => Set( properties, "Name", "Code" ), message => { } ) );
+          Click( dialog, "btnOK" );
+        } );
+
+        Assert.Equal( "Code:Int32,Column1:String 7|,|", Choices( combo ) );
+      }
+    }
+
+    [Fact]
+    public void BoundColumnsAreChosenFromTheDropDownGridsDataSource()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        WinComboBox combo = ( WinComboBox )host.Add( typeof( WinComboBox ) );
+        DataTable table = new DataTable();
+        table.Columns.Add( "Name" );
+        table.Columns.Add( "Price", typeof( decimal ) );
+        TypeDescriptor.GetProperties( combo )[ "DataSource" ].SetValue( combo, table );
+        SetItems( host, combo, dialog =>
+        {
+          HostTests.WithDialog( () => Click( dialog, "btnPlus" ), selector =>
+          {
+            ListBox fields = Find<ListBox>( selector, "listBoxFields" );
+            Assert.Equal( "Name,Price", string.Join( ",", fields.Items.Cast<object>() ) );
+            fields.SelectedIndex = 1;
+            Click( selector, "btnOK" );
+          } );
+          Click( dialog, "btnOK" );
+        } );
+
+        Assert.Equal( "Price:Decimal ", Choices( combo ) );
+      }
+    }
+  }
+}
