@@ -47,6 +47,11 @@ namespace Example
       };
       verbsMenu.DropDownItems.Add( "(none)" );
       menu.Items.Add( verbsMenu );
+      // The designers' Delete command, as a forms designer's Edit menu offers it.
+      menu.Items.Add( "Delete", null, delegate
+      {
+        ( ( IMenuCommandService )host.Surface.GetService( typeof( IMenuCommandService ) ) ).GlobalInvoke( StandardCommands.Delete );
+      } );
 
       mainForm.Controls.Add( view );
       mainForm.Controls.Add( propertyGrid );

@@ -125,8 +125,8 @@ namespace Tests
       using( DesignHost host = HostTests.Open() )
       {
         ComboBoxEditor editor = ( ComboBoxEditor )host.Add( typeof( ComboBoxEditor ) );
-        editor.TemplateControl.Columns.Add( new ColumnInfo( "A", typeof( string ) ) );
-        editor.Items.Add( "x" );
+        editor.TemplateControl.Columns.AddRange( new[] { new ColumnInfo( "A", typeof( string ) ), new ColumnInfo( "B", typeof( int ) ) } );
+        editor.Items.Add( "x", 2 );
         foreach( string button in new[] { "btnCancel", "btnOK" } )
         {
           // The property grid's "..." button opens the editor.
@@ -142,7 +142,7 @@ namespace Tests
             } );
             Click( dialog, button );
           } );
-          Assert.Equal( ( button == "btnOK" ) ? " " : "A:String x", Choices( editor.TemplateControl ) );
+          Assert.Equal( ( button == "btnOK" ) ? "B:Int32 2" : "A:String,B:Int32 x|2", Choices( editor.TemplateControl ) );
         }
       }
     }

@@ -122,7 +122,7 @@ namespace Xceed.Grid
 
     protected override void PaintForeground( GridPaintEventArgs e )
     {
-      string text = ( m_value == null ) ? m_nullText : m_value.ToString();
+      string text = ( this.Value == null ) ? m_nullText : this.Value.ToString();
       TextRenderer.DrawText( e.Graphics, text, this.Font, e.DisplayRectangle, this.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter );
     }
   }
