@@ -57,6 +57,14 @@ namespace Tests
       HostTests.WithDialog( () => HostTests.Invoke( host, component, "Set items..." ), onShown );
     }
 
+    // Selects a row as a click on it does: selected, then current.
+    private static void Select( GridControl grid, int index )
+    {
+      grid.SelectedRows.Clear();
+      grid.SelectedRows.Add( grid.DataRows[ index ] );
+      grid.CurrentRow = grid.DataRows[ index ];
+    }
+
     private static string Choices( WinComboBox combo )
     {
       return string.Join( ",", combo.Columns.Cast<ColumnInfo>().Select( c => c.Name + ":" + c.DataType.Name ) ) + " "
@@ -103,14 +111,16 @@ namespace Tests
         {
           GridControl grid = Find<ItemsSelectorGridControl>( dialog, "gridControl1" );
           Click( dialog, "btnPlus" );
-          Click( dialog, "btnAddItem" );
-          Click( dialog, "btnAddItem" );
-          grid.DataRows[ 0 ].Cells[ 0 ].Value = "a";
-          grid.DataRows[ 1 ].Cells[ 0 ].Value = "b";
+          foreach( string value in new[] { "a", "b", "c" } )
+          {
+            Click( dialog, "btnAddItem" );
+            grid.DataRows.Last().Cells[ 0 ].Value = value;
+          }
           grid.DataRows[ 1 ].Cells[ 1 ].Value = "2";
-          grid.SelectedRows.Add( grid.DataRows[ 1 ] );
-          grid.CurrentRow = grid.DataRows[ 1 ];
+          Select( grid, 1 );
           Click( dialog, "btnMoveUp" );
+          Select( grid, 2 );
+          HostTests.WithDialog( () => Click( dialog, "btnDelete" ), message => All( message ).OfType<Button>().First( b => b.Text == "Yes" ).PerformClick() );
           Click( dialog, "btnOK" );
         } );
 

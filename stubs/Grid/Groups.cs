@@ -267,7 +267,7 @@ namespace Xceed.Grid
       m_columns = new ColumnList( this.ColumnAdded, this.ColumnRemoved );
       m_detailGridTemplates = new ElementList<DetailGrid>( grid => grid.m_parentGrid = this, null );
       m_groupTemplates = new ElementList<Group>( this.GroupTemplateAdded, null );
-      m_dataRows = new DataRowList( this, this.DataRowAdded, null );
+      m_dataRows = new DataRowList( this, this.DataRowAdded, this.DataRowRemoved );
       m_sortedColumns = new SortedColumnList( this, this.SortedColumnAdded, this.SortedColumnRemoved );
       this.AttachRow( m_topMargin, RowLocation.TopOfMargin );
       this.AttachRow( m_bottomMargin, RowLocation.BottomOfMargin );
@@ -556,6 +556,17 @@ namespace Xceed.Grid
       dataRow.SyncCells( this );
       if( m_initLevel == 0 )
         this.CreateDetailGrids( dataRow );
+      this.Invalidate();
+    }
+
+    // A removed data row is no longer selected nor current.
+    private void DataRowRemoved( DataRow dataRow )
+    {
+      GridControl gridControl = this.GridControl;
+      if( gridControl != null && gridControl.SelectedRows.Remove( dataRow ) )
+        gridControl.RaiseSelectedRowsChanged();
+      if( gridControl != null && gridControl.CurrentRow == dataRow )
+        gridControl.CurrentRow = null;
       this.Invalidate();
     }
 
