@@ -130,30 +130,33 @@ namespace Tests
     }
 
     [Fact]
-    public void ItemsEditorOfAComboBoxEditorLeavesItsTemplateOnCancelAndWritesItOnOk()
+    public void ItemsEditorLeavesAComboBoxOnCancelAndWritesAComboBoxEditorsTemplateOnOk()
     {
       using( DesignHost host = HostTests.Open() )
       {
+        WinComboBox combo = ( WinComboBox )host.Add( typeof( WinComboBox ) );
         ComboBoxEditor editor = ( ComboBoxEditor )host.Add( typeof( ComboBoxEditor ) );
         editor.TemplateControl.Columns.AddRange( new[] { new ColumnInfo( "A", typeof( string ) ), new ColumnInfo( "B", typeof( int ) ) } );
         editor.Items.Add( "x", 2 );
-        foreach( string button in new[] { "btnCancel", "btnOK" } )
+        foreach( object component in new object[] { combo, editor } )
         {
           // The property grid's "..." button opens the editor.
-          host.Selection.SetSelectedComponents( new[] { editor } );
+          host.Selection.SetSelectedComponents( new[] { component } );
           PropertyGrid grid = Application.OpenForms.Cast<Form>().SelectMany( f => f.Controls.OfType<PropertyGrid>() ).Last();
           grid.SelectedGridItem = Item( grid, "Items" );
-          HostTests.WithDialog( All( grid ).OfType<Button>().Single( b => b.Visible ).PerformClick, dialog =>
+          Assert.NotNull( HostTests.WithDialog( All( grid ).OfType<Button>().Single( b => b.Visible ).PerformClick, dialog =>
           {
             HostTests.WithDialog( () => Click( dialog, "btnMinus" ), removal =>
             {
               Find<CheckedListBox>( removal, "checkedListBoxColumns" ).SetItemChecked( 0, true );
               Click( removal, "btnOK" );
             } );
-            Click( dialog, button );
-          } );
-          Assert.Equal( ( button == "btnOK" ) ? "B:Int32 2" : "A:String,B:Int32 x|2", Choices( editor.TemplateControl ) );
+            Click( dialog, ( component == combo ) ? "btnCancel" : "btnOK" );
+          } ) );
         }
+
+        Assert.Equal( "Column1:String ", Choices( combo ) );
+        Assert.Equal( "B:Int32 2", Choices( editor.TemplateControl ) );
       }
     }
 
