@@ -58,86 +58,77 @@ namespace Xceed.Editors.Design
 
     private void InitializeComponent()
     {
-      this.labelPrompt = new System.Windows.Forms.Label();
       this.checkedListBoxColumns = new System.Windows.Forms.CheckedListBox();
-      this.buttonPanel = new System.Windows.Forms.Panel();
-      this.btnOK = new System.Windows.Forms.Button();
-      this.btnCancel = new System.Windows.Forms.Button();
-      this.buttonPanel.SuspendLayout();
-      this.SuspendLayout();
-      // 
-      // labelPrompt
-      // 
-      this.labelPrompt.Dock = System.Windows.Forms.DockStyle.Top;
-      this.labelPrompt.Name = "labelPrompt";
-      this.labelPrompt.Size = new System.Drawing.Size( 264, 24 );
-      this.labelPrompt.Text = "Check the columns to remove:";
-      this.labelPrompt.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-      // 
-      // checkedListBoxColumns
-      // 
       this.checkedListBoxColumns.CheckOnClick = true;
-      this.checkedListBoxColumns.Dock = System.Windows.Forms.DockStyle.Fill;
-      this.checkedListBoxColumns.IntegralHeight = false;
       this.checkedListBoxColumns.Name = "checkedListBoxColumns";
-      this.checkedListBoxColumns.TabIndex = 10;
-      // 
-      // buttonPanel
-      // 
-      this.buttonPanel.Controls.Add( this.btnOK );
-      this.buttonPanel.Controls.Add( this.btnCancel );
-      this.buttonPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
-      this.buttonPanel.Name = "buttonPanel";
-      this.buttonPanel.Size = new System.Drawing.Size( 264, 36 );
-      // 
-      // btnOK
-      // 
-      this.btnOK.Anchor = ( ( System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right ) );
-      this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
-      this.btnOK.Location = new System.Drawing.Point( 98, 6 );
-      this.btnOK.Name = "btnOK";
-      this.btnOK.Size = new System.Drawing.Size( 80, 24 );
-      this.btnOK.TabIndex = 20;
-      this.btnOK.Text = "OK";
-      // 
-      // btnCancel
-      // 
-      this.btnCancel.Anchor = ( ( System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right ) );
-      this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-      this.btnCancel.Location = new System.Drawing.Point( 184, 6 );
-      this.btnCancel.Name = "btnCancel";
-      this.btnCancel.Size = new System.Drawing.Size( 80, 24 );
-      this.btnCancel.TabIndex = 30;
-      this.btnCancel.Text = "Cancel";
-      // 
-      // ColumnRemovalSelector
-      // 
-      this.AcceptButton = this.btnOK;
-      this.CancelButton = this.btnCancel;
-      this.ClientSize = new System.Drawing.Size( 274, 300 );
-      this.Controls.Add( this.checkedListBoxColumns );
-      this.Controls.Add( this.labelPrompt );
-      this.Controls.Add( this.buttonPanel );
-      this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.SizableToolWindow;
-      this.MinimumSize = new System.Drawing.Size( 200, 200 );
-      this.Name = "ColumnRemovalSelector";
-      this.Padding = new System.Windows.Forms.Padding( 5, 0, 5, 0 );
-      this.ShowInTaskbar = false;
-      this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-      this.Text = "Remove Columns";
-      this.buttonPanel.ResumeLayout( false );
-      this.ResumeLayout( false );
+      ColumnRemovalSelector.InitializeListDialog( this, this.checkedListBoxColumns, "Check the columns to remove:", "Remove Columns" );
+    }
+
+    /// <summary>
+    /// Lays out a dialog of the items dialog: a prompt above a list that fills it, and OK and
+    /// Cancel buttons below.
+    /// </summary>
+    internal static void InitializeListDialog( Form dialog, ListBox listBox, string prompt, string title )
+    {
+      Label labelPrompt = new Label();
+      Panel buttonPanel = new Panel();
+      Button btnOK = new Button();
+      Button btnCancel = new Button();
+      dialog.SuspendLayout();
+
+      labelPrompt.Dock = DockStyle.Top;
+      labelPrompt.Name = "labelPrompt";
+      labelPrompt.Size = new System.Drawing.Size( 264, 24 );
+      labelPrompt.Text = prompt;
+      labelPrompt.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+
+      listBox.Dock = DockStyle.Fill;
+      listBox.IntegralHeight = false;
+      listBox.TabIndex = 10;
+
+      btnOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+      btnOK.DialogResult = DialogResult.OK;
+      btnOK.Location = new System.Drawing.Point( 98, 6 );
+      btnOK.Name = "btnOK";
+      btnOK.Size = new System.Drawing.Size( 80, 24 );
+      btnOK.TabIndex = 20;
+      btnOK.Text = "OK";
+
+      btnCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+      btnCancel.DialogResult = DialogResult.Cancel;
+      btnCancel.Location = new System.Drawing.Point( 184, 6 );
+      btnCancel.Name = "btnCancel";
+      btnCancel.Size = new System.Drawing.Size( 80, 24 );
+      btnCancel.TabIndex = 30;
+      btnCancel.Text = "Cancel";
+
+      buttonPanel.Controls.Add( btnOK );
+      buttonPanel.Controls.Add( btnCancel );
+      buttonPanel.Dock = DockStyle.Bottom;
+      buttonPanel.Name = "buttonPanel";
+      buttonPanel.Size = new System.Drawing.Size( 264, 36 );
+
+      dialog.AcceptButton = btnOK;
+      dialog.CancelButton = btnCancel;
+      dialog.ClientSize = new System.Drawing.Size( 274, 300 );
+      dialog.Controls.Add( listBox );
+      dialog.Controls.Add( labelPrompt );
+      dialog.Controls.Add( buttonPanel );
+      dialog.FormBorderStyle = FormBorderStyle.SizableToolWindow;
+      dialog.MinimumSize = new System.Drawing.Size( 200, 200 );
+      dialog.Name = dialog.GetType().Name;
+      dialog.Padding = new Padding( 5, 0, 5, 0 );
+      dialog.ShowInTaskbar = false;
+      dialog.StartPosition = FormStartPosition.CenterParent;
+      dialog.Text = title;
+      dialog.ResumeLayout( false );
     }
 
     #endregion
 
     #region Attributes
 
-    private System.Windows.Forms.Label labelPrompt;
     private System.Windows.Forms.CheckedListBox checkedListBoxColumns;
-    private System.Windows.Forms.Panel buttonPanel;
-    private System.Windows.Forms.Button btnOK;
-    private System.Windows.Forms.Button btnCancel;
 
     #endregion
   }
