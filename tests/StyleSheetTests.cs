@@ -97,7 +97,8 @@ namespace Tests
     public void BrowseLoadsASheetFileOnceByNameAndRefusesAnotherFile()
     {
       string sheetFile = Path.Combine( Path.GetTempPath(), "forest.xml" ), otherFile = Path.Combine( Path.GetTempPath(), "other.xml" );
-      StyleSheet.Forest.Save( sheetFile );
+      using( Stream stream = File.Create( sheetFile ) )
+        new System.Xml.Serialization.XmlSerializer( typeof( StyleSheet ) ).Serialize( stream, StyleSheet.Forest );
       File.WriteAllText( otherFile, "<other/>" );
 
       using( DesignHost host = HostTests.Open() )

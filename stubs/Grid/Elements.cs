@@ -196,7 +196,6 @@ namespace Xceed.Grid
     public event EventHandler MouseLeave;
     public event EventHandler Click;
     public event EventHandler DoubleClick;
-    public event EventHandler VisibleChanged;
 
     [ApplyToDesigner( true )]
     public virtual bool Visible
@@ -208,8 +207,6 @@ namespace Xceed.Grid
           return;
 
         m_visible = value;
-        if( this.VisibleChanged != null )
-          this.VisibleChanged( this, EventArgs.Empty );
         this.Invalidate();
       }
     }

@@ -1,6 +1,6 @@
 // Stand-in of the grid runtime library's rows, row selectors and margins. Each row knows its
 // grid, group and section (Location); cell rows hold one cell per column of their grid. Row
-// editing only keeps its state and auto-height measures nothing.
+// editing is left out (no cell is ever edited) and auto-height measures nothing.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -134,7 +134,6 @@ namespace Xceed.Grid
   public class CellRow : Row
   {
     private CellList m_cells;
-    private bool m_beingEdited;
     private bool m_fitHeightToEditors;
     private int m_initLevel;
 
@@ -227,7 +226,7 @@ namespace Xceed.Grid
     [Browsable( false )]
     public bool IsBeingEdited
     {
-      get { return m_beingEdited; }
+      get { return false; }
     }
 
     public bool FitHeightToEditors
@@ -250,19 +249,12 @@ namespace Xceed.Grid
         this.SyncCells( m_parentGrid );
     }
 
-    public void BeginEdit()
-    {
-      m_beingEdited = true;
-    }
-
     public void EndEdit()
     {
-      m_beingEdited = false;
     }
 
     public void CancelEdit()
     {
-      m_beingEdited = false;
     }
   }
 

@@ -99,12 +99,6 @@ namespace Xceed.Grid
       get { return new StyleSheet( "Autumn", Color.OldLace, Color.SaddleBrown, Color.Peru, Color.White, Color.BurlyWood, Color.OldLace, Color.Wheat ); }
     }
 
-    public void Save( string fileName )
-    {
-      using( Stream stream = File.Create( fileName ) )
-        new XmlSerializer( typeof( StyleSheet ) ).Serialize( stream, this );
-    }
-
     /// <summary>
     /// Reads a sheet saved as XML; a file that is not a sheet throws InvalidOperationException.
     /// </summary>
