@@ -133,7 +133,7 @@ namespace Example
     }
 
     /// <summary>
-    /// Removes the controls on the form (their designers go with them), then disposes the
+    /// Destroys the controls on the form (their designers go with them), then disposes the
     /// surface. Mono's form designer does not implement its own disposal, which ends the
     /// surface's.
     /// </summary>
@@ -142,7 +142,7 @@ namespace Example
       foreach( Control control in new ArrayList( this.RootForm.Controls ) )
       {
         if( control.Site != null )
-          this.Host.Container.Remove( control );
+          this.Host.DestroyComponent( control );
       }
 
       try
