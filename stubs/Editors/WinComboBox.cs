@@ -436,7 +436,7 @@ namespace Xceed.Editors
     private Column m_column;
   }
 
-  // The same values as Xceed.Grid.SortDirection, into which it is cast.
+  // The same values as the grid's SortDirection, into which it is cast.
   public enum ColumnSortDirection
   {
     None = 0,
