@@ -65,6 +65,17 @@ namespace Tests
       grid.CurrentRow = grid.DataRows[ index ];
     }
 
+    // Types a value in a cell as a user does: a double-click on it, the text, Enter.
+    private static void Type( GridControl grid, Cell cell, string text )
+    {
+      grid.GetVisualGridElementAtPoint( System.Drawing.Point.Empty );
+      BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+      typeof( Control ).GetMethod( "OnMouseMove", hidden ).Invoke( grid, new object[] { new MouseEventArgs( MouseButtons.None, 0, cell.Bounds.X + 2, cell.Bounds.Y + 2, 0 ) } );
+      typeof( Control ).GetMethod( "OnDoubleClick", hidden ).Invoke( grid, new object[] { EventArgs.Empty } );
+      grid.Controls.OfType<TextBox>().Single().Text = text;
+      grid.GetType().GetMethod( "ProcessCmdKey", hidden ).Invoke( grid, new object[] { Message.Create( grid.Handle, 0x0100, ( IntPtr )Keys.Enter, IntPtr.Zero ), Keys.Enter } );
+    }
+
     private static string Choices( WinComboBox combo )
     {
       return string.Join( ",", combo.Columns.Cast<ColumnInfo>().Select( c => c.Name + ":" + c.DataType.Name ) ) + " "
@@ -116,7 +127,7 @@ namespace Tests
             Click( dialog, "btnAddItem" );
             grid.DataRows.Last().Cells[ 0 ].Value = value;
           }
-          grid.DataRows[ 1 ].Cells[ 1 ].Value = "2";
+          Type( grid, grid.DataRows[ 1 ].Cells[ 1 ], "2" );
           Select( grid, 1 );
           Click( dialog, "btnMoveUp" );
           Select( grid, 2 );

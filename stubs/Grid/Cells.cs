@@ -116,6 +116,11 @@ namespace Xceed.Grid
     /// <summary>
     /// Raises ValidationError; the stand-in calls it when a value can't be taken.
     /// </summary>
+    internal void RaiseValidationError( CellValidationErrorEventArgs e )
+    {
+      this.OnValidationError( e );
+    }
+
     protected virtual void OnValidationError( CellValidationErrorEventArgs e )
     {
       if( this.ValidationError != null )

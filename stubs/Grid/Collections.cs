@@ -185,6 +185,8 @@ namespace Xceed.Grid.Collections
     {
       DataRow dataRow = m_grid.CreateDataRow();
       this.Add( dataRow );
+      if( m_grid.GridControl != null )
+        m_grid.GridControl.RaiseAddingDataRow( dataRow );
       return dataRow;
     }
   }

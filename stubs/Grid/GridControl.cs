@@ -2,7 +2,7 @@
 // RowSelectorPane's ParentGrid) whose lists are those the control's own properties return, binds
 // a list data source, and lays out and paints its rows plainly: rows stacked in section order,
 // cells left to right by column width, row selectors and group margins at the left. Themes,
-// scrolling, cell editing and keyboard navigation are left out.
+// scrolling, cell editors other than a plain text box, and keyboard navigation are left out.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace Xceed.Grid
     private readonly FixedColumnSplitter m_fixedColumnSplitter;
     private readonly RowList m_fixedHeaderRows;
     private readonly RowList m_fixedFooterRows;
-    private readonly List<Row> m_selectedRows = new List<Row>();
+    private readonly ElementList<Row> m_selectedRows;
     private object m_dataSource;
     private string m_title = string.Empty;
     private bool m_readOnly;
@@ -62,6 +62,7 @@ namespace Xceed.Grid
       m_fixedColumnSplitter.m_gridControl = this;
       m_fixedHeaderRows = new RowList( row => m_masterGrid.AttachRow( row, RowLocation.FixedHeader ), m_masterGrid.DetachRow );
       m_fixedFooterRows = new RowList( row => m_masterGrid.AttachRow( row, RowLocation.FixedFooter ), m_masterGrid.DetachRow );
+      m_selectedRows = new ElementList<Row>( row => this.RaiseSelectedRowsChanged(), row => this.RaiseSelectedRowsChanged() );
       this.BackColor = SystemColors.Window;
       this.SetStyle( ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint, true );
     }
@@ -195,6 +196,12 @@ namespace Xceed.Grid
 
     public event AddingDataRowEventHandler AddingDataRow;
 
+    internal void RaiseAddingDataRow( DataRow dataRow )
+    {
+      if( this.AddingDataRow != null )
+        this.AddingDataRow( this, new AddingDataRowEventArgs( dataRow ) );
+    }
+
     /// <summary>
     /// Removes the data rows, groups, columns and rows of every section.
     /// </summary>
@@ -269,7 +276,7 @@ namespace Xceed.Grid
     public GridElementStyle InactiveSelectionVisualStyle { get { return m_inactiveSelectionVisualStyle; } }
 
     [Browsable( false )]
-    public List<Row> SelectedRows { get { return m_selectedRows; } }
+    public ElementList<Row> SelectedRows { get { return m_selectedRows; } }
 
     public event EventHandler CurrentRowChanged;
 

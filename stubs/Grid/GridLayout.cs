@@ -2,9 +2,11 @@
 // dispatch. Rows are stacked top to bottom in section order (fixed headers, headers, groups and
 // data rows with their detail grids, footers, fixed footers), cells left to right by visible
 // index and column width, row selectors and group margins at the left; a group-by row spans the
-// client width. No scrolling.
+// client width. A click makes a data row current and selected; a double-click edits a data row's
+// cell in a plain text box. No scrolling.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Xceed.Grid.Collections;
@@ -230,6 +232,15 @@ namespace Xceed.Grid
       VisualGridElement element = this.MouseTarget( e.Location );
       if( element != null )
         element.RaiseMouseDown( ToElement( element, e ) );
+
+      // A click on a data row, its cell or its selector makes it the current and selected row.
+      Row row = ( element is Cell ) ? ( ( Cell )element ).ParentRow : ( element is RowSelector ) ? ( ( RowSelector )element ).Row : element as Row;
+      if( row is DataRow && m_canSelect && row.CanBeCurrent && row.CanBeSelected )
+      {
+        this.CurrentRow = row;
+        m_selectedRows.Clear();
+        m_selectedRows.Add( row );
+      }
     }
 
     protected override void OnMouseUp( MouseEventArgs e )
@@ -248,6 +259,75 @@ namespace Xceed.Grid
       base.OnDoubleClick( e );
       if( m_hoveredElement != null )
         m_hoveredElement.RaiseDoubleClick();
+
+      Cell cell = m_hoveredElement as Cell;
+      if( cell != null && cell.ParentRow is DataRow && !m_readOnly && !cell.ReadOnly )
+        this.BeginCellEdit( cell );
+    }
+
+    private TextBox m_cellEditor;
+    private Cell m_editedCell;
+
+    /// <summary>
+    /// A text box over the cell edits its value; Enter takes the text, leaving the box drops it.
+    /// </summary>
+    private void BeginCellEdit( Cell cell )
+    {
+      this.EndCellEdit( true );
+      m_editedCell = cell;
+      m_cellEditor = new TextBox();
+      m_cellEditor.Bounds = cell.Bounds;
+      m_cellEditor.Text = Convert.ToString( cell.Value );
+      m_cellEditor.Leave += delegate { this.EndCellEdit( true ); };
+      this.Controls.Add( m_cellEditor );
+      m_cellEditor.Focus();
+    }
+
+    /// <summary>
+    /// Takes the text as the cell's value, converted to its column's data type. Text that can't
+    /// be converted raises the cell's ValidationError; the edit goes on unless it is cancelled.
+    /// </summary>
+    private void EndCellEdit( bool cancel )
+    {
+      if( m_cellEditor == null )
+        return;
+
+      Cell cell = m_editedCell;
+      object value = cell.Value;
+      if( !cancel )
+      {
+        Type dataType = ( cell.ParentColumn == null ) ? typeof( string ) : cell.ParentColumn.DataType;
+        try
+        {
+          value = ( dataType == typeof( object ) ) ? m_cellEditor.Text : TypeDescriptor.GetConverter( dataType ).ConvertFromString( m_cellEditor.Text );
+        }
+        catch( Exception exception )
+        {
+          CellValidationErrorEventArgs args = new CellValidationErrorEventArgs( exception );
+          args.CancelEdit = true;
+          cell.RaiseValidationError( args );
+          if( !args.CancelEdit )
+            return;
+        }
+      }
+
+      TextBox editor = m_cellEditor;
+      m_cellEditor = null;
+      m_editedCell = null;
+      this.Controls.Remove( editor );
+      editor.Dispose();
+      cell.Value = value;
+    }
+
+    protected override bool ProcessCmdKey( ref Message msg, Keys keyData )
+    {
+      if( keyData == Keys.Enter && m_cellEditor != null )
+      {
+        this.EndCellEdit( false );
+        return true;
+      }
+
+      return base.ProcessCmdKey( ref msg, keyData );
     }
 
     protected override void OnMouseMove( MouseEventArgs e )

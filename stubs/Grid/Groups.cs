@@ -579,8 +579,8 @@ namespace Xceed.Grid
     private void DataRowRemoved( DataRow dataRow )
     {
       GridControl gridControl = this.GridControl;
-      if( gridControl != null && gridControl.SelectedRows.Remove( dataRow ) )
-        gridControl.RaiseSelectedRowsChanged();
+      if( gridControl != null )
+        gridControl.SelectedRows.Remove( dataRow );
       if( gridControl != null && gridControl.CurrentRow == dataRow )
         gridControl.CurrentRow = null;
       this.Invalidate();

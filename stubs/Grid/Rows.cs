@@ -1,6 +1,6 @@
 // Stand-in of the grid runtime library's rows, row selectors and margins. Each row knows its
 // grid, group and section (Location); cell rows hold one cell per column of their grid. Row
-// editing is left out (no cell is ever edited) and auto-height measures nothing.
+// edit state is not kept and auto-height measures nothing.
 using System;
 using System.ComponentModel;
 using System.Drawing;
