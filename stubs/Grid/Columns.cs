@@ -19,7 +19,6 @@ namespace Xceed.Grid
     internal int m_visibleIndex = -1;
     internal SortDirection m_sortDirection = SortDirection.None;
     private bool m_fixed;
-    private bool m_visible = true;
     private bool m_canBeSorted = true;
     private bool m_canBeGrouped = true;
     private string m_formatSpecifier = string.Empty;
@@ -53,7 +52,6 @@ namespace Xceed.Grid
       m_maxWidth = template.m_maxWidth;
       m_visibleIndex = template.m_visibleIndex;
       m_fixed = template.m_fixed;
-      m_visible = template.m_visible;
       m_canBeSorted = template.m_canBeSorted;
       m_canBeGrouped = template.m_canBeGrouped;
       m_formatSpecifier = template.m_formatSpecifier;
@@ -132,17 +130,6 @@ namespace Xceed.Grid
     {
       get { return m_maxWidth; }
       set { m_maxWidth = value; }
-    }
-
-    [ApplyToDesigner( true )]
-    public bool Visible
-    {
-      get { return m_visible; }
-      set
-      {
-        m_visible = value;
-        this.Invalidate();
-      }
     }
 
     /// <summary>

@@ -19,6 +19,7 @@ namespace Xceed.Grid
     private Color m_backColor = Color.Empty;
     private Color m_foreColor = Color.Empty;
     private Font m_font;
+    private bool m_visible = true;
 
     public GridElement()
     {
@@ -32,6 +33,7 @@ namespace Xceed.Grid
       m_backColor = template.m_backColor;
       m_foreColor = template.m_foreColor;
       m_font = template.m_font;
+      m_visible = template.m_visible;
     }
 
     [Browsable( false )]
@@ -134,6 +136,20 @@ namespace Xceed.Grid
       set { m_font = value; }
     }
 
+    [ApplyToDesigner( true )]
+    public bool Visible
+    {
+      get { return m_visible; }
+      set
+      {
+        if( m_visible == value )
+          return;
+
+        m_visible = value;
+        this.Invalidate();
+      }
+    }
+
     internal virtual void Invalidate()
     {
       if( this.GridControl != null )
@@ -161,7 +177,6 @@ namespace Xceed.Grid
   {
     internal Rectangle m_bounds = Rectangle.Empty;
     private Borders m_borders = new Borders();
-    private bool m_visible = true;
     private Image m_backgroundImage;
     private ContentAlignment m_backgroundImageAlignment = ContentAlignment.TopLeft;
 
@@ -175,7 +190,6 @@ namespace Xceed.Grid
       if( template == null )
         return;
 
-      m_visible = template.m_visible;
       m_backgroundImage = template.m_backgroundImage;
       m_backgroundImageAlignment = template.m_backgroundImageAlignment;
 
@@ -196,20 +210,6 @@ namespace Xceed.Grid
     public event EventHandler MouseLeave;
     public event EventHandler Click;
     public event EventHandler DoubleClick;
-
-    [ApplyToDesigner( true )]
-    public virtual bool Visible
-    {
-      get { return m_visible; }
-      set
-      {
-        if( m_visible == value )
-          return;
-
-        m_visible = value;
-        this.Invalidate();
-      }
-    }
 
     private GridElementStyle m_hotVisualStyle = new GridElementStyle();
 

@@ -20,7 +20,6 @@ namespace Xceed.Grid
     private RowList m_footerRows;
     private GroupMargin m_sideMargin;
     private bool m_collapsed;
-    private bool m_visible = true;
 
     protected GroupBase()
     {
@@ -32,7 +31,6 @@ namespace Xceed.Grid
     {
       this.InitializeLists();
       m_collapsed = template.m_collapsed;
-      m_visible = template.m_visible;
       m_sideMargin.Width = template.m_sideMargin.Width;
       m_sideMargin.Visible = template.m_sideMargin.Visible;
     }
@@ -103,17 +101,6 @@ namespace Xceed.Grid
     public GroupMargin SideMargin
     {
       get { return m_sideMargin; }
-    }
-
-    [ApplyToDesigner( true )]
-    public bool Visible
-    {
-      get { return m_visible; }
-      set
-      {
-        m_visible = value;
-        this.Invalidate();
-      }
     }
 
     [ApplyToDesigner( true )]
