@@ -65,15 +65,18 @@ namespace Tests
       grid.CurrentRow = grid.DataRows[ index ];
     }
 
-    // Types a value in a cell as a user does: a double-click on it, the text, Enter.
-    private static void Type( GridControl grid, Cell cell, string text )
+    // Types a value in a cell as a user does: a double-click on it (its first press makes the row
+    // current), the text, Enter (or not).
+    internal static void Type( GridControl grid, Cell cell, string text, bool enter = true )
     {
       grid.GetVisualGridElementAtPoint( System.Drawing.Point.Empty );
       BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
       typeof( Control ).GetMethod( "OnMouseMove", hidden ).Invoke( grid, new object[] { new MouseEventArgs( MouseButtons.None, 0, cell.Bounds.X + 2, cell.Bounds.Y + 2, 0 ) } );
+      typeof( Control ).GetMethod( "OnMouseDown", hidden ).Invoke( grid, new object[] { new MouseEventArgs( MouseButtons.Left, 1, cell.Bounds.X + 2, cell.Bounds.Y + 2, 0 ) } );
       typeof( Control ).GetMethod( "OnDoubleClick", hidden ).Invoke( grid, new object[] { EventArgs.Empty } );
       grid.Controls.OfType<TextBox>().Single().Text = text;
-      grid.GetType().GetMethod( "ProcessCmdKey", hidden ).Invoke( grid, new object[] { Message.Create( grid.Handle, 0x0100, ( IntPtr )Keys.Enter, IntPtr.Zero ), Keys.Enter } );
+      if( enter )
+        grid.GetType().GetMethod( "ProcessCmdKey", hidden ).Invoke( grid, new object[] { Message.Create( grid.Handle, 0x0100, ( IntPtr )Keys.Enter, IntPtr.Zero ), Keys.Enter } );
     }
 
     private static string Choices( WinComboBox combo )
@@ -132,10 +135,14 @@ namespace Tests
           Click( dialog, "btnMoveUp" );
           Select( grid, 2 );
           HostTests.WithDialog( () => Click( dialog, "btnDelete" ), message => All( message ).OfType<Button>().First( b => b.Text == "Yes" ).PerformClick() );
+          // Typed values are kept without Enter: when the focus moves to OK, and on OK itself.
+          Type( grid, grid.DataRows[ 0 ].Cells[ 1 ], "3", false );
+          Find<Control>( dialog, "btnOK" ).Focus();
+          Type( grid, grid.DataRows[ 1 ].Cells[ 1 ], "4", false );
           Click( dialog, "btnOK" );
         } );
 
-        Assert.Equal( "Column1:String,Column2:String b|2,a|", Choices( combo ) );
+        Assert.Equal( "Column1:String,Column2:String b|3,a|4", Choices( combo ) );
         Assert.Equal( new[] { "-Columns", "-Items", "+Columns2", "+Items2" }, changes );
       }
     }

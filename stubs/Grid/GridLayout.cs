@@ -266,10 +266,10 @@ namespace Xceed.Grid
     }
 
     private TextBox m_cellEditor;
-    private Cell m_editedCell;
+    internal Cell m_editedCell;
 
     /// <summary>
-    /// A text box over the cell edits its value; Enter takes the text, leaving the box drops it.
+    /// A text box over the cell edits its value; Enter or leaving the box takes the text.
     /// </summary>
     private void BeginCellEdit( Cell cell )
     {
@@ -278,7 +278,7 @@ namespace Xceed.Grid
       m_cellEditor = new TextBox();
       m_cellEditor.Bounds = cell.Bounds;
       m_cellEditor.Text = Convert.ToString( cell.Value );
-      m_cellEditor.Leave += delegate { this.EndCellEdit( true ); };
+      m_cellEditor.Leave += delegate { this.EndCellEdit( false ); };
       this.Controls.Add( m_cellEditor );
       m_cellEditor.Focus();
     }
@@ -287,7 +287,7 @@ namespace Xceed.Grid
     /// Takes the text as the cell's value, converted to its column's data type. Text that can't
     /// be converted raises the cell's ValidationError; the edit goes on unless it is cancelled.
     /// </summary>
-    private void EndCellEdit( bool cancel )
+    internal void EndCellEdit( bool cancel )
     {
       if( m_cellEditor == null )
         return;

@@ -1,6 +1,7 @@
 // Stand-in of the grid runtime library's rows, row selectors and margins. Each row knows its
-// grid, group and section (Location); cell rows hold one cell per column of their grid. Row
-// edit state is not kept and auto-height measures nothing.
+// grid, group and section (Location); cell rows hold one cell per column of their grid. A cell
+// row is being edited while its grid's text box edits one of its cells; auto-height measures
+// nothing.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -226,7 +227,7 @@ namespace Xceed.Grid
     [Browsable( false )]
     public bool IsBeingEdited
     {
-      get { return false; }
+      get { return ( this.GridControl != null ) && ( this.GridControl.m_editedCell != null ) && ( this.GridControl.m_editedCell.ParentRow == this ); }
     }
 
     public bool FitHeightToEditors
@@ -251,10 +252,14 @@ namespace Xceed.Grid
 
     public void EndEdit()
     {
+      if( this.IsBeingEdited )
+        this.GridControl.EndCellEdit( false );
     }
 
     public void CancelEdit()
     {
+      if( this.IsBeingEdited )
+        this.GridControl.EndCellEdit( true );
     }
   }
 
