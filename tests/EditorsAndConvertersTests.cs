@@ -124,6 +124,7 @@ namespace Tests
           Press( form, "Add" );
           DataRow added = rows.DataRows[ 2 ];
           added.Cells[ "Offset" ].Value = 0.5;
+          ComboBoxDesignerTests.Type( rows, added.Cells[ "Offset" ], "1.5" );
           added.Cells[ "Alpha" ].Value = 64;
           HostTests.WithDialog( () => Click( added.Cells[ "Color" ] ), colors =>
           {

@@ -285,7 +285,8 @@ namespace Xceed.Grid
 
     /// <summary>
     /// Takes the text as the cell's value, converted to its column's data type. Text that can't
-    /// be converted raises the cell's ValidationError; the edit goes on unless it is cancelled.
+    /// be converted, or is out of the range of the column's numeric editor, raises the cell's
+    /// ValidationError; the edit goes on unless it is cancelled.
     /// </summary>
     internal void EndCellEdit( bool cancel )
     {
@@ -300,9 +301,13 @@ namespace Xceed.Grid
         try
         {
           value = ( dataType == typeof( object ) ) ? m_cellEditor.Text : TypeDescriptor.GetConverter( dataType ).ConvertFromString( m_cellEditor.Text );
+          Editors.NumericEditor numeric = ( cell.ParentColumn == null ) ? null : cell.ParentColumn.CellEditorManager as Editors.NumericEditor;
+          if( numeric != null && ( Convert.ToDouble( value ) < Convert.ToDouble( numeric.TemplateControl.MinValue ?? double.MinValue ) || Convert.ToDouble( value ) > Convert.ToDouble( numeric.TemplateControl.MaxValue ?? double.MaxValue ) ) )
+            throw new ArgumentOutOfRangeException( cell.FieldName );
         }
         catch( Exception exception )
         {
+          value = cell.Value;
           CellValidationErrorEventArgs args = new CellValidationErrorEventArgs( exception );
           args.CancelEdit = true;
           cell.RaiseValidationError( args );

@@ -1,6 +1,7 @@
 // Stand-in of the grid runtime library's numeric cell editor and of its numeric text box: a
-// component holding the text box that serves as the template of its cell editors. Left out: all
-// cell editing, and the meaning of the constructor's flag (it is only kept).
+// component holding the text box that serves as the template of its cell editors; the grid's
+// plain text box keeps to the template's range. Left out: its own cell editing, and the meaning of
+// the constructor's flag (it is only kept).
 using System.ComponentModel;
 using Xceed.Editors;
 
