@@ -75,6 +75,8 @@ namespace Tests
         Assert.NotNull( detailGrid.Site );
         Assert.NotNull( detailGrid.DataRowTemplate.Site );
         Assert.NotEmpty( detailGrid.HeaderRows );
+        HostTests.Invoke( host, detailGrid, "Add column (unbound)" );
+        Assert.Equal( grid.DataRowTemplateStyles.Count, EditorOf( grid ).IDEGridControl.DataRowTemplateStyles.Count );
       }
     }
   

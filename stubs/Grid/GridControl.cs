@@ -203,12 +203,13 @@ namespace Xceed.Grid
     }
 
     /// <summary>
-    /// Removes the data rows, groups, columns and rows of every section.
+    /// Removes the data rows, groups, columns, data row styles and rows of every section.
     /// </summary>
     public void Clear()
     {
       m_dataSource = null;
       m_masterGrid.DataRows.Clear();
+      m_masterGrid.DataRowTemplateStyles.Clear();
       m_masterGrid.Groups.Clear();
       m_masterGrid.SortedColumns.Clear();
       m_masterGrid.GroupTemplates.Clear();
