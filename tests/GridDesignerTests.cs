@@ -174,6 +174,8 @@ namespace Tests
         HostTests.Settle();
         TypeDescriptor.GetProperties( grid.GroupTemplates[ 0 ] )[ "GroupBy" ].SetValue( grid.GroupTemplates[ 0 ], "column2" );
         TypeDescriptor.GetProperties( grid.Columns[ 0 ] )[ "Title" ].SetValue( grid.Columns[ 0 ], "Renamed" );
+        HostTests.Invoke( host, grid, "Add data row style" );
+        TypeDescriptor.GetProperties( grid.DataRowTemplateStyles[ 0 ] )[ "BackColor" ].SetValue( grid.DataRowTemplateStyles[ 0 ], System.Drawing.Color.Gold );
         HostTests.Settle();
 
         GridControl ideGrid = EditorOf( grid ).IDEGridControl;
@@ -182,6 +184,7 @@ namespace Tests
         Assert.Equal( new[] { "column2" }, ideGrid.Columns.Cast<Column>().Select( c => c.FieldName ) );
         Assert.Equal( "column2", ideGrid.GroupTemplates[ 0 ].GroupBy );
         Assert.Equal( "Renamed", ideGrid.Columns[ 0 ].Title );
+        Assert.Equal( System.Drawing.Color.Gold, ideGrid.DataRowTemplateStyles[ 0 ].BackColor );
       }
     }
   }

@@ -19,8 +19,11 @@ namespace Xceed.Grid
     private Font m_font;
     private bool m_overrideUIStyle;
 
+    [ApplyToDesigner( true )]
     public Color BackColor { get { return m_backColor; } set { m_backColor = value; } }
+    [ApplyToDesigner( true )]
     public Color ForeColor { get { return m_foreColor; } set { m_foreColor = value; } }
+    [ApplyToDesigner( true )]
     public Font Font { get { return m_font; } set { m_font = value; } }
     public bool OverrideUIStyle { get { return m_overrideUIStyle; } set { m_overrideUIStyle = value; } }
 
