@@ -50,7 +50,7 @@ namespace Tests
     }
 
     [Fact]
-    public void HoverHighlightsAndClickSelectsTheCellOrTheRowOfADeletedCell()
+    public void HoverHighlightsClickSelectsTheCellOrTheRowOfADeletedCellAndHeaderClicksSort()
     {
       using( DesignHost host = HostTests.Open() )
       {
@@ -71,6 +71,14 @@ namespace Tests
         Mouse( ide, "Down", Mid( ide.DataRows[ 0 ].Cells[ 1 ] ), MouseButtons.Left );
         Mouse( ide, "Up", Point.Empty, MouseButtons.Left );
         Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
+
+        // Clicks on column headers sort by that column alone, a second click the other way.
+        foreach( string field in new[] { "column1", "column2", "column2" } )
+        {
+          Mouse( ide, "Down", Mid( ( ( CellRow )ide.FixedHeaderRows[ 1 ] ).Cells[ field ] ), MouseButtons.Left );
+          Mouse( ide, "Up", Mid( ( ( CellRow )ide.FixedHeaderRows[ 1 ] ).Cells[ field ] ), MouseButtons.Left );
+        }
+        Assert.Equal( "None Descending", string.Join( " ", grid.Columns.Cast<Column>().Select( c => c.SortDirection ) ) );
       }
     }
 

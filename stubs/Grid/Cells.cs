@@ -203,8 +203,9 @@ namespace Xceed.Grid
   }
 
   /// <summary>
-  /// Column header cell: shows its column's title. Dragged onto another header of its grid, it
-  /// moves its column there; dropped on its grid's group-by row, it groups by its column.
+  /// Column header cell: shows its column's title. Clicked, it sorts its grid by its column alone,
+  /// the other way when already ascending. Dragged onto another header of its grid, it moves its
+  /// column there; dropped on its grid's group-by row, it groups by its column.
   /// </summary>
   public class ColumnManagerCell : Cell
   {
@@ -263,9 +264,18 @@ namespace Xceed.Grid
     {
       base.OnMouseUp( e );
       bool dragging = m_dragging;
+      bool clicked = m_pressed && !m_dragging;
       m_pressed = false;
       m_dragging = false;
       this.Capture = false;
+      ColumnManagerRow row = this.ParentRow as ColumnManagerRow;
+      if( clicked && row != null && row.AllowSort && this.ParentColumn != null && this.ParentColumn.CanBeSorted )
+      {
+        SortDirection direction = ( this.ParentColumn.SortDirection == SortDirection.Ascending ) ? SortDirection.Descending : SortDirection.Ascending;
+        this.ParentGrid.SortedColumns.Clear();
+        this.ParentColumn.SortDirection = direction;
+      }
+
       if( !dragging || this.GridControl == null || this.ParentColumn == null )
         return;
 
@@ -273,7 +283,6 @@ namespace Xceed.Grid
       VisualGridElement target = this.GridControl.GetVisualGridElementAtPoint( point );
       ColumnManagerCell header = target as ColumnManagerCell;
       GroupByRow groupByRow = target as GroupByRow;
-      ColumnManagerRow row = this.ParentRow as ColumnManagerRow;
 
       if( header != null && header.ParentGrid == this.ParentGrid && header.ParentColumn != this.ParentColumn && row != null && row.AllowColumnReorder )
         this.ParentColumn.VisibleIndex = header.ParentColumn.VisibleIndex;
