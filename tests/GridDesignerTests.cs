@@ -184,7 +184,7 @@ namespace Tests
         Assert.Equal( new[] { "column2" }, ideGrid.Columns.Cast<Column>().Select( c => c.FieldName ) );
         Assert.Equal( "column2", ideGrid.GroupTemplates[ 0 ].GroupBy );
         Assert.Equal( "Renamed", ideGrid.Columns[ 0 ].Title );
-        Assert.Equal( System.Drawing.Color.Gold, ideGrid.DataRowTemplateStyles[ 0 ].BackColor );
+        Assert.Equal( System.Drawing.Color.Gold, ideGrid.DataRows[ 0 ].BackColor );
       }
     }
   }

@@ -62,6 +62,14 @@ namespace Xceed.Grid
       get { return ( GridElement )m_parentGroup ?? m_parentGrid; }
     }
 
+    /// <summary>
+    /// The style whose colours and font come before the ambient parent's: a data row's style.
+    /// </summary>
+    internal virtual GridElementStyle AmbientStyle
+    {
+      get { return null; }
+    }
+
     [ApplyToDesigner( true )]
     public Color BackColor
     {
@@ -69,6 +77,8 @@ namespace Xceed.Grid
       {
         if( !m_backColor.IsEmpty )
           return m_backColor;
+        if( this.AmbientStyle != null && !this.AmbientStyle.BackColor.IsEmpty )
+          return this.AmbientStyle.BackColor;
 
         GridElement parent = this.AmbientParent;
         if( parent != null && parent != this )
@@ -109,6 +119,8 @@ namespace Xceed.Grid
       {
         if( !m_foreColor.IsEmpty )
           return m_foreColor;
+        if( this.AmbientStyle != null && !this.AmbientStyle.ForeColor.IsEmpty )
+          return this.AmbientStyle.ForeColor;
 
         GridElement parent = this.AmbientParent;
         if( parent != null && parent != this )
@@ -126,6 +138,8 @@ namespace Xceed.Grid
       {
         if( m_font != null )
           return m_font;
+        if( this.AmbientStyle != null && this.AmbientStyle.Font != null )
+          return this.AmbientStyle.Font;
 
         GridElement parent = this.AmbientParent;
         if( parent != null && parent != this )

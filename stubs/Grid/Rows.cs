@@ -303,6 +303,18 @@ namespace Xceed.Grid
     }
 
     /// <summary>
+    /// The grid's data row styles take turns over its data rows.
+    /// </summary>
+    internal override GridElementStyle AmbientStyle
+    {
+      get
+      {
+        int index = ( m_parentGrid == null || m_parentGrid.DataRowTemplateStyles.Count == 0 ) ? -1 : m_parentGrid.DataRows.IndexOf( this );
+        return ( index < 0 ) ? null : m_parentGrid.DataRowTemplateStyles[ index % m_parentGrid.DataRowTemplateStyles.Count ];
+      }
+    }
+
+    /// <summary>
     /// Drops the colours set on this row, so it takes those of its grid and styles again.
     /// </summary>
     public void ResetStyle()
