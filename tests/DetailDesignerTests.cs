@@ -90,6 +90,13 @@ namespace Tests
         Assert.Same( styles[ 0 ], grid.DataRowTemplateStyles[ 0 ] );
         Assert.Same( styles[ 1 ], grid.DataRowTemplateStyles[ 2 ] );
         Assert.NotNull( grid.DataRowTemplateStyles[ 1 ].Site );
+
+        HostTests.Invoke( host, grid, "Add detail grid" );
+        DetailGrid detailGrid = grid.DetailGridTemplates.Single();
+        HostTests.Invoke( host, detailGrid, "Add data row style" );
+        styles = detailGrid.DataRowTemplateStyles.ToArray();
+        HostTests.Invoke( host, styles[ 1 ], "Insert data row style" );
+        Assert.Equal( new[] { styles[ 0 ], detailGrid.DataRowTemplateStyles[ 1 ], styles[ 1 ] }, detailGrid.DataRowTemplateStyles );
       }
     }
 

@@ -1072,7 +1072,7 @@ namespace Xceed.Grid.Design
     #endregion
 
     #region GetContainingDetailGridOf Methods
-    private DetailGrid GetContainingDetailGridOf( VisualGridElementStyle style )
+    internal DetailGrid GetContainingDetailGridOf( VisualGridElementStyle style )
     {
       // The master grid is checked first. After that the search is depth-first, and nested
       // templates are tested before their parent, so the deepest owner of the style is returned.

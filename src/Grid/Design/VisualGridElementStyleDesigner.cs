@@ -27,8 +27,8 @@ namespace Xceed.Grid.Design
     }
 
     /// <summary>
-    /// Finds the editor of the first open grid whose DataRowTemplateStyles holds this style; throws
-    /// if none does.
+    /// Finds the editor of the first open grid that holds this style, in its own DataRowTemplateStyles
+    /// or in a detail grid's at any depth; throws if none does.
     /// </summary>
     private GridControlEditor Editor
     {
@@ -37,7 +37,7 @@ namespace Xceed.Grid.Design
         GridControl grid = null;
         foreach( GridControl control in Xceed.Grid.Design.AllEditors.Editors.Keys )
         {
-          if( control.DataRowTemplateStyles.Contains( ( VisualGridElementStyle )Component ) == true )
+          if( ( ( GridControlEditor )Xceed.Grid.Design.AllEditors.Editors[ control ] ).GetContainingDetailGridOf( ( VisualGridElementStyle )Component ) != null )
           {
             grid = control;
             break;
@@ -55,7 +55,12 @@ namespace Xceed.Grid.Design
     private void StyleDesigner_InsertStyle(object sender, System.EventArgs e)
     {
       // Throws through Editor when the style belongs to no grid that has an open editor.
-      Editor.InsertDataRowStyle( ( VisualGridElementStyle )Component ) ;
+      GridControlEditor editor = Editor;
+      DetailGrid detailGrid = editor.GetContainingDetailGridOf( ( VisualGridElementStyle )Component );
+      if( editor.IsMasterGrid( detailGrid ) )
+        editor.InsertDataRowStyle( ( VisualGridElementStyle )Component ) ;
+      else
+        editor.InsertDataRowStyle( detailGrid, ( VisualGridElementStyle )Component ) ;
     }
   }
 }
