@@ -225,9 +225,8 @@ namespace Tests
       ColumnInfo created = ( ColumnInfo )converter.CreateInstance( null, values );
 
       Assert.Equal( typeof( ColumnInfo ).GetConstructor( new[] { typeof( string ), typeof( Type ), typeof( int ), typeof( int ), typeof( ColumnSortDirection ), typeof( bool ) } ), code.MemberInfo );
-      // Mono's Invoke, unlike .NET's, takes no enum for another enum type: the arguments are compared.
-      Assert.Equal( new object[] { "Price", typeof( decimal ), 80, 0, SortDirection.Descending, false }, code.Arguments.Cast<object>() );
-      Assert.Equal( "Price System.Decimal 80 0 Descending False", string.Join( " ", created.Name, created.DataType, created.Width, created.SortIndex, created.SortDirection, created.Visible ) );
+      foreach( ColumnInfo made in new[] { created, ( ColumnInfo )code.Invoke() } )
+        Assert.Equal( "Price System.Decimal 80 0 Descending False", string.Join( " ", made.Name, made.DataType, made.Width, made.SortIndex, made.SortDirection, made.Visible ) );
     }
   }
 }

@@ -59,7 +59,7 @@ namespace Xceed.Editors.Design
           columnInfo.DataType,
           columnInfo.Width,
           columnInfo.SortIndex,
-          columnInfo.SortDirection,
+          ( ColumnSortDirection )columnInfo.SortDirection,
           columnInfo.Visible } );
       }
 
