@@ -71,6 +71,7 @@ namespace Tests
         Mouse( ide, "Down", Mid( ide.DataRows[ 0 ].Cells[ 1 ] ), MouseButtons.Left );
         Mouse( ide, "Up", Point.Empty, MouseButtons.Left );
         Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
+        Assert.Equal( 1, host.Selection.SelectionCount );
       }
     }
 

@@ -1059,9 +1059,9 @@ namespace Xceed.Grid.Design
 
 			if( this.SelectionService != null )
 			{
-				// replaceSelection false adds the component to the current selection instead of
-				// replacing it.
-				this.SelectionService.SetSelectedComponents( new IComponent[]{ (IComponent)componentToSelect }, replaceSelection ? System.ComponentModel.Design.SelectionTypes.Replace : System.ComponentModel.Design.SelectionTypes.Add );
+				// replaceSelection false selects as a click does: replaces the selection unless Ctrl
+				// or Shift is held.
+				this.SelectionService.SetSelectedComponents( new IComponent[]{ (IComponent)componentToSelect }, replaceSelection ? System.ComponentModel.Design.SelectionTypes.Replace : System.ComponentModel.Design.SelectionTypes.Auto );
 			}
 		}
 
