@@ -42,9 +42,15 @@ namespace Tests
       return ( GridControlEditor )AllEditors.Editors[ grid ];
     }
 
-    private static void PressTab( object owner )
+    /// <summary>
+    /// Moves the pointer onto the owner's tab (the owner gets its MouseLeave) and presses the tab.
+    /// </summary>
+    private static void PressTab( GridControl ide, object owner )
     {
       Form tab = ( Form )owner.GetType().GetField( "m_selectionTab", Hidden ).GetValue( owner );
+      Cursor.Position = tab.Location + new Size( 2, 2 );
+      HostTests.Settle();
+      Mouse( ide, "Move", Point.Empty );
       Assert.True( tab.Visible );
       Mouse( tab, "Down", new Point( 2, 2 ), MouseButtons.Left );
     }
@@ -84,12 +90,12 @@ namespace Tests
         GridControl grid = editor.PersistedGridControl, ide = editor.IDEGridControl;
         Cell header = ( ( CellRow )ide.FixedHeaderRows[ 1 ] ).Cells[ 0 ];
         Mouse( ide, "Move", Mid( header ) );
-        PressTab( header );
+        PressTab( ide, header );
         Assert.Same( grid.Columns[ 0 ], host.Selection.PrimarySelection );
 
         HostTests.Invoke( host, grid, "Add data row style" );
         Mouse( ide, "Move", Mid( ide.DataRows[ 0 ].RowSelector ) );
-        PressTab( ide.DataRows[ 0 ].RowSelector );
+        PressTab( ide, ide.DataRows[ 0 ].RowSelector );
         Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
       }
     }

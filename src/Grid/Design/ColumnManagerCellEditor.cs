@@ -90,8 +90,8 @@ namespace Xceed.Grid.Design
       base.OnMouseLeave( e );
 
       // The tab stays while the mouse moves onto it.
-      if( m_selectionTab != null && !m_selectionTab.Bounds.Contains( Control.MousePosition ) )
-        m_selectionTab.HideWindow( false );
+      if( m_selectionTab != null )
+        m_selectionTab.HideWindow( true );
     }
 
     private void m_selectionTab_TabMouseDown( object sender, TabEventArgs e )

@@ -59,15 +59,12 @@ namespace Xceed.Utils.Windows
     }
 
     /// <summary>
-    /// Hides the window; with updateOwner, the owner form repaints at once what the window covered.
+    /// Hides the window; on a mouse leave (mouseLeave), not while the pointer is over the window.
     /// </summary>
-    public void HideWindow( bool updateOwner )
+    public void HideWindow( bool mouseLeave )
     {
-      if( this.Visible )
+      if( this.Visible && !( mouseLeave && this.Bounds.Contains( Control.MousePosition ) ) )
         this.Hide();
-
-      if( updateOwner && ( this.Owner != null ) )
-        this.Owner.Update();
     }
 
     public void SetLocation( Point screenPoint )
