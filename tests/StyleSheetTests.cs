@@ -139,8 +139,7 @@ namespace Tests
         ShowStyles( host, grid, dialog => restored = dialog.Bounds );
 
         Assert.Equal( backColor, grid.BackColor );
-        // Mono widens the dialog on load (its font is wider than the dialog's base size).
-        Assert.Equal( new Point( 20, 30 ), restored.Location );
+        Assert.Equal( new Rectangle( 20, 30, 500, 340 ), restored );
       }
     }
   }

@@ -659,6 +659,9 @@ namespace Xceed.Grid.Design
                                 int height = int.Parse( numbers[3], System.Globalization.CultureInfo.InvariantCulture );
 
                                 this.Bounds = new Rectangle( x, y, width, height );
+                                // The form scales itself as it loads; the saved size, scaled
+                                // already, is applied again after that.
+                                this.Load += delegate { this.Size = new Size( width, height ); };
                             }
                         }
                     }
