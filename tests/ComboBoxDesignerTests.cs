@@ -186,13 +186,14 @@ namespace Tests
           grid.DataRows[ 0 ].Cells[ 0 ].Value = "7";
           grid.DataRows[ 1 ].Cells[ 0 ].Value = "x";
           Set( properties, "DataType", "System.Int32" );
-          Set( properties, "Name", "Code" );
           Click( dialog, "btnPlus" );
-          Assert.NotNull( HostTests.WithDialog( () => Set( properties, "Name", "Code" ), message => { } ) );
+          Assert.NotNull( HostTests.WithDialog( () => Set( properties, "Name", "Column1" ), message => { } ) );
+          grid.CurrentColumn = grid.Columns[ 0 ];
+          Set( properties, "Name", "Code" );
           Click( dialog, "btnOK" );
         } );
 
-        Assert.Equal( "Code:Int32,Column1:String 7|,|", Choices( combo ) );
+        Assert.Equal( "Code:Int32,Column2:String 7|,|", Choices( combo ) );
       }
     }
 

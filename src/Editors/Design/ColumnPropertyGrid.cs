@@ -180,8 +180,10 @@ namespace Xceed.Editors.Design
         values[ i ] = rows[ i ].Cells[ oldName ].Value;
       }
 
+      int visibleIndex = column.VisibleIndex;
       columns.RemoveAt( index );
       m_itemsSelector.AddColumn( info, index );
+      columns[ info.Name ].VisibleIndex = visibleIndex;
 
       for( int i = 0; i < rows.Count; i++ )
       {
