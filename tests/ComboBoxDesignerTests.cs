@@ -27,11 +27,11 @@ namespace Tests
       return ( T )All( root ).Single( c => c.Name == name );
     }
 
-    // Clicks a dialog's button as a user does: only an enabled one.
+    // Clicks a dialog's button as a user does: only an enabled one that shows within its parent.
     private static void Click( Control root, string name )
     {
       Control button = Find<Control>( root, name );
-      Assert.True( button.Enabled, name );
+      Assert.True( button.Enabled && button.Parent.ClientRectangle.Contains( button.Bounds ), name );
       typeof( Control ).GetMethod( "OnClick", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( button, new object[] { EventArgs.Empty } );
     }
 

@@ -102,11 +102,11 @@ namespace Xceed.Editors.Design
       btnCancel.TabIndex = 30;
       btnCancel.Text = "Cancel";
 
+      buttonPanel.Size = new System.Drawing.Size( 264, 36 );
       buttonPanel.Controls.Add( btnOK );
       buttonPanel.Controls.Add( btnCancel );
       buttonPanel.Dock = DockStyle.Bottom;
       buttonPanel.Name = "buttonPanel";
-      buttonPanel.Size = new System.Drawing.Size( 264, 36 );
 
       dialog.AcceptButton = btnOK;
       dialog.CancelButton = btnCancel;
