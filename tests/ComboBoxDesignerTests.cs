@@ -92,7 +92,7 @@ namespace Tests
         Assert.Equal( "dropDownButton2", other.DropDownButton.Site.Name );
         Assert.Same( combo.DropDownButton, combo.SideButtons.Single() );
         Assert.Equal( "Column1:String ", Choices( combo ) );
-        Assert.Equal( new[] { "Clear text", "Set items...", "About..." }, HostTests.VerbTexts( host, combo ) );
+        Assert.Equal( new[] { "Set items...", "About..." }, HostTests.VerbTexts( host, combo ) );
 
         DataSet data = new DataSet();
         data.Tables.Add( "Fruits" ).Columns.Add( "Name" );

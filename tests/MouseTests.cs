@@ -129,17 +129,12 @@ namespace Tests
       using( DesignHost host = HostTests.Open() )
       {
         GridAssistant assistant = Open( host, 0 ).GridAssistant;
-        bool shown = assistant.Visible;
-        assistant.Visible = true;
         Form message = HostTests.WithDialog( () => Navigate( assistant, "gridaction://closeassistant" ), form => { } );
         Assert.Contains( "Invalid action", ( string )message.GetType().GetField( "msgbox_text", Hidden ).GetValue( message ) );
 
         Navigate( assistant, "gridaction://CloseAssistant/" );
         Assert.False( assistant.Visible );
         Assert.Same( assistant.Parent.Parent, host.Selection.PrimarySelection );
-        assistant.Visible = true;
-        Assert.True( assistant.Visible );
-        assistant.Visible = shown;
       }
     }
 

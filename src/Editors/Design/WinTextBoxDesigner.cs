@@ -1,7 +1,5 @@
 using System;
-using System.ComponentModel;
 using System.ComponentModel.Design;
-using System.ComponentModel.Design.Serialization;
 using System.Globalization;
 using System.Windows.Forms.Design;
 
@@ -31,7 +29,6 @@ namespace Xceed.Editors.Design
       {
         DesignerVerbCollection verbs = new DesignerVerbCollection();
 
-        verbs.Add( new DesignerVerb( "Clear text", new EventHandler( WinTextBoxDesigner_ClearText ) ) );
         verbs.Add( new DesignerVerb( "About...", new EventHandler( WinTextBoxDesigner_About ) ) );
 
         return verbs;
@@ -47,27 +44,13 @@ namespace Xceed.Editors.Design
     /// </summary>
     protected string CreateComponentName( string baseName, bool trailingNumber )
     {
-      if( baseName == null )
-        throw new ArgumentNullException( "baseName" );
-
       IDesignerHost host = ( IDesignerHost )this.GetService( typeof( IDesignerHost ) );
-
-      if( host == null )
-        throw new InvalidOperationException( "The designer host is not available." );
-
       string validName = baseName;
 
       if( ( validName.Length > 0 ) && Char.IsUpper( validName, 0 ) )
       {
         validName = validName.Substring( 0, 1 ).ToLower( CultureInfo.InvariantCulture ) + validName.Substring( 1 );
       }
-
-      INameCreationService nameService = ( INameCreationService )this.GetService( typeof( INameCreationService ) );
-
-      // The name service, when the host has one, decides whether the base name may name a
-      // component at all.
-      if( ( nameService != null ) && !nameService.IsValidName( validName ) )
-        throw new ArgumentException( "'" + baseName + "' cannot name a component.", "baseName" );
 
       string componentName = validName;
       int i = 0;
@@ -90,19 +73,6 @@ namespace Xceed.Editors.Design
     #endregion
 
     #region Private Methods
-
-    /// <summary>
-    /// Empties the text through its property descriptor, so the change is recorded and serialized.
-    /// </summary>
-    private void WinTextBoxDesigner_ClearText( object sender, EventArgs e )
-    {
-      PropertyDescriptor textProperty = TypeDescriptor.GetProperties( this.Component )[ "Text" ];
-
-      if( textProperty != null )
-      {
-        textProperty.SetValue( this.Component, string.Empty );
-      }
-    }
 
     private void WinTextBoxDesigner_About( object sender, EventArgs e )
     {

@@ -56,7 +56,7 @@ namespace Xceed.Grid.Design
         if( m_deleted )
           return GridControlEditor.DeletedBitmap;
 
-        return new Bitmap( typeof( GridControlEditor ), "Bitmaps.SelectGrid.bmp" );
+        return s_tabBitmap;
       }
     }
 
@@ -107,6 +107,7 @@ namespace Xceed.Grid.Design
         editor.SelectComponent( persistedColumn, false );
     }
 
+    private static readonly Image s_tabBitmap = new Bitmap( typeof( GridControlEditor ), "Bitmaps.SelectGrid.bmp" );
     private SelectionTab m_selectionTab;
     private bool m_deleted;
   }

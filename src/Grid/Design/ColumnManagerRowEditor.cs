@@ -1,5 +1,3 @@
-using System;
-
 namespace Xceed.Grid.Design
 {
   /// <summary>

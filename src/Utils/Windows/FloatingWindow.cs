@@ -26,14 +26,8 @@ namespace Xceed.Utils.Windows
       this.StartPosition = FormStartPosition.Manual;
       this.ControlBox = false;
       this.Text = string.Empty;
-      this.AlphaFactor = alphaFactor;
+      this.Opacity = alphaFactor;
       this.Owner = owner;
-    }
-
-    public double AlphaFactor
-    {
-      get { return this.Opacity; }
-      set { this.Opacity = value; }
     }
 
     public Point TranslationPoint
