@@ -13,6 +13,7 @@ namespace Xceed.Utils.Windows
   internal class FloatingWindow : Form
   {
     private Point m_translationPoint = Point.Empty;
+    private bool m_hideOnLeave;
 
     public FloatingWindow( Form owner )
       : this( 1.0, owner )
@@ -53,12 +54,23 @@ namespace Xceed.Utils.Windows
     }
 
     /// <summary>
-    /// Hides the window; on a mouse leave (mouseLeave), not while the pointer is over the window.
+    /// Hides the window; on a mouse leave (mouseLeave), not while the pointer is over the window,
+    /// which then hides as the pointer leaves it.
     /// </summary>
     public void HideWindow( bool mouseLeave )
     {
-      if( this.Visible && !( mouseLeave && this.Bounds.Contains( Control.MousePosition ) ) )
+      m_hideOnLeave = mouseLeave && this.Bounds.Contains( Control.MousePosition );
+
+      if( this.Visible && !m_hideOnLeave )
         this.Hide();
+    }
+
+    protected override void OnMouseLeave( EventArgs e )
+    {
+      base.OnMouseLeave( e );
+
+      if( m_hideOnLeave )
+        this.HideWindow( false );
     }
 
     public void SetLocation( Point screenPoint )
