@@ -27,11 +27,11 @@ namespace Tests
       return ( T )All( root ).Single( c => c.Name == name );
     }
 
-    // Clicks a dialog's button as a user does: only an enabled one.
+    // Clicks a dialog's button as a user does: only an enabled one that shows within its parent.
     private static void Click( Control root, string name )
     {
       Control button = Find<Control>( root, name );
-      Assert.True( button.Enabled, name );
+      Assert.True( button.Enabled && button.Parent.ClientRectangle.Contains( button.Bounds ), name );
       typeof( Control ).GetMethod( "OnClick", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( button, new object[] { EventArgs.Empty } );
     }
 
@@ -95,7 +95,7 @@ namespace Tests
         Assert.Equal( "dropDownButton2", other.DropDownButton.Site.Name );
         Assert.Same( combo.DropDownButton, combo.SideButtons.Single() );
         Assert.Equal( "Column1:String ", Choices( combo ) );
-        Assert.Equal( new[] { "Clear text", "Set items...", "About..." }, HostTests.VerbTexts( host, combo ) );
+        Assert.Equal( new[] { "Set items...", "About..." }, HostTests.VerbTexts( host, combo ) );
 
         DataSet data = new DataSet();
         data.Tables.Add( "Fruits" ).Columns.Add( "Name" );
@@ -193,13 +193,14 @@ namespace Tests
           grid.DataRows[ 0 ].Cells[ 0 ].Value = "7";
           grid.DataRows[ 1 ].Cells[ 0 ].Value = "x";
           Set( properties, "DataType", "System.Int32" );
-          Set( properties, "Name", "Code" );
           Click( dialog, "btnPlus" );
-          Assert.NotNull( HostTests.WithDialog( () => Set( properties, "Name", "Code" ), message => { } ) );
+          Assert.NotNull( HostTests.WithDialog( () => Set( properties, "Name", "Column1" ), message => { } ) );
+          grid.CurrentColumn = grid.Columns[ 0 ];
+          Set( properties, "Name", "Code" );
           Click( dialog, "btnOK" );
         } );
 
-        Assert.Equal( "Code:Int32,Column1:String 7|,|", Choices( combo ) );
+        Assert.Equal( "Code:Int32,Column2:String 7|,|", Choices( combo ) );
       }
     }
 

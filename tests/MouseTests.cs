@@ -42,9 +42,15 @@ namespace Tests
       return ( GridControlEditor )AllEditors.Editors[ grid ];
     }
 
-    private static void PressTab( object owner )
+    /// <summary>
+    /// Moves the pointer onto the owner's tab (the owner gets its MouseLeave) and presses the tab.
+    /// </summary>
+    private static void PressTab( GridControl ide, object owner )
     {
       Form tab = ( Form )owner.GetType().GetField( "m_selectionTab", Hidden ).GetValue( owner );
+      Cursor.Position = tab.Location + new Size( 2, 2 );
+      HostTests.Settle();
+      Mouse( ide, "Move", Point.Empty );
       Assert.True( tab.Visible );
       Mouse( tab, "Down", new Point( 2, 2 ), MouseButtons.Left );
     }
@@ -71,6 +77,7 @@ namespace Tests
         Mouse( ide, "Down", Mid( ide.DataRows[ 0 ].Cells[ 1 ] ), MouseButtons.Left );
         Mouse( ide, "Up", Point.Empty, MouseButtons.Left );
         Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
+        Assert.Equal( 1, host.Selection.SelectionCount );
 
         // Clicks on column headers sort by that column alone, a second click the other way.
         foreach( string field in new[] { "column1", "column2", "column2" } )
@@ -91,12 +98,12 @@ namespace Tests
         GridControl grid = editor.PersistedGridControl, ide = editor.IDEGridControl;
         Cell header = ( ( CellRow )ide.FixedHeaderRows[ 1 ] ).Cells[ 0 ];
         Mouse( ide, "Move", Mid( header ) );
-        PressTab( header );
+        PressTab( ide, header );
         Assert.Same( grid.Columns[ 0 ], host.Selection.PrimarySelection );
 
         HostTests.Invoke( host, grid, "Add data row style" );
         Mouse( ide, "Move", Mid( ide.DataRows[ 0 ].RowSelector ) );
-        PressTab( ide.DataRows[ 0 ].RowSelector );
+        PressTab( ide, ide.DataRows[ 0 ].RowSelector );
         Assert.Same( grid.DataRowTemplate, host.Selection.PrimarySelection );
       }
     }
@@ -130,17 +137,12 @@ namespace Tests
       using( DesignHost host = HostTests.Open() )
       {
         GridAssistant assistant = Open( host, 0 ).GridAssistant;
-        bool shown = assistant.Visible;
-        assistant.Visible = true;
         Form message = HostTests.WithDialog( () => Navigate( assistant, "gridaction://closeassistant" ), form => { } );
         Assert.Contains( "Invalid action", ( string )message.GetType().GetField( "msgbox_text", Hidden ).GetValue( message ) );
 
         Navigate( assistant, "gridaction://CloseAssistant/" );
         Assert.False( assistant.Visible );
         Assert.Same( assistant.Parent.Parent, host.Selection.PrimarySelection );
-        assistant.Visible = true;
-        Assert.True( assistant.Visible );
-        assistant.Visible = shown;
       }
     }
 

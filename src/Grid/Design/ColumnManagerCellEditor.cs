@@ -56,7 +56,7 @@ namespace Xceed.Grid.Design
         if( m_deleted )
           return GridControlEditor.DeletedBitmap;
 
-        return new Bitmap( typeof( GridControlEditor ), "Bitmaps.SelectGrid.bmp" );
+        return s_tabBitmap;
       }
     }
 
@@ -90,8 +90,8 @@ namespace Xceed.Grid.Design
       base.OnMouseLeave( e );
 
       // The tab stays while the mouse moves onto it.
-      if( m_selectionTab != null && !m_selectionTab.Bounds.Contains( Control.MousePosition ) )
-        m_selectionTab.HideWindow( false );
+      if( m_selectionTab != null )
+        m_selectionTab.HideWindow( true );
     }
 
     private void m_selectionTab_TabMouseDown( object sender, TabEventArgs e )
@@ -107,6 +107,7 @@ namespace Xceed.Grid.Design
         editor.SelectComponent( persistedColumn, false );
     }
 
+    private static readonly Image s_tabBitmap = new Bitmap( typeof( GridControlEditor ), "Bitmaps.SelectGrid.bmp" );
     private SelectionTab m_selectionTab;
     private bool m_deleted;
   }

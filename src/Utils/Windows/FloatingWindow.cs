@@ -13,6 +13,7 @@ namespace Xceed.Utils.Windows
   internal class FloatingWindow : Form
   {
     private Point m_translationPoint = Point.Empty;
+    private bool m_hideOnLeave;
 
     public FloatingWindow( Form owner )
       : this( 1.0, owner )
@@ -26,14 +27,8 @@ namespace Xceed.Utils.Windows
       this.StartPosition = FormStartPosition.Manual;
       this.ControlBox = false;
       this.Text = string.Empty;
-      this.AlphaFactor = alphaFactor;
+      this.Opacity = alphaFactor;
       this.Owner = owner;
-    }
-
-    public double AlphaFactor
-    {
-      get { return this.Opacity; }
-      set { this.Opacity = value; }
     }
 
     public Point TranslationPoint
@@ -59,15 +54,23 @@ namespace Xceed.Utils.Windows
     }
 
     /// <summary>
-    /// Hides the window; with updateOwner, the owner form repaints at once what the window covered.
+    /// Hides the window; on a mouse leave (mouseLeave), not while the pointer is over the window,
+    /// which then hides as the pointer leaves it.
     /// </summary>
-    public void HideWindow( bool updateOwner )
+    public void HideWindow( bool mouseLeave )
     {
-      if( this.Visible )
-        this.Hide();
+      m_hideOnLeave = mouseLeave && this.Bounds.Contains( Control.MousePosition );
 
-      if( updateOwner && ( this.Owner != null ) )
-        this.Owner.Update();
+      if( this.Visible && !m_hideOnLeave )
+        this.Hide();
+    }
+
+    protected override void OnMouseLeave( EventArgs e )
+    {
+      base.OnMouseLeave( e );
+
+      if( m_hideOnLeave )
+        this.HideWindow( false );
     }
 
     public void SetLocation( Point screenPoint )
