@@ -35,6 +35,7 @@ namespace Example
       services.AddService( typeof( INameCreationService ), new NameCreationService() );
       m_surface = new DesignSurface( services );
       services.AddService( typeof( IMenuCommandService ), new MenuCommandService( m_surface ) );
+      services.AddService( typeof( IDesignerLoaderService ), new LoaderService( ( IDesignerLoaderHost )this.Host ) );
       m_surface.BeginLoad( typeof( Form ) );
       m_rootForm = ( Form )this.Host.RootComponent;
       this.DetachMonoSelectionFrames();
@@ -187,6 +188,29 @@ namespace Example
       {
         if( !this.IsValidName( name ) )
           throw new ArgumentException( "Invalid name: " + name );
+      }
+    }
+
+    /// <summary>
+    /// The loader's service. A reload ends, for the designers, as a load does: Mono's designer host
+    /// raises LoadComplete again on EndLoad, and each designer rebuilds what it shows.
+    /// </summary>
+    private class LoaderService : IDesignerLoaderService
+    {
+      private readonly IDesignerLoaderHost m_host;
+
+      public LoaderService( IDesignerLoaderHost host )
+      {
+        m_host = host;
+      }
+
+      public void AddLoadDependency() { }
+      public void DependentLoadComplete( bool successful, ICollection errorCollection ) { }
+
+      public bool Reload()
+      {
+        m_host.EndLoad( m_host.RootComponentClassName, true, null );
+        return true;
       }
     }
 

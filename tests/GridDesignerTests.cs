@@ -180,6 +180,14 @@ namespace Tests
         Assert.Equal( new[] { "column2" }, ideGrid.Columns.Cast<Column>().Select( c => c.FieldName ) );
         Assert.Equal( "column2", ideGrid.GroupTemplates[ 0 ].GroupBy );
         Assert.Equal( "Renamed", ideGrid.Columns[ 0 ].Title );
+
+        // A new field name or data type reloads the designers through the host's loader service.
+        TypeDescriptor.GetProperties( grid.Columns[ 0 ] )[ "FieldName" ].SetValue( grid.Columns[ 0 ], "Amount" );
+        TypeDescriptor.GetProperties( grid.Columns[ 0 ] )[ "DataType" ].SetValue( grid.Columns[ 0 ], typeof( double ) );
+        HostTests.Settle();
+        ideGrid = EditorOf( grid ).IDEGridControl;
+        Assert.Equal( typeof( double ), ideGrid.Columns[ "Amount" ].DataType );
+        Assert.Equal( "Amount", ideGrid.GroupTemplates[ 0 ].GroupBy );
       }
     }
   }
