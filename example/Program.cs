@@ -76,16 +76,39 @@ namespace Example
         if( property == null || context == null || property.PropertyType != typeof( string ) || !( e.ChangedItem.Value is string ) )
           return;
 
-        object value = property.Converter.ConvertFrom( context, CultureInfo.CurrentCulture, e.ChangedItem.Value );
-        if( object.Equals( value, e.ChangedItem.Value ) )
-          return;
-
+        // Each selected object's text is converted through a context for that object.
         foreach( object owner in ( context.Instance == propertyGrid.SelectedObject ) ? propertyGrid.SelectedObjects : new object[] { context.Instance } )
-          property.SetValue( owner, value );
+        {
+          object value = property.Converter.ConvertFrom( new OwnerContext( context, owner ), CultureInfo.CurrentCulture, e.ChangedItem.Value );
+          if( !object.Equals( value, e.ChangedItem.Value ) )
+            property.SetValue( owner, value );
+        }
         propertyGrid.Refresh();
       };
 
       return mainForm;
+    }
+
+    /// <summary>
+    /// The property grid's context for one of the selected objects.
+    /// </summary>
+    private class OwnerContext : ITypeDescriptorContext
+    {
+      private readonly ITypeDescriptorContext m_context;
+      private readonly object m_owner;
+
+      public OwnerContext( ITypeDescriptorContext context, object owner )
+      {
+        m_context = context;
+        m_owner = owner;
+      }
+
+      public IContainer Container { get { return m_context.Container; } }
+      public object Instance { get { return m_owner; } }
+      public PropertyDescriptor PropertyDescriptor { get { return m_context.PropertyDescriptor; } }
+      public void OnComponentChanged() { m_context.OnComponentChanged(); }
+      public bool OnComponentChanging() { return m_context.OnComponentChanging(); }
+      public object GetService( Type serviceType ) { return m_context.GetService( serviceType ); }
     }
 
     /// <summary>

@@ -21,10 +21,11 @@ namespace Tests
   {
     private const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
 
-    // Selects the component and returns its property grid item at the path ("A.B").
+    // Selects the component (or the array of components) and returns its property grid item at
+    // the path ("A.B").
     private static GridItem Item( DesignHost host, object component, string path )
     {
-      host.Selection.SetSelectedComponents( new[] { component } );
+      host.Selection.SetSelectedComponents( component as object[] ?? new[] { component } );
       GridItem item = Grid( host ).SelectedGridItem;
       while( item.Parent != null )
         item = item.Parent;
@@ -196,6 +197,11 @@ namespace Tests
         Assert.Equal( new[] { "D", "Long date" }, new[] { column.FormatSpecifier, Shown( Item( host, column, "FormatSpecifier" ) ) } );
         Assert.Equal( new[] { "(none)", "Alpha", "zeta" }, fields );
         Assert.Equal( new[] { "", "(none)" }, new[] { group.GroupBy, Shown( Item( host, group, "GroupBy" ) ) } );
+
+        // Several columns selected: each one's name becomes the code for its own data type.
+        grid.Columns[ 1 ].DataType = typeof( double );
+        Pick( Item( host, new object[] { grid.Columns[ 1 ], column }, "FormatSpecifier" ), "Scientific" );
+        Assert.Equal( new[] { "e", "Scientific" }, new[] { grid.Columns[ 1 ].FormatSpecifier, column.FormatSpecifier } );
       }
     }
 
