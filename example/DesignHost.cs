@@ -39,6 +39,7 @@ namespace Example
       m_surface.BeginLoad( typeof( Form ) );
       m_rootForm = ( Form )this.Host.RootComponent;
       this.DetachMonoSelectionFrames();
+      m_rootForm.WindowTarget = new MenuTrackingTarget( m_rootForm );
       this.RootForm.Size = new System.Drawing.Size( 520, 420 );
     }
 
@@ -131,6 +132,41 @@ namespace Example
       MethodInfo handler = ( frameService == null ) ? null : frameService.GetType().GetMethod( "OnSelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public );
       if( handler != null )
         this.Selection.SelectionChanged -= ( EventHandler )Delegate.CreateDelegate( typeof( EventHandler ), frameService, handler );
+    }
+
+    /// <summary>
+    /// While a context menu of a control on the form is open, Mono's menu takes the mouse through
+    /// the form: the form's own message handling hands its mouse messages to the menu. Mono's form
+    /// designer takes the form's messages first and keeps the mouse ones, so they go to the form
+    /// itself while a menu is open.
+    /// </summary>
+    private class MenuTrackingTarget : IWindowTarget
+    {
+      private static readonly PropertyInfo ActiveTracker = typeof( Control ).GetProperty( "ActiveTracker", BindingFlags.Instance | BindingFlags.NonPublic );
+      private readonly Control m_form;
+      private readonly IWindowTarget m_designer;
+      private readonly IWindowTarget m_own;
+
+      public MenuTrackingTarget( Control form )
+      {
+        m_form = form;
+        m_designer = form.WindowTarget;
+        m_own = ( IWindowTarget )m_designer.GetType().GetProperty( "OldWindowTarget" ).GetValue( m_designer, null );
+      }
+
+      public void OnHandleChange( IntPtr newHandle )
+      {
+        m_designer.OnHandleChange( newHandle );
+      }
+
+      public void OnMessage( ref Message m )
+      {
+        // WM_MOUSEFIRST to WM_MOUSELAST.
+        if( m.Msg >= 0x200 && m.Msg <= 0x20D && ActiveTracker.GetValue( m_form, null ) != null )
+          m_own.OnMessage( ref m );
+        else
+          m_designer.OnMessage( ref m );
+      }
     }
 
     /// <summary>

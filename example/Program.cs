@@ -41,10 +41,12 @@ namespace Example
       verbsMenu.DropDownOpening += delegate
       {
         verbsMenu.DropDownItems.Clear();
+        // Mono's context menus take their keys through the form of the control they are shown
+        // on, when the focus is in that form: a verb gives the focus to the designed form first.
         foreach( DesignerVerb verb in host.VerbsOf( host.Selection.PrimarySelection ) )
         {
           DesignerVerb chosen = verb;
-          verbsMenu.DropDownItems.Add( verb.Text, null, delegate { chosen.Invoke(); } );
+          verbsMenu.DropDownItems.Add( verb.Text, null, delegate { host.RootForm.Focus(); chosen.Invoke(); } );
         }
       };
       verbsMenu.DropDownItems.Add( "(none)" );
