@@ -35,9 +35,11 @@ namespace Example
       services.AddService( typeof( INameCreationService ), new NameCreationService() );
       m_surface = new DesignSurface( services );
       services.AddService( typeof( IMenuCommandService ), new MenuCommandService( m_surface ) );
+      services.AddService( typeof( IDesignerLoaderService ), new LoaderService( ( IDesignerLoaderHost )this.Host ) );
       m_surface.BeginLoad( typeof( Form ) );
       m_rootForm = ( Form )this.Host.RootComponent;
       this.DetachMonoSelectionFrames();
+      m_rootForm.WindowTarget = new MenuTrackingTarget( m_rootForm );
       this.RootForm.Size = new System.Drawing.Size( 520, 420 );
     }
 
@@ -133,6 +135,41 @@ namespace Example
     }
 
     /// <summary>
+    /// While a context menu of a control on the form is open, Mono's menu takes the mouse through
+    /// the form: the form's own message handling hands its mouse messages to the menu. Mono's form
+    /// designer takes the form's messages first and keeps the mouse ones, so they go to the form
+    /// itself while a menu is open.
+    /// </summary>
+    private class MenuTrackingTarget : IWindowTarget
+    {
+      private static readonly PropertyInfo ActiveTracker = typeof( Control ).GetProperty( "ActiveTracker", BindingFlags.Instance | BindingFlags.NonPublic );
+      private readonly Control m_form;
+      private readonly IWindowTarget m_designer;
+      private readonly IWindowTarget m_own;
+
+      public MenuTrackingTarget( Control form )
+      {
+        m_form = form;
+        m_designer = form.WindowTarget;
+        m_own = ( IWindowTarget )m_designer.GetType().GetProperty( "OldWindowTarget" ).GetValue( m_designer, null );
+      }
+
+      public void OnHandleChange( IntPtr newHandle )
+      {
+        m_designer.OnHandleChange( newHandle );
+      }
+
+      public void OnMessage( ref Message m )
+      {
+        // WM_MOUSEFIRST to WM_MOUSELAST.
+        if( m.Msg >= 0x200 && m.Msg <= 0x20D && ActiveTracker.GetValue( m_form, null ) != null )
+          m_own.OnMessage( ref m );
+        else
+          m_designer.OnMessage( ref m );
+      }
+    }
+
+    /// <summary>
     /// Destroys the controls on the form (their designers go with them), then disposes the
     /// surface. Mono's form designer does not implement its own disposal, which ends the
     /// surface's.
@@ -187,6 +224,29 @@ namespace Example
       {
         if( !this.IsValidName( name ) )
           throw new ArgumentException( "Invalid name: " + name );
+      }
+    }
+
+    /// <summary>
+    /// The loader's service. A reload ends, for the designers, as a load does: Mono's designer host
+    /// raises LoadComplete again on EndLoad, and each designer rebuilds what it shows.
+    /// </summary>
+    private class LoaderService : IDesignerLoaderService
+    {
+      private readonly IDesignerLoaderHost m_host;
+
+      public LoaderService( IDesignerLoaderHost host )
+      {
+        m_host = host;
+      }
+
+      public void AddLoadDependency() { }
+      public void DependentLoadComplete( bool successful, ICollection errorCollection ) { }
+
+      public bool Reload()
+      {
+        m_host.EndLoad( m_host.RootComponentClassName, true, null );
+        return true;
       }
     }
 
