@@ -136,7 +136,10 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridAssistant assistant = Open( host, 0 ).GridAssistant;
+        GridControlEditor editor = Open( host, 0 );
+        if( !editor.GridAssistant.Visible )
+          HostTests.Invoke( host, editor.PersistedGridControl, "Show Grid Assistant" );
+        GridAssistant assistant = editor.GridAssistant;
         Form message = HostTests.WithDialog( () => Navigate( assistant, "gridaction://closeassistant" ), form => { } );
         Assert.Contains( "Invalid action", ( string )message.GetType().GetField( "msgbox_text", Hidden ).GetValue( message ) );
 
