@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace Xceed.Grid.Collections
 {
@@ -89,16 +90,7 @@ namespace Xceed.Grid.Collections
 
     public Column this[ string fieldName ]
     {
-      get
-      {
-        foreach( Column column in this )
-        {
-          if( column.FieldName == fieldName )
-            return column;
-        }
-
-        return null;
-      }
+      get { return this.FirstOrDefault( column => column.FieldName == fieldName ); }
     }
 
     public int IndexOf( string fieldName )
@@ -108,13 +100,7 @@ namespace Xceed.Grid.Collections
 
     public Column GetColumnAtVisibleIndex( int visibleIndex )
     {
-      foreach( Column column in this )
-      {
-        if( column.VisibleIndex == visibleIndex )
-          return column;
-      }
-
-      return null;
+      return this.FirstOrDefault( column => column.VisibleIndex == visibleIndex );
     }
   }
 
@@ -127,30 +113,12 @@ namespace Xceed.Grid.Collections
 
     public Cell this[ string fieldName ]
     {
-      get
-      {
-        foreach( Cell cell in this )
-        {
-          if( cell.FieldName == fieldName )
-            return cell;
-        }
-
-        return null;
-      }
+      get { return this.FirstOrDefault( cell => cell.FieldName == fieldName ); }
     }
 
     public Cell this[ Column column ]
     {
-      get
-      {
-        foreach( Cell cell in this )
-        {
-          if( cell.ParentColumn == column )
-            return cell;
-        }
-
-        return null;
-      }
+      get { return this.FirstOrDefault( cell => cell.ParentColumn == column ); }
     }
   }
 
