@@ -71,6 +71,17 @@ namespace Xceed.Grid
     }
 
     /// <summary>
+    /// Attaches the header and footer rows again, once the group knows its grid.
+    /// </summary>
+    internal void AttachRows()
+    {
+      foreach( Row row in m_headerRows )
+        this.AttachRow( row, RowLocation.Header );
+      foreach( Row row in m_footerRows )
+        this.AttachRow( row, RowLocation.Footer );
+    }
+
+    /// <summary>
     /// A removed row keeps its parent group and grid.
     /// </summary>
     internal void DetachRow( Row row )
@@ -288,11 +299,6 @@ namespace Xceed.Grid
       get { return this; }
     }
 
-    public override DetailGrid ParentGrid
-    {
-      get { return m_parentGrid; }
-    }
-
     /// <summary>
     /// The master grid's parent rows are those of the grid control; a detail grid's fixed rows
     /// do not exist.
@@ -382,12 +388,7 @@ namespace Xceed.Grid
         rows.AddRange( m_gridControl.FixedFooterRows );
       }
 
-      foreach( Group group in m_groupTemplates )
-      {
-        rows.AddRange( group.HeaderRows );
-        rows.AddRange( group.FooterRows );
-      }
-
+      this.CollectGroupRows( m_groupTemplates, rows );
       this.CollectGroupRows( m_groups, rows );
 
       if( m_dataRowTemplate != null )
@@ -483,10 +484,7 @@ namespace Xceed.Grid
     private void GroupTemplateAdded( Group group )
     {
       group.m_parentGrid = this;
-      foreach( Row row in group.HeaderRows )
-        group.AttachRow( row, RowLocation.Header );
-      foreach( Row row in group.FooterRows )
-        group.AttachRow( row, RowLocation.Footer );
+      group.AttachRows();
     }
 
     public SpacerRow TopMargin
@@ -547,9 +545,7 @@ namespace Xceed.Grid
 
     internal DataRow CreateDataRow()
     {
-      DataRow template = m_dataRowTemplate ?? new DataRow();
-      DataRow dataRow = ( DataRow )template.Clone();
-      return dataRow;
+      return ( DataRow )( m_dataRowTemplate ?? new DataRow() ).Clone();
     }
 
     private void DataRowAdded( DataRow dataRow )
@@ -675,10 +671,7 @@ namespace Xceed.Grid
           group.m_key = key;
           if( group.Title.Length == 0 )
             group.Title = keyText;
-          foreach( Row row in group.HeaderRows )
-            group.AttachRow( row, RowLocation.Header );
-          foreach( Row row in group.FooterRows )
-            group.AttachRow( row, RowLocation.Footer );
+          group.AttachRows();
           byKey.Add( keyText, group );
           groups.Add( group );
         }
