@@ -26,7 +26,9 @@ namespace Xceed.Grid
 
     public Row( RowSelector rowSelector )
     {
-      this.SetRowSelector( rowSelector );
+      m_rowSelector = rowSelector;
+      if( rowSelector != null )
+        rowSelector.m_row = this;
     }
 
     protected Row( Row template )
@@ -40,13 +42,6 @@ namespace Xceed.Grid
         m_rowSelector = template.m_rowSelector.CreateInstance( this );
     }
 
-    private void SetRowSelector( RowSelector rowSelector )
-    {
-      m_rowSelector = rowSelector;
-      if( rowSelector != null )
-        rowSelector.m_row = this;
-    }
-
     protected virtual Row CreateInstance()
     {
       return new Row( this );
@@ -58,11 +53,6 @@ namespace Xceed.Grid
     }
 
     public event EventHandler HeightChanged;
-
-    internal override GridElement AmbientParent
-    {
-      get { return ( GridElement )m_parentGroup ?? m_parentGrid; }
-    }
 
     [Browsable( false )]
     public GroupBase ParentGroup
@@ -190,11 +180,8 @@ namespace Xceed.Grid
 
     internal void AddCell( Column column )
     {
-      if( m_cells[ column ] != null )
-        return;
-
-      Cell cell = this.CreateCell( column );
-      m_cells.Add( cell );
+      if( m_cells[ column ] == null )
+        m_cells.Add( this.CreateCell( column ) );
     }
 
     internal void RemoveCell( Column column )
@@ -212,11 +199,9 @@ namespace Xceed.Grid
       if( grid == null )
         return;
 
-      foreach( Cell cell in new System.Collections.Generic.List<Cell>( m_cells ) )
+      foreach( Cell cell in m_cells )
       {
-        if( cell.ParentColumn == null && cell.FieldName.Length > 0 && grid.Columns[ cell.FieldName ] != null )
-          cell.m_parentColumn = grid.Columns[ cell.FieldName ];
-        else if( cell.ParentColumn != null && !grid.Columns.Contains( cell.ParentColumn ) )
+        if( ( cell.ParentColumn == null ) ? cell.FieldName.Length > 0 : !grid.Columns.Contains( cell.ParentColumn ) )
           cell.m_parentColumn = grid.Columns[ cell.FieldName ];
       }
 
@@ -320,7 +305,7 @@ namespace Xceed.Grid
     public void ResetStyle()
     {
       this.ResetBackColor();
-      this.ForeColor = System.Drawing.Color.Empty;
+      this.ForeColor = Color.Empty;
     }
 
     public override void Remove()
@@ -704,11 +689,6 @@ namespace Xceed.Grid
     {
     }
 
-    public SpacerRow( RowSelector rowSelector )
-      : base( rowSelector )
-    {
-    }
-
     protected SpacerRow( SpacerRow template )
       : base( template )
     {
@@ -734,7 +714,6 @@ namespace Xceed.Grid
     }
 
     internal Row m_row;
-    private RowSelectorMouseState m_mouseState = RowSelectorMouseState.Default;
 
     public RowSelector()
     {
@@ -770,7 +749,7 @@ namespace Xceed.Grid
     [Browsable( false )]
     public RowSelectorMouseState MouseState
     {
-      get { return m_mouseState; }
+      get { return RowSelectorMouseState.Default; }
     }
 
     internal override bool IsHeader
@@ -821,10 +800,6 @@ namespace Xceed.Grid
   public class GroupMargin : VisualGridElement
   {
     private int m_width = 12;
-
-    public GroupMargin()
-    {
-    }
 
     internal GroupMargin( GroupBase parentGroup )
     {
