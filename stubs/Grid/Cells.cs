@@ -118,11 +118,6 @@ namespace Xceed.Grid
     /// </summary>
     internal void RaiseValidationError( CellValidationErrorEventArgs e )
     {
-      this.OnValidationError( e );
-    }
-
-    protected virtual void OnValidationError( CellValidationErrorEventArgs e )
-    {
       if( this.ValidationError != null )
         this.ValidationError( this, e );
     }
@@ -137,10 +132,6 @@ namespace Xceed.Grid
 
   public class DataCell : Cell
   {
-    public DataCell()
-    {
-    }
-
     public DataCell( Column parentColumn )
       : base( parentColumn )
     {
@@ -160,10 +151,6 @@ namespace Xceed.Grid
   [Designer( "Xceed.Grid.Design.ValueCellDesigner, Xceed.Grid.Design" )]
   public class ValueCell : Cell
   {
-    public ValueCell()
-    {
-    }
-
     public ValueCell( Column parentColumn )
       : base( parentColumn )
     {
@@ -182,10 +169,6 @@ namespace Xceed.Grid
 
   public class InsertionCell : Cell
   {
-    public InsertionCell()
-    {
-    }
-
     public InsertionCell( Column parentColumn )
       : base( parentColumn )
     {
@@ -212,10 +195,6 @@ namespace Xceed.Grid
     private bool m_pressed;
     private bool m_dragging;
     private Point m_pressPoint;
-
-    public ColumnManagerCell()
-    {
-    }
 
     public ColumnManagerCell( Column parentColumn )
       : base( parentColumn )
@@ -294,10 +273,6 @@ namespace Xceed.Grid
   public class SummaryCell : Cell
   {
     private Type m_resultDataType = typeof( object );
-
-    public SummaryCell()
-    {
-    }
 
     public SummaryCell( Column parentColumn )
       : base( parentColumn )

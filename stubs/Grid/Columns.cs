@@ -148,8 +148,7 @@ namespace Xceed.Grid
         else
           m_visibleIndex = value;
 
-        if( this.VisibleIndexChanged != null )
-          this.VisibleIndexChanged( this, EventArgs.Empty );
+        this.RaiseVisibleIndexChanged();
       }
     }
 
@@ -262,10 +261,6 @@ namespace Xceed.Grid
   public class DataBoundColumn : Column
   {
     private bool m_linked = true;
-
-    public DataBoundColumn()
-    {
-    }
 
     public DataBoundColumn( string fieldName, Type dataType )
       : base( fieldName, dataType )

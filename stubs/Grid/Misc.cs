@@ -72,11 +72,6 @@ namespace Xceed.Grid
       m_apply = apply;
     }
 
-    public bool Apply
-    {
-      get { return m_apply; }
-    }
-
     public override bool Equals( object obj )
     {
       ApplyToDesignerAttribute other = obj as ApplyToDesignerAttribute;
