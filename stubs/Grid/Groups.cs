@@ -136,20 +136,17 @@ namespace Xceed.Grid
   {
     private string m_groupBy = string.Empty;
     private string m_title = string.Empty;
-    private ElementList<Group> m_groups;
+    private ElementList<Group> m_groups = new ElementList<Group>();
     internal int m_level = -1;
-    internal object m_key;
     internal List<DataRow> m_dataRows = new List<DataRow>();
 
     public Group()
     {
-      m_groups = new ElementList<Group>();
     }
 
     protected Group( Group template )
       : base( template )
     {
-      m_groups = new ElementList<Group>();
       m_groupBy = template.m_groupBy;
       m_title = template.m_title;
       this.CopyRowsFrom( template );
@@ -216,12 +213,6 @@ namespace Xceed.Grid
     {
       get { return m_groups; }
     }
-
-    [Browsable( false )]
-    public object Key
-    {
-      get { return m_key; }
-    }
   }
 
   [Designer( "Xceed.Grid.Design.DetailGridDesigner, Xceed.Grid.Design" )]
@@ -241,7 +232,6 @@ namespace Xceed.Grid
     private object m_dataSource;
     private string m_title = string.Empty;
     internal DataRow m_parentDataRow;
-    internal DetailGrid m_template;
     private int m_initLevel;
 
     public DetailGrid()
@@ -254,7 +244,6 @@ namespace Xceed.Grid
       : base( template )
     {
       this.InitializeLists();
-      m_template = template;
       m_dataMember = template.m_dataMember;
       m_title = template.m_title;
       m_topMargin.Height = template.m_topMargin.Height;
@@ -620,7 +609,6 @@ namespace Xceed.Grid
       foreach( DetailGrid template in m_detailGridTemplates )
       {
         DetailGrid detailGrid = template.CreateInstance( this );
-        detailGrid.m_template = template;
         detailGrid.m_parentGrid = this;
         dataRow.DetailGrids.Add( detailGrid );
 
@@ -668,7 +656,6 @@ namespace Xceed.Grid
           group.m_parentGrid = this;
           group.m_parentGroup = parent;
           group.m_level = level;
-          group.m_key = key;
           if( group.Title.Length == 0 )
             group.Title = keyText;
           group.AttachRows();
