@@ -278,12 +278,6 @@ namespace Xceed.Editors
         this.List.Add( column );
       }
     }
-
-    protected override void OnValidate( object value )
-    {
-      if( !( value is ColumnInfo ) )
-        throw new ArgumentException( "Only ColumnInfo objects can be added.", "value" );
-    }
   }
 
   public class ComboBoxItemList : CollectionBase
@@ -296,21 +290,10 @@ namespace Xceed.Editors
       }
     }
 
-    public int Add( ComboBoxItem item )
-    {
-      return this.List.Add( item );
-    }
-
     // Adds an item holding these values, one per column.
     public int Add( params object[] values )
     {
       return this.List.Add( new ComboBoxItem( values ) );
-    }
-
-    protected override void OnValidate( object value )
-    {
-      if( !( value is ComboBoxItem ) )
-        throw new ArgumentException( "Only ComboBoxItem objects can be added.", "value" );
     }
   }
 
@@ -421,10 +404,9 @@ namespace Xceed.Editors
       return m_visible;
     }
 
-    // Links this column description to the grid column it was read from.
+    // Links this column description to the grid column it was read from; the stand-in keeps no link.
     public void InternalSetColumn( Column column )
     {
-      m_column = column;
     }
 
     private string m_name;
@@ -433,7 +415,6 @@ namespace Xceed.Editors
     private int m_sortIndex;
     private SortDirection m_sortDirection;
     private bool m_visible;
-    private Column m_column;
   }
 
   // The same values as the grid's SortDirection, into which it is cast.
