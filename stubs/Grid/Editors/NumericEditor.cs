@@ -1,8 +1,7 @@
 // Stand-in of the grid runtime library's numeric cell editor and of its numeric text box: a
 // component holding the text box that serves as the template of its cell editors; the grid's
 // plain text box keeps to the template's range. Left out: its own cell editing, and the meaning of
-// the constructor's flag (it is only kept).
-using System.ComponentModel;
+// the constructor's flag (it is ignored).
 using Xceed.Editors;
 
 namespace Xceed.Grid.Editors
@@ -11,7 +10,6 @@ namespace Xceed.Grid.Editors
   {
     public NumericEditor( bool option )
     {
-      m_option = option;
       m_templateControl = new GridNumericTextBox();
     }
 
@@ -23,7 +21,6 @@ namespace Xceed.Grid.Editors
       }
     }
 
-    private bool m_option;
     private GridNumericTextBox m_templateControl;
   }
 
