@@ -41,7 +41,6 @@ namespace Xceed.Grid
     private GradientMap m_gradientMap = new GradientMap();
     private ErrorBehaviors m_errorBehaviors;
     internal VisualGridElement m_capturedElement;
-    private int m_initLevel;
 
     public GridControl()
       : this( typeof( GridControl ), new RowSelectorPane(), new FixedColumnSplitter() )
@@ -344,14 +343,11 @@ namespace Xceed.Grid
 
     public void BeginInit()
     {
-      m_initLevel++;
       m_masterGrid.BeginInit();
     }
 
     public void EndInit()
     {
-      if( m_initLevel > 0 )
-        m_initLevel--;
       m_masterGrid.EndInit();
       this.Invalidate();
     }

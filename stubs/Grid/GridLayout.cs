@@ -38,7 +38,7 @@ namespace Xceed.Grid
       this.LayoutGridBody( m_masterGrid, left, ref y, false );
       this.LayoutRows( m_fixedFooterRows, m_masterGrid, left, ref y );
 
-      m_rowSelectorPane.m_bounds = new Rectangle( 0, 0, m_rowSelectorPane.Visible ? m_rowSelectorPane.Width : 0, y );
+      m_rowSelectorPane.m_bounds = new Rectangle( 0, 0, left, y );
       return m_laidOut;
     }
 
@@ -116,7 +116,11 @@ namespace Xceed.Grid
       if( !row.Visible )
         return;
 
-      int width = Math.Max( this.ColumnsWidth( grid ), 40 );
+      List<Column> columns = this.VisibleColumns( grid );
+      int width = 0;
+      foreach( Column column in columns )
+        width += column.Width;
+      width = Math.Max( width, 40 );
       if( row is GroupByRow )
         width = Math.Max( width, this.ClientSize.Width - left );
       row.m_bounds = new Rectangle( left, y, width, row.Height );
@@ -132,7 +136,7 @@ namespace Xceed.Grid
       if( cellRow != null )
       {
         int x = left;
-        foreach( Column column in this.VisibleColumns( grid ) )
+        foreach( Column column in columns )
         {
           Cell cell = cellRow.Cells[ column ] ?? cellRow.Cells[ column.FieldName ];
           if( cell == null || !cell.Visible )
@@ -158,14 +162,6 @@ namespace Xceed.Grid
 
       columns.Sort( ( a, b ) => a.VisibleIndex.CompareTo( b.VisibleIndex ) );
       return columns;
-    }
-
-    private int ColumnsWidth( DetailGrid grid )
-    {
-      int width = 0;
-      foreach( Column column in this.VisibleColumns( grid ) )
-        width += column.Width;
-      return width;
     }
 
     /// <summary>
