@@ -3,7 +3,6 @@
 // Leaves out: rendering, scripting, history and every event but NavigateError. A URL that names an
 // existing file counts as loaded; any other raises NavigateError, as a browser does for a
 // protocol it cannot load, and a cancelled navigation leaves the location as it was.
-using System;
 using System.IO;
 using System.Windows.Forms;
 
