@@ -26,21 +26,6 @@ namespace Xceed.Grid.Design
       return new ColumnManagerCellEditor( this );
     }
 
-    private GridControlEditor ParentGridEditor
-    {
-      get
-      {
-        Control parentControl = this.GridControl;
-
-        while( parentControl != null && !( parentControl is GridControlEditor ) )
-        {
-          parentControl = parentControl.Parent;
-        }
-
-        return parentControl as GridControlEditor;
-      }
-    }
-
     public void SetSelectionTab( bool deleted )
     {
       m_deleted = deleted;
@@ -53,19 +38,13 @@ namespace Xceed.Grid.Design
     {
       get
       {
-        if( m_deleted )
-          return GridControlEditor.DeletedBitmap;
-
-        return s_tabBitmap;
+        return m_deleted ? GridControlEditor.DeletedBitmap : s_tabBitmap;
       }
     }
 
     protected override void OnMouseEnter( EventArgs e )
     {
       base.OnMouseEnter( e );
-
-      if( this.GridControl == null || this.ParentColumn == null )
-        return;
 
       if( m_selectionTab == null )
       {
@@ -98,10 +77,8 @@ namespace Xceed.Grid.Design
     {
       m_selectionTab.HideWindow( false );
 
-      GridControlEditor editor = this.ParentGridEditor;
-      if( editor == null )
-        return;
-
+      // The designer's own grid is a direct child of its editor.
+      GridControlEditor editor = ( GridControlEditor )this.GridControl.Parent;
       object persistedColumn = editor.GetComponentOfEditor( this.ParentColumn );
       if( persistedColumn != null )
         editor.SelectComponent( persistedColumn, false );
