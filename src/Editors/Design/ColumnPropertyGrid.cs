@@ -102,9 +102,6 @@ namespace Xceed.Editors.Design
       // while the edit is applied.
       ColumnInfo info = m_editedColumn;
 
-      if( ( info == null ) || ( m_gridControl == null ) || ( e.ChangedItem == null ) || ( e.ChangedItem.PropertyDescriptor == null ) )
-        return;
-
       string propertyName = e.ChangedItem.PropertyDescriptor.Name;
       // The grid column still has the name the description was shown with; Mono's property grid
       // gives the new value as the old one.
@@ -140,7 +137,7 @@ namespace Xceed.Editors.Design
           ColumnConverter.ColumnInfoToColumn( info, column );
 
           // A width set by hand is kept only when the combo box does not fit its columns itself.
-          if( ( propertyName == "Width" ) && ( m_winComboBox != null ) )
+          if( propertyName == "Width" )
           {
             m_winComboBox.ColumnWidthAdjustment = ColumnWidthAdjustment.FixedUseAll;
           }
@@ -168,11 +165,7 @@ namespace Xceed.Editors.Design
       ColumnList columns = m_gridControl.Columns;
       DataRowList rows = m_gridControl.DataRows;
 
-      int index = 0;
-      while( ( index < columns.Count ) && ( columns[ index ] != column ) )
-      {
-        index++;
-      }
+      int index = columns.IndexOf( column );
 
       object[] values = new object[ rows.Count ];
       for( int i = 0; i < rows.Count; i++ )
@@ -202,7 +195,7 @@ namespace Xceed.Editors.Design
         }
       }
 
-      if( ( m_winComboBox != null ) && ( m_winComboBox.ValueMember == oldName ) )
+      if( m_winComboBox.ValueMember == oldName )
       {
         m_winComboBox.ValueMember = info.Name;
       }
