@@ -11,14 +11,6 @@ namespace Xceed.Editors.Design
   /// </summary>
   internal class WinTextBoxDesigner : ControlDesigner
   {
-    #region Constructors
-
-    public WinTextBoxDesigner()
-    {
-    }
-
-    #endregion
-
     /// <summary>
     /// A new verb collection is built on every read, so a derived designer can insert its own verbs
     /// into the one it gets. "About..." is always the last verb.
@@ -45,21 +37,9 @@ namespace Xceed.Editors.Design
     protected string CreateComponentName( string baseName, bool trailingNumber )
     {
       IDesignerHost host = ( IDesignerHost )this.GetService( typeof( IDesignerHost ) );
-      string validName = baseName;
-
-      if( ( validName.Length > 0 ) && Char.IsUpper( validName, 0 ) )
-      {
-        validName = validName.Substring( 0, 1 ).ToLower( CultureInfo.InvariantCulture ) + validName.Substring( 1 );
-      }
-
-      string componentName = validName;
-      int i = 0;
-
-      if( trailingNumber )
-      {
-        i = 1;
-        componentName = validName + i.ToString( CultureInfo.InvariantCulture );
-      }
+      string validName = Char.ToLower( baseName[ 0 ], CultureInfo.InvariantCulture ) + baseName.Substring( 1 );
+      int i = trailingNumber ? 1 : 0;
+      string componentName = trailingNumber ? validName + "1" : validName;
 
       while( host.Container.Components[ componentName ] != null )
       {
