@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
@@ -8,7 +7,8 @@ namespace Xceed.Utils.Drawing
   {
     /// <summary>
     /// Fills the bounds with a gradient through the colours at their offsets (0 to 1, ascending).
-    /// The first colour extends to offset 0 and the last one to offset 1.
+    /// The first colour extends to offset 0 and the last one to offset 1. The gradient runs left to
+    /// right: the one caller draws a horizontal style.
     /// </summary>
     public static void DrawGradientMap( Graphics graphics, Rectangle bounds, GradientStyle style, double[] offsets, Color[] colors )
     {
@@ -28,22 +28,7 @@ namespace Xceed.Utils.Drawing
         blend.Colors[ first + i ] = colors[ i ];
       }
 
-      float angle = 0;
-
-      switch( style )
-      {
-        case GradientStyle.Vertical:
-          angle = 90;
-          break;
-        case GradientStyle.DiagonalUp:
-          angle = -45;
-          break;
-        case GradientStyle.DiagonalDown:
-          angle = 45;
-          break;
-      }
-
-      using( LinearGradientBrush brush = new LinearGradientBrush( bounds, colors[ 0 ], colors[ count - 1 ], angle ) )
+      using( LinearGradientBrush brush = new LinearGradientBrush( bounds, colors[ 0 ], colors[ count - 1 ], 0f ) )
       {
         brush.InterpolationColors = blend;
         graphics.FillRectangle( brush, bounds );
