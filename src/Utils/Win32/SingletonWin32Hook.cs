@@ -50,9 +50,6 @@ namespace Xceed.Utils.Win32
 
     public void Unregister( object reference )
     {
-      if( !m_references.Contains( reference ) )
-        return;
-
       m_references.Remove( reference );
 
       if( m_references.Count == 0 )

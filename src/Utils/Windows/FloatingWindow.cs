@@ -26,7 +26,6 @@ namespace Xceed.Utils.Windows
       this.ShowInTaskbar = false;
       this.StartPosition = FormStartPosition.Manual;
       this.ControlBox = false;
-      this.Text = string.Empty;
       this.Opacity = alphaFactor;
       this.Owner = owner;
     }
