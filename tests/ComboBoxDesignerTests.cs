@@ -17,20 +17,10 @@ namespace Tests
 {
   public class ComboBoxDesignerTests
   {
-    private static IEnumerable<Control> All( Control root )
-    {
-      return root.Controls.Cast<Control>().SelectMany( c => new[] { c }.Concat( All( c ) ) );
-    }
-
-    private static T Find<T>( Control root, string name ) where T : Control
-    {
-      return ( T )All( root ).Single( c => c.Name == name );
-    }
-
     // Clicks a dialog's button as a user does: only an enabled one that shows within its parent.
     private static void Click( Control root, string name )
     {
-      Control button = Find<Control>( root, name );
+      Control button = HostTests.Find<Control>( root, name );
       Assert.True( button.Enabled && button.Parent.ClientRectangle.Contains( button.Bounds ), name );
       typeof( Control ).GetMethod( "OnClick", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( button, new object[] { EventArgs.Empty } );
     }
@@ -123,7 +113,7 @@ namespace Tests
         service.ComponentChanged += ( s, e ) => changes.Add( "+" + e.Member.Name + combo.Items.Count );
         SetItems( host, combo, dialog =>
         {
-          GridControl grid = Find<ItemsSelectorGridControl>( dialog, "gridControl1" );
+          GridControl grid = HostTests.Find<ItemsSelectorGridControl>( dialog, "gridControl1" );
           Click( dialog, "btnPlus" );
           foreach( string value in new[] { "a", "b", "c" } )
           {
@@ -134,10 +124,10 @@ namespace Tests
           Select( grid, 1 );
           Click( dialog, "btnMoveUp" );
           Select( grid, 2 );
-          HostTests.WithDialog( () => Click( dialog, "btnDelete" ), message => All( message ).OfType<Button>().First( b => b.Text == "Yes" ).PerformClick() );
+          HostTests.WithDialog( () => Click( dialog, "btnDelete" ), message => HostTests.All( message ).OfType<Button>().First( b => b.Text == "Yes" ).PerformClick() );
           // Typed values are kept without Enter: when the focus moves to OK, and on OK itself.
           Type( grid, grid.DataRows[ 0 ].Cells[ 1 ], "3", false );
-          Find<Control>( dialog, "btnOK" ).Focus();
+          HostTests.Find<Control>( dialog, "btnOK" ).Focus();
           Type( grid, grid.DataRows[ 1 ].Cells[ 1 ], "4", false );
           Click( dialog, "btnOK" );
         } );
@@ -162,11 +152,11 @@ namespace Tests
           host.Selection.SetSelectedComponents( new[] { component } );
           PropertyGrid grid = Application.OpenForms.Cast<Form>().SelectMany( f => f.Controls.OfType<PropertyGrid>() ).Last();
           grid.SelectedGridItem = Item( grid, "Items" );
-          Assert.NotNull( HostTests.WithDialog( All( grid ).OfType<Button>().Single( b => b.Visible ).PerformClick, dialog =>
+          Assert.NotNull( HostTests.WithDialog( HostTests.All( grid ).OfType<Button>().Single( b => b.Visible ).PerformClick, dialog =>
           {
             HostTests.WithDialog( () => Click( dialog, "btnMinus" ), removal =>
             {
-              Find<CheckedListBox>( removal, "checkedListBoxColumns" ).SetItemChecked( 0, true );
+              HostTests.Find<CheckedListBox>( removal, "checkedListBoxColumns" ).SetItemChecked( 0, true );
               Click( removal, "btnOK" );
             } );
             Click( dialog, ( component == combo ) ? "btnCancel" : "btnOK" );
@@ -186,8 +176,8 @@ namespace Tests
         WinComboBox combo = ( WinComboBox )host.Add( typeof( WinComboBox ) );
         SetItems( host, combo, dialog =>
         {
-          GridControl grid = Find<ItemsSelectorGridControl>( dialog, "gridControl1" );
-          PropertyGrid properties = Find<ColumnPropertyGrid>( dialog, "columnPropertyGrid1" );
+          GridControl grid = HostTests.Find<ItemsSelectorGridControl>( dialog, "gridControl1" );
+          PropertyGrid properties = HostTests.Find<ColumnPropertyGrid>( dialog, "columnPropertyGrid1" );
           Click( dialog, "btnAddItem" );
           Click( dialog, "btnAddItem" );
           grid.DataRows[ 0 ].Cells[ 0 ].Value = "7";
@@ -218,7 +208,7 @@ namespace Tests
         {
           HostTests.WithDialog( () => Click( dialog, "btnPlus" ), selector =>
           {
-            ListBox fields = Find<ListBox>( selector, "listBoxFields" );
+            ListBox fields = HostTests.Find<ListBox>( selector, "listBoxFields" );
             Assert.Equal( "Name,Price", string.Join( ",", fields.Items.Cast<object>() ) );
             fields.SelectedIndex = 1;
             Click( selector, "btnOK" );

@@ -12,13 +12,6 @@ namespace Tests
 {
   public class DetailDesignerTests
   {
-    private static GridControl AddGrid( DesignHost host )
-    {
-      GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-      HostTests.Settle();
-      return grid;
-    }
-
     /// <summary>
     /// "Add row..." on the detail grid, choosing an item of the menu it shows. Mono's menu runs its
     /// own loop, where only posted calls run: the item is clicked there, after the menu is closed
@@ -41,7 +34,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = AddGrid( host );
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add detail grid" );
         DetailGrid detailGrid = grid.DetailGridTemplates.Single();
         Assert.IsType<DetailGridDesigner>( host.Host.GetDesigner( detailGrid ) );
@@ -81,7 +74,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = AddGrid( host );
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add data row style" );
         VisualGridElementStyle[] styles = grid.DataRowTemplateStyles.ToArray();
         HostTests.Invoke( host, styles[ 1 ], "Insert data row style" );
@@ -105,7 +98,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = AddGrid( host );
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         ( ( GridControlEditor )AllEditors.Editors[ grid ] ).AddRow( typeof( ValueRow ), false, false );
         ValueCell cell = ( ValueCell )( ( ValueRow )grid.FooterRows.Single() ).Cells[ 0 ];

@@ -75,12 +75,7 @@ namespace Tests
 
     private static void Press( Form form, string text )
     {
-      Click( All( form ).Single( c => c.Text == text ) );
-    }
-
-    private static IEnumerable<Control> All( Control parent )
-    {
-      return parent.Controls.Cast<Control>().SelectMany( c => new[] { c }.Concat( All( c ) ) );
+      Click( HostTests.All( form ).Single( c => c.Text == text ) );
     }
 
     // The context .NET's grid gives for several selected objects (Mono's gives the first one).
@@ -116,9 +111,9 @@ namespace Tests
 
         HostTests.WithDialog( () => Edit( host ), form =>
         {
-          GridControl rows = All( form ).OfType<GridControl>().Single();
+          GridControl rows = HostTests.All( form ).OfType<GridControl>().Single();
           shown = string.Join( ";", rows.GetSortedDataRows( true ).Select( r => r.Cells[ "Offset" ].Value + " " + r.Cells[ "Alpha" ].Value + " " + r.Cells[ "Color" ].BackColor.Name ) );
-          Control preview = All( form ).OfType<GroupBox>().Single();
+          Control preview = HostTests.All( form ).OfType<GroupBox>().Single();
           Bitmap bitmap = new Bitmap( preview.Width, preview.Height );
           preview.DrawToBitmap( bitmap, preview.ClientRectangle );
           right = bitmap.GetPixel( preview.Width - 7, 35 );
@@ -129,7 +124,7 @@ namespace Tests
           added.Cells[ "Alpha" ].Value = 64;
           HostTests.WithDialog( () => Click( added.Cells[ "Color" ] ), colors =>
           {
-            Control swatch = All( colors ).Last( c => c.GetType().Name == "SmallColorControl" );
+            Control swatch = HostTests.All( colors ).Last( c => c.GetType().Name == "SmallColorControl" );
             picked = ( Color )swatch.GetType().GetProperty( "InternalColor" ).GetValue( swatch );
             Click( swatch );
             Press( colors, "OK" );
@@ -159,7 +154,7 @@ namespace Tests
 
         Edit( host, () =>
         {
-          CheckedListBox list = Application.OpenForms.Cast<Form>().SelectMany( All ).OfType<ErrorBehaviorsSelector>().Single().Controls.OfType<CheckedListBox>().Single();
+          CheckedListBox list = Application.OpenForms.Cast<Form>().SelectMany( HostTests.All ).OfType<ErrorBehaviorsSelector>().Single().Controls.OfType<CheckedListBox>().Single();
           shown = string.Join( ",", list.Items.Cast<string>().Select( ( name, i ) => name + ( list.GetItemChecked( i ) ? "+" : "-" ) ) );
           list.SetItemChecked( 1, true );
           list.SetItemChecked( 2, false );
@@ -175,8 +170,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add group" );

@@ -11,13 +11,10 @@ namespace Tests
     [Fact]
     public void VerbChosenFromTheMenuAddsAColumnThatThePropertyGridShows()
     {
-      DesignHost host = new DesignHost();
-      Form window = Program.CreateMainForm( host );
-      try
+      using( DesignHost host = HostTests.Open() )
       {
-        window.Show();
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        Form window = ( ( Control )host.Surface.View ).FindForm();
+        GridControl grid = HostTests.AddGrid( host );
         ToolStripMenuItem verbs = ( ToolStripMenuItem )window.Controls.OfType<MenuStrip>().Single().Items[ 0 ];
 
         verbs.ShowDropDown();
@@ -26,11 +23,6 @@ namespace Tests
 
         Column column = grid.Columns.Cast<Column>().Single();
         Assert.Equal( new object[] { column }, window.Controls.OfType<PropertyGrid>().Single().SelectedObjects );
-      }
-      finally
-      {
-        host.Dispose();
-        window.Dispose();
       }
     }
   }

@@ -23,8 +23,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
 
         Assert.IsType<GridControlDesigner>( host.Host.GetDesigner( grid ) );
         Assert.Equal( new[] { typeof( GroupByRow ), typeof( ColumnManagerRow ) }, grid.FixedHeaderRows.Cast<Row>().Select( r => r.GetType() ) );
@@ -44,8 +43,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
 
@@ -61,8 +59,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add group" );
         HostTests.Invoke( host, grid, "Add data row style" );
@@ -85,8 +82,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         AddRowContextMenu menu = ( AddRowContextMenu )typeof( GridControlDesigner ).GetField( "m_addRowMenu", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( host.Host.GetDesigner( grid ) );
         Assert.Equal( 7, menu.MenuItems.Count );
         foreach( MenuItem item in menu.MenuItems )
@@ -109,8 +105,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         bool assistantShown = EditorOf( grid ).GridAssistant.Visible;
         bool sectionsShown = EditorOf( grid ).EmptySectionsVisible;
         HostTests.Invoke( host, grid, ( assistantShown ? "Hide" : "Show" ) + " Grid Assistant" );
@@ -118,8 +113,7 @@ namespace Tests
         Assert.Contains( ( assistantShown ? "Show" : "Hide" ) + " Grid Assistant", HostTests.VerbTexts( host, grid ) );
         Assert.Contains( ( sectionsShown ? "Show" : "Hide" ) + " empty sections", HostTests.VerbTexts( host, grid ) );
 
-        GridControl next = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl next = HostTests.AddGrid( host );
         Assert.Equal( !assistantShown, EditorOf( next ).GridAssistant.Visible );
         Assert.Equal( !sectionsShown, EditorOf( next ).EmptySectionsVisible );
 
@@ -133,8 +127,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         Assert.DoesNotContain( "Restore DataRowTemplate component", HostTests.VerbTexts( host, grid ) );
         host.Host.DestroyComponent( grid.DataRowTemplate );
         HostTests.Settle();
@@ -151,8 +144,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         Form shown = HostTests.WithDialog( () => HostTests.Invoke( host, grid, "About..." ), form => { } );
         Assert.IsType<AboutBox>( shown );
       }
@@ -163,8 +155,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-        HostTests.Settle();
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add column (unbound)" );
         HostTests.Invoke( host, grid, "Add group" );

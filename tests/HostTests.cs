@@ -1,14 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Linq;
 using System.Windows.Forms;
 using Example;
+using Xceed.Grid;
 
 namespace Tests
 {
   /// <summary>
-  /// What the tests share: the example host, a verb invoked by its text, and a modal dialog closed
-  /// from a timer.
+  /// What the tests share: the example host, a grid added to it, a verb invoked by its text, a
+  /// dialog's controls, and a modal dialog closed from a timer.
   /// </summary>
   internal static class HostTests
   {
@@ -23,6 +25,16 @@ namespace Tests
       host.Surface.Disposed += delegate { window.Dispose(); };
       Settle();
       return host;
+    }
+
+    /// <summary>
+    /// Adds a grid to the host's form and lets its designer finish its idle work.
+    /// </summary>
+    public static GridControl AddGrid( DesignHost host )
+    {
+      GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
+      Settle();
+      return grid;
     }
 
     /// <summary>
@@ -54,6 +66,16 @@ namespace Tests
     public static string[] VerbTexts( DesignHost host, object component )
     {
       return host.VerbsOf( component ).Cast<DesignerVerb>().Select( v => v.Text ).ToArray();
+    }
+
+    public static IEnumerable<Control> All( Control root )
+    {
+      return root.Controls.Cast<Control>().SelectMany( c => new[] { c }.Concat( All( c ) ) );
+    }
+
+    public static T Find<T>( Control root, string name ) where T : Control
+    {
+      return ( T )All( root ).Single( c => c.Name == name );
     }
 
     /// <summary>

@@ -35,8 +35,7 @@ namespace Tests
 
     private static GridControlEditor Open( DesignHost host, int columns )
     {
-      GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-      HostTests.Settle();
+      GridControl grid = HostTests.AddGrid( host );
       for( int i = 0; i < columns; i++ )
         HostTests.Invoke( host, grid, "Add column (unbound)" );
       return ( GridControlEditor )AllEditors.Editors[ grid ];

@@ -15,18 +15,6 @@ namespace Tests
 {
   public class StyleSheetTests
   {
-    private static T Find<T>( Form dialog, string name ) where T : Control
-    {
-      return ( T )dialog.Controls.Find( name, true ).Single();
-    }
-
-    private static GridControl AddGrid( DesignHost host )
-    {
-      GridControl grid = ( GridControl )host.Add( typeof( GridControl ) );
-      HostTests.Settle();
-      return grid;
-    }
-
     private static void ShowStyles( DesignHost host, GridControl grid, System.Action<Form> onShown )
     {
       HostTests.WithDialog( () => HostTests.Invoke( host, grid, "Apply style sheet..." ), onShown );
@@ -46,7 +34,7 @@ namespace Tests
         message = ( string )box.GetType().GetField( "msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( box );
         box.Close();
       };
-      HostTests.WithDialog( () => Find<Button>( dialog, "BrowseBtn" ).PerformClick(), files =>
+      HostTests.WithDialog( () => HostTests.Find<Button>( dialog, "BrowseBtn" ).PerformClick(), files =>
       {
         files.Controls.OfType<ComboBox>().Single( c => c.DropDownStyle == ComboBoxStyle.DropDown ).Text = file;
         timer.Start();
@@ -61,7 +49,7 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = AddGrid( host );
+        GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add detail grid" );
         DetailGrid detailGrid = grid.DetailGridTemplates.Single();
         List<string> transactions = new List<string>();
@@ -69,21 +57,21 @@ namespace Tests
 
         ShowStyles( host, grid, dialog =>
         {
-          ListBox list = Find<ListBox>( dialog, "StyleListBox" );
+          ListBox list = HostTests.Find<ListBox>( dialog, "StyleListBox" );
           Assert.Equal( new[] { "Default", "Ocean", "Forest", "Autumn" }, list.Items.Cast<object>().Select( i => i.ToString() ) );
           Assert.Equal( "Default", list.SelectedItem.ToString() );
-          GridControl sample = Find<Panel>( dialog, "MainPanel" ).Controls.OfType<GridControl>().Single();
+          GridControl sample = HostTests.Find<Panel>( dialog, "MainPanel" ).Controls.OfType<GridControl>().Single();
           Assert.False( sample.Columns[ "Country" ].Visible );
           Assert.Equal( SortDirection.Descending, sample.Columns[ "Population" ].SortDirection );
           DetailGrid cities = sample.DataRows[ 0 ].DetailGrids.Single();
           Assert.Equal( 5, cities.DataRows.Count );
 
-          Find<ComboBox>( dialog, "UIStyleComboBox" ).SelectedIndex = 1;
+          HostTests.Find<ComboBox>( dialog, "UIStyleComboBox" ).SelectedIndex = 1;
           Assert.Equal( UIStyle.WindowsXP, sample.UIStyle );
           list.SelectedIndex = 1;
           Assert.Equal( Color.AliceBlue.ToArgb(), sample.BackColor.ToArgb() );
           Assert.Equal( 2, cities.DataRowTemplateStyles.Count );
-          Find<Button>( dialog, "OkBtn" ).PerformClick();
+          HostTests.Find<Button>( dialog, "OkBtn" ).PerformClick();
         } );
 
         Assert.Equal( new[] { "Apply style sheet" }, transactions );
@@ -103,17 +91,17 @@ namespace Tests
 
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = AddGrid( host );
+        GridControl grid = HostTests.AddGrid( host );
         ShowStyles( host, grid, dialog =>
         {
-          ListBox list = Find<ListBox>( dialog, "StyleListBox" );
+          ListBox list = HostTests.Find<ListBox>( dialog, "StyleListBox" );
           Assert.Null( Browse( dialog, sheetFile ) );
           Assert.Null( Browse( dialog, sheetFile ) );
           Assert.Equal( 5, list.Items.Count );
           Assert.Equal( "FILE: forest.xml", list.SelectedItem.ToString() );
           Assert.StartsWith( "Could not load selected XML Style Sheet", Browse( dialog, otherFile ) );
           Assert.Equal( 5, list.Items.Count );
-          Find<Button>( dialog, "OkBtn" ).PerformClick();
+          HostTests.Find<Button>( dialog, "OkBtn" ).PerformClick();
         } );
 
         Assert.Equal( Color.Honeydew.ToArgb(), grid.BackColor.ToArgb() );
@@ -125,13 +113,13 @@ namespace Tests
     {
       using( DesignHost host = HostTests.Open() )
       {
-        GridControl grid = AddGrid( host );
+        GridControl grid = HostTests.AddGrid( host );
         Color backColor = grid.BackColor;
         ShowStyles( host, grid, dialog =>
         {
-          Find<ListBox>( dialog, "StyleListBox" ).SelectedIndex = 1;
+          HostTests.Find<ListBox>( dialog, "StyleListBox" ).SelectedIndex = 1;
           dialog.Bounds = new Rectangle( 20, 30, 500, 340 );
-          Find<Button>( dialog, "CancelBtn" ).PerformClick();
+          HostTests.Find<Button>( dialog, "CancelBtn" ).PerformClick();
         } );
         using( RegistryKey key = Registry.CurrentUser.OpenSubKey( GridControlDesigner.RegistryDesignerPath ) )
           Assert.Equal( "20,30,500,340", key.GetValue( "StyleEditorBounds" ) );
