@@ -1,6 +1,7 @@
 // Does the forms designer host's part: a design surface whose root is a form, components added
 // the way a toolbox adds them, and the services that the designers ask for.
 using System;
+using System.CodeDom.Compiler;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
@@ -208,16 +209,7 @@ namespace Example
 
       public bool IsValidName( string name )
       {
-        if( string.IsNullOrEmpty( name ) || !( char.IsLetter( name[ 0 ] ) || name[ 0 ] == '_' ) )
-          return false;
-
-        foreach( char c in name )
-        {
-          if( !char.IsLetterOrDigit( c ) && c != '_' )
-            return false;
-        }
-
-        return true;
+        return CodeGenerator.IsValidLanguageIndependentIdentifier( name );
       }
 
       public void ValidateName( string name )

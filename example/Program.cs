@@ -116,7 +116,7 @@ namespace Example
     /// <summary>
     /// Gives the property grid the host's services, as a designer's property window has them.
     /// </summary>
-    private class PropertyGridSite : System.ComponentModel.ISite
+    private class PropertyGridSite : ISite
     {
       private readonly DesignHost m_host;
 
@@ -125,8 +125,8 @@ namespace Example
         m_host = host;
       }
 
-      public System.ComponentModel.IComponent Component { get { return null; } }
-      public System.ComponentModel.IContainer Container { get { return null; } }
+      public IComponent Component { get { return null; } }
+      public IContainer Container { get { return null; } }
       public bool DesignMode { get { return false; } }
       public string Name { get; set; }
 
