@@ -187,6 +187,15 @@ namespace Tests
           Assert.NotNull( HostTests.WithDialog( () => Set( properties, "Name", "Column1" ), message => { } ) );
           grid.CurrentColumn = grid.Columns[ 0 ];
           Set( properties, "Name", "Code" );
+          // The removed current column's properties give way to those of the column now at its place.
+          Click( dialog, "btnPlus" );
+          HostTests.WithDialog( () => Click( dialog, "btnMinus" ), removal =>
+          {
+            CheckedListBox list = HostTests.Find<CheckedListBox>( removal, "checkedListBoxColumns" );
+            list.SetItemChecked( list.Items.Count - 1, true );
+            Click( removal, "btnOK" );
+          } );
+          Assert.Equal( "Column2", ( ( ColumnPropertyGrid )properties ).EditedColumn.Name );
           Click( dialog, "btnOK" );
         } );
 

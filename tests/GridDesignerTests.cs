@@ -167,6 +167,8 @@ namespace Tests
         TypeDescriptor.GetProperties( grid.Columns[ 0 ] )[ "Title" ].SetValue( grid.Columns[ 0 ], "Renamed" );
         HostTests.Invoke( host, grid, "Add data row style" );
         TypeDescriptor.GetProperties( grid.DataRowTemplateStyles[ 0 ] )[ "BackColor" ].SetValue( grid.DataRowTemplateStyles[ 0 ], System.Drawing.Color.Gold );
+        TypeDescriptor.GetProperties( grid.DataRowTemplateStyles[ 0 ] )[ "ForeColor" ].SetValue( grid.DataRowTemplateStyles[ 0 ], System.Drawing.Color.DarkRed );
+        TypeDescriptor.GetProperties( grid.DataRowTemplateStyles[ 0 ] )[ "Font" ].SetValue( grid.DataRowTemplateStyles[ 0 ], new System.Drawing.Font( "Arial", 11, System.Drawing.FontStyle.Bold ) );
         HostTests.Settle();
 
         GridControl ideGrid = EditorOf( grid ).IDEGridControl;
@@ -176,6 +178,8 @@ namespace Tests
         Assert.Equal( "column2", ideGrid.GroupTemplates[ 0 ].GroupBy );
         Assert.Equal( "Renamed", ideGrid.Columns[ 0 ].Title );
         Assert.Equal( System.Drawing.Color.Gold, ideGrid.DataRows[ 0 ].BackColor );
+        Assert.Equal( System.Drawing.Color.DarkRed, ideGrid.DataRows[ 0 ].ForeColor );
+        Assert.True( ideGrid.DataRows[ 0 ].Font.Bold );
 
         // A new field name or data type reloads the designers through the host's loader service.
         TypeDescriptor.GetProperties( grid.Columns[ 0 ] )[ "FieldName" ].SetValue( grid.Columns[ 0 ], "Amount" );
@@ -184,6 +188,7 @@ namespace Tests
         ideGrid = EditorOf( grid ).IDEGridControl;
         Assert.Equal( typeof( double ), ideGrid.Columns[ "Amount" ].DataType );
         Assert.Equal( "Amount", ideGrid.GroupTemplates[ 0 ].GroupBy );
+        Assert.Equal( System.Drawing.Color.DarkRed, ideGrid.DataRows[ 0 ].ForeColor );
       }
     }
   }

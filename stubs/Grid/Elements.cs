@@ -131,6 +131,16 @@ namespace Xceed.Grid
       set { m_foreColor = value; }
     }
 
+    public void ResetForeColor()
+    {
+      this.ForeColor = Color.Empty;
+    }
+
+    private bool ShouldSerializeForeColor()
+    {
+      return !m_foreColor.IsEmpty;
+    }
+
     [ApplyToDesigner( true )]
     public Font Font
     {
@@ -148,6 +158,16 @@ namespace Xceed.Grid
         return ( this.GridControl != null ) ? this.GridControl.Font : Control.DefaultFont;
       }
       set { m_font = value; }
+    }
+
+    public void ResetFont()
+    {
+      this.Font = null;
+    }
+
+    private bool ShouldSerializeFont()
+    {
+      return m_font != null;
     }
 
     [ApplyToDesigner( true )]

@@ -332,6 +332,10 @@ namespace Xceed.Grid
         column.m_parentGrid = null;
 
       this.Renumber( null, -1 );
+      // The current column moves off a removed column, to the one now at its place or to none.
+      if( m_gridControl != null && m_gridControl.CurrentColumn == column )
+        m_gridControl.CurrentColumn = m_columns.GetColumnAtVisibleIndex( Math.Min( column.m_visibleIndex, m_columns.Count - 1 ) );
+
       this.Invalidate();
     }
 
