@@ -78,11 +78,14 @@ namespace Example
         if( property == null || context == null || property.PropertyType != typeof( string ) || !( e.ChangedItem.Value is string ) )
           return;
 
-        // Each selected object's text is converted through a context for that object.
-        foreach( object owner in ( context.Instance == propertyGrid.SelectedObject ) ? propertyGrid.SelectedObjects : new object[] { context.Instance } )
+        // The text is converted once, through a context whose Instance is the selected object, or
+        // the array of them when several are selected, and the value is written to each.
+        object[] owners = ( context.Instance == propertyGrid.SelectedObject ) ? propertyGrid.SelectedObjects : new object[] { context.Instance };
+        object text = e.ChangedItem.Value;
+        object value = property.Converter.ConvertFrom( new OwnerContext( context, ( owners.Length == 1 ) ? owners[ 0 ] : owners ), CultureInfo.CurrentCulture, text );
+        if( !object.Equals( value, text ) )
         {
-          object value = property.Converter.ConvertFrom( new OwnerContext( context, owner ), CultureInfo.CurrentCulture, e.ChangedItem.Value );
-          if( !object.Equals( value, e.ChangedItem.Value ) )
+          foreach( object owner in owners )
             property.SetValue( owner, value );
         }
         propertyGrid.Refresh();
@@ -92,7 +95,7 @@ namespace Example
     }
 
     /// <summary>
-    /// The property grid's context for one of the selected objects.
+    /// The property grid's context for the selected object, or the array of selected objects.
     /// </summary>
     private class OwnerContext : ITypeDescriptorContext
     {

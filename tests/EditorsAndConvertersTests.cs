@@ -193,10 +193,14 @@ namespace Tests
         Assert.Equal( new[] { "(none)", "Alpha", "zeta" }, fields );
         Assert.Equal( new[] { "", "(none)" }, new[] { group.GroupBy, Shown( Item( host, group, "GroupBy" ) ) } );
 
-        // Several columns selected: each one's name becomes the code for its own data type.
+        // Several columns selected: a name becomes its code for all of them when they share one
+        // data type; with mixed data types, the text is stored as typed.
+        grid.Columns[ 1 ].DataType = typeof( DateTime );
+        Pick( Item( host, new object[] { grid.Columns[ 1 ], column }, "FormatSpecifier" ), "Short date" );
+        Assert.Equal( new[] { "d", "d" }, new[] { grid.Columns[ 1 ].FormatSpecifier, column.FormatSpecifier } );
         grid.Columns[ 1 ].DataType = typeof( double );
         Pick( Item( host, new object[] { grid.Columns[ 1 ], column }, "FormatSpecifier" ), "Scientific" );
-        Assert.Equal( new[] { "e", "Scientific" }, new[] { grid.Columns[ 1 ].FormatSpecifier, column.FormatSpecifier } );
+        Assert.Equal( new[] { "Scientific", "Scientific" }, new[] { grid.Columns[ 1 ].FormatSpecifier, column.FormatSpecifier } );
       }
     }
 
