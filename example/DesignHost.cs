@@ -82,7 +82,7 @@ namespace Example
       Control control = component as Control;
       if( control != null )
       {
-        UnhookChildControls( control );
+        this.HookChildControls( control, component );
         int top = 8;
         foreach( Control other in this.RootForm.Controls )
           top = Math.Max( top, other.Bottom + 8 );
@@ -105,19 +105,55 @@ namespace Example
     }
 
     /// <summary>
+    /// Does the forms designer's part for the controls inside a component's control: a mouse
+    /// button that the component's designer does not leave to the control (its GetHitTest) selects
+    /// that component, or the child itself when it is a component (a combo box's drop-down button).
     /// Mono's ControlDesigner.HookChildControls routes the messages of a designer's child controls
     /// to the designer, whose DefWndProc then hands them to the designer's own control, not to the
-    /// child: the child is never sized nor painted. Each such child (not a component, which has its
-    /// own designer) gets its own window target back.
+    /// child: the child is never sized nor painted. Such a child (not a component, which has its
+    /// own designer) gets its own window target back for every other message.
     /// </summary>
-    private static void UnhookChildControls( Control parent )
+    private void HookChildControls( Control parent, IComponent owner )
     {
       foreach( Control child in parent.Controls )
       {
-        PropertyInfo oldTarget = child.WindowTarget.GetType().GetProperty( "OldWindowTarget" );
-        if( child.Site == null && oldTarget != null && child.WindowTarget.GetType().Name == "WndProcRouter" )
-          child.WindowTarget = ( IWindowTarget )oldTarget.GetValue( child.WindowTarget, null );
-        UnhookChildControls( child );
+        IWindowTarget target = child.WindowTarget;
+        PropertyInfo oldTarget = target.GetType().GetProperty( "OldWindowTarget" );
+        if( child.Site == null && oldTarget != null && target.GetType().Name == "WndProcRouter" )
+          target = ( IWindowTarget )oldTarget.GetValue( target, null );
+        IComponent childOwner = child.Site != null ? child : owner;
+        child.WindowTarget = new ChildTarget( this, childOwner, target );
+        this.HookChildControls( child, childOwner );
+      }
+    }
+
+    private class ChildTarget : IWindowTarget
+    {
+      private static readonly MethodInfo GetHitTest = typeof( ControlDesigner ).GetMethod( "GetHitTest", BindingFlags.Instance | BindingFlags.NonPublic );
+      private readonly DesignHost m_host;
+      private readonly IComponent m_owner;
+      private readonly IWindowTarget m_target;
+
+      public ChildTarget( DesignHost host, IComponent owner, IWindowTarget target )
+      {
+        m_host = host;
+        m_owner = owner;
+        m_target = target;
+      }
+
+      public void OnHandleChange( IntPtr newHandle )
+      {
+        m_target.OnHandleChange( newHandle );
+      }
+
+      public void OnMessage( ref Message m )
+      {
+        // WM_LBUTTONDOWN to WM_MBUTTONDBLCLK; the designer's hit test takes screen coordinates.
+        ControlDesigner designer = m_host.Host.GetDesigner( m_owner ) as ControlDesigner;
+        if( m.Msg < 0x201 || m.Msg > 0x209 || designer == null || ( bool )GetHitTest.Invoke( designer, new object[] { Control.MousePosition } ) )
+          m_target.OnMessage( ref m );
+        else if( m.Msg == 0x201 || m.Msg == 0x204 )
+          m_host.Selection.SetSelectedComponents( new object[] { m_owner } );
       }
     }
 
