@@ -149,8 +149,7 @@ namespace Example
       public void OnMessage( ref Message m )
       {
         // WM_LBUTTONDOWN to WM_MBUTTONDBLCLK; the designer's hit test takes screen coordinates.
-        ControlDesigner designer = m_host.Host.GetDesigner( m_owner ) as ControlDesigner;
-        if( m.Msg < 0x201 || m.Msg > 0x209 || designer == null || ( bool )GetHitTest.Invoke( designer, new object[] { Control.MousePosition } ) )
+        if( m.Msg < 0x201 || m.Msg > 0x209 || ( bool )GetHitTest.Invoke( m_host.Host.GetDesigner( m_owner ), new object[] { Control.MousePosition } ) )
           m_target.OnMessage( ref m );
         else if( m.Msg == 0x201 || m.Msg == 0x204 )
           m_host.Selection.SetSelectedComponents( new object[] { m_owner } );
