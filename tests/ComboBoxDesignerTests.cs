@@ -196,6 +196,10 @@ namespace Tests
             Click( removal, "btnOK" );
           } );
           Assert.Equal( "Column2", ( ( ColumnPropertyGrid )properties ).EditedColumn.Name );
+          // With no column edited, a column is still resized and sorted.
+          grid.CurrentColumn = null;
+          grid.Columns[ 1 ].Width = 50;
+          grid.Columns[ 1 ].SortDirection = SortDirection.Ascending;
           Click( dialog, "btnOK" );
         } );
 

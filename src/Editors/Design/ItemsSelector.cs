@@ -510,6 +510,7 @@ namespace Xceed.Editors.Design
         }
       }
 
+      inclus.Dispose();
       UpdateActions();
     }
 
@@ -722,12 +723,14 @@ namespace Xceed.Editors.Design
         foreach( DataRow dr in this.gridControl1.GetSortedDataRows( true ) )
         {
           // The array is sized by the total column count, and the loop below fills one slot per
-          // visible index.
+          // visible index; a slot with no visible column stays null, as its ColumnInfo is blank.
           object[] values = new object[ cols.Count ];
 
           for( i = 0; i < count; i++ )
           {
-            values[ i ] = dr.Cells[ cols.GetColumnAtVisibleIndex( i ).FieldName ].Value;
+            c = cols.GetColumnAtVisibleIndex( i );
+            if( c != null )
+              values[ i ] = dr.Cells[ c.FieldName ].Value;
           }
 
           // When there are no columns, no items are written, so a grid with rows but no columns
@@ -862,6 +865,8 @@ namespace Xceed.Editors.Design
             this.AddColumn( new ColumnInfo( pd.DisplayName, pd.PropertyType ) );
           }
         }
+
+        selector.Dispose();
       }
     }
 
@@ -982,7 +987,7 @@ namespace Xceed.Editors.Design
           break;
       }
 
-      if( column != null )
+      if( column != null && column.Title == title )
       {
         // The ColumnInfo is linked to the grid column, so edits made in the property grid can
         // reach the column itself.
@@ -1001,9 +1006,9 @@ namespace Xceed.Editors.Design
       Column column = sender as Column;
       if( column != null )
       {
-        // This assumes EditedColumn is set. The sort direction is copied only when the change
-        // concerns the column being edited, and only when the values differ.
-        if( columnPropertyGrid1.EditedColumn.Name == column.Title && columnPropertyGrid1.EditedColumn.SortDirection != column.SortDirection )
+        // The sort direction is copied only when a column is being edited, the change concerns
+        // it, and the values differ.
+        if( columnPropertyGrid1.EditedColumn != null && columnPropertyGrid1.EditedColumn.Name == column.Title && columnPropertyGrid1.EditedColumn.SortDirection != column.SortDirection )
         {
           columnPropertyGrid1.EditedColumn.SortDirection = column.SortDirection;
         }
@@ -1021,9 +1026,9 @@ namespace Xceed.Editors.Design
       Column column = sender as Column;
       if( column != null )
       {
-        // The width is copied only when the change concerns the column being edited, and only when
-        // the values differ.
-        if( columnPropertyGrid1.EditedColumn.Name == column.Title && columnPropertyGrid1.EditedColumn.Width != column.Width )
+        // The width is copied only when a column is being edited, the change concerns it, and the
+        // values differ.
+        if( columnPropertyGrid1.EditedColumn != null && columnPropertyGrid1.EditedColumn.Name == column.Title && columnPropertyGrid1.EditedColumn.Width != column.Width )
         {
           columnPropertyGrid1.EditedColumn.Width = column.Width;
         }

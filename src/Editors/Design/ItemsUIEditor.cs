@@ -82,6 +82,8 @@ namespace Xceed.Editors.Design
           m_changeService.OnComponentChanged( comboBox, member, null, null );
           m_changeService.OnComponentChanged( comboBox, itemsMember, null, null );
         }
+
+        ItemsSelector.Dispose();
       }
 
       // The combo box's items are returned even after a cancel, so the property keeps its current

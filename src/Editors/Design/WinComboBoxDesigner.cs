@@ -122,6 +122,8 @@ namespace Xceed.Editors.Design
           m_changeService.OnComponentChanged( winComboBox, member, null, null );
           m_changeService.OnComponentChanged( winComboBox, itemsMember, null, null );
         }
+
+        ItemsSelector.Dispose();
       }
     }
 
