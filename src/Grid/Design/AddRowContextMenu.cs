@@ -85,15 +85,18 @@ namespace Xceed.Grid.Design
       if( ( e.State & DrawItemState.Selected ) == DrawItemState.Selected )
       {
         Color color = XceedColor.Merge( SystemColors.Highlight, 0.3f, SystemColors.Window );
-        e.Graphics.FillRectangle( new SolidBrush( color ), bounds );
+        using( SolidBrush brush = new SolidBrush( color ) )
+          e.Graphics.FillRectangle( brush, bounds );
         e.Graphics.DrawRectangle( SystemPens.Highlight, bounds );
       }
       else
       {
         Color leftColor = XceedColor.Merge( SystemColors.Control, 0.84f, SystemColors.Window );
         Color rightColor = XceedColor.Merge( SystemColors.ControlLightLight, 0.7f, SystemColors.ControlLight );
-        e.Graphics.FillRectangle( new SolidBrush( leftColor ), leftSide );
-        e.Graphics.FillRectangle( new SolidBrush( rightColor ), rightSide );
+        using( SolidBrush brush = new SolidBrush( leftColor ) )
+          e.Graphics.FillRectangle( brush, leftSide );
+        using( SolidBrush brush = new SolidBrush( rightColor ) )
+          e.Graphics.FillRectangle( brush, rightSide );
       }
 
       // Used to centre the text vertically: a 22 px row with 15 px text starts the text 3 px below
@@ -109,6 +112,7 @@ namespace Xceed.Grid.Design
         rightSide.Left + MenuTextOffsetWidth,
         rightSide.Top + ( rightSide.Height - textSize.Height ) / 2,
         sF);
+      sF.Dispose();
 
       if( m_menuImages[e.Index] != null )
       {

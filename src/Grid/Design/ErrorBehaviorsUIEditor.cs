@@ -32,6 +32,7 @@ namespace Xceed.Grid.Design
 					// The value is read back after the drop-down closes, so the flags checked at
 					// that moment are kept.
 					value = selector.ErrorBehaviors;
+					selector.Dispose();
 				}
 			}
 

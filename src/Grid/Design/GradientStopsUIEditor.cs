@@ -57,6 +57,8 @@ namespace Xceed.Grid.Design
 					IComponentService.OnComponentChanged( gradientMap, gradientStopsMemberDescriptor, null, null );
 
 				}
+
+				gradientStopListSelector.Dispose();
 			}
 
 			// The same list instance is returned, now changed in place.
