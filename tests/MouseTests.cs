@@ -124,6 +124,9 @@ namespace Tests
         GroupByCell[] cells = groupByRow.GetCells();
         Drag( ide, Mid( cells[ 0 ] ), new Point( cells[ 1 ].Bounds.Right - 2, 2 ) );
         Assert.Equal( new[] { "column2", "column1" }, grid.GroupTemplates.Select( g => g.GroupBy ) );
+        // A group dropped onto its own place stays there.
+        editor.MoveGroup( grid.RowSelectorPane.ParentGrid, 0, 0 );
+        Assert.Equal( new[] { "column2", "column1" }, grid.GroupTemplates.Select( g => g.GroupBy ) );
 
         Drag( ide, Mid( ide.FixedHeaderRows[ 0 ].RowSelector ), new Point( 2, ide.FixedHeaderRows[ 1 ].Bounds.Bottom - 2 ) );
         Assert.Same( grid.FixedHeaderRows[ 1 ], host.Selection.PrimarySelection as GroupByRow );

@@ -674,6 +674,12 @@ namespace Xceed.Grid.Design
 			// insertAt 2 keeps C as target. After A is removed, C sits at 1, giving B, A, C.
 			Group moveBeforeColumn = null;
 
+			// Dropped onto its own place, the group keeps it: the group after it is the target.
+			if( insertAt == index )
+			{
+				insertAt = index + 1;
+			}
+
 			// If moveBefore is a valid index, retrieve the column at that index.
 			if( insertAt < equivalentIDEDetailGrid.GroupTemplates.Count )
 			{
