@@ -283,7 +283,7 @@ namespace Xceed.Grid.Design
       //first go to the bottom and work your way up
       //bottom up could not be done while filling the dictionary because we could not know how many
       //table templates anymore
-      for( int i = ideDetailGridTemplate.DetailGridTemplates.Count - 1; i > 0; i-- )
+      for( int i = ideDetailGridTemplate.DetailGridTemplates.Count - 1; i >= 0; i-- )
       {
         this.RedefineGroupTemplates( ideDetailGridTemplate.DetailGridTemplates[ i ] );
       }
@@ -405,7 +405,7 @@ namespace Xceed.Grid.Design
         // Only the last data row is followed into its detail grids, as the comment above explains.
         int dataRow = ideDetailGrid.DataRows.Count - 1;
 
-        for( int detailGrid = ideDetailGrid.DataRows[ dataRow ].DetailGrids.Count - 1; detailGrid > 0; detailGrid-- )
+        for( int detailGrid = ideDetailGrid.DataRows[ dataRow ].DetailGrids.Count - 1; detailGrid >= 0; detailGrid-- )
         {
           this.RedefineBuiltGroups( ideDetailGrid.DataRows[ dataRow ].DetailGrids[ detailGrid ] );
         }
