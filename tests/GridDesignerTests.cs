@@ -74,6 +74,15 @@ namespace Tests
         Assert.NotEmpty( detailGrid.HeaderRows );
         HostTests.Invoke( host, detailGrid, "Add column (unbound)" );
         Assert.Equal( grid.DataRowTemplateStyles.Count, EditorOf( grid ).IDEGridControl.DataRowTemplateStyles.Count );
+
+        // A sited style moved in with the grid selected, not by a verb, joins its data row styles.
+        host.Selection.SetSelectedComponents( new[] { grid } );
+        VisualGridElementStyle added = new VisualGridElementStyle();
+        new Container().Add( added );
+        host.Host.Container.Add( added );
+        HostTests.Settle();
+        Assert.Same( added, grid.DataRowTemplateStyles[ grid.DataRowTemplateStyles.Count - 1 ] );
+        Assert.Equal( grid.DataRowTemplateStyles.Count, EditorOf( grid ).IDEGridControl.DataRowTemplateStyles.Count );
       }
     }
   

@@ -856,7 +856,7 @@ namespace Xceed.Grid.Design
 				return;
 			}
 
-			if( ( e.Component as GridElement ).GridControl != null )
+			if( ( e.Component is GridElement ) && ( ( GridElement )e.Component ).GridControl != null )
 				return;
 
 			if( !IsChildComponent( selectedComponent ) && !IsChildDetailComponent( selectedComponent ) )
