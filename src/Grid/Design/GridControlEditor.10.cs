@@ -735,7 +735,7 @@ namespace Xceed.Grid.Design
 
 				if( column != null )
 				{
-					group.Title = column.DataType.ToString();
+					group.Title = column.Title;
 				}
 
 
