@@ -462,7 +462,7 @@ namespace Xceed.Grid.Design
       }
 
       if( this.IsChildOfRowList( comp, persistedDetailGrid.FooterRows ) ||
-          this.IsChildOfRowList( comp, persistedDetailGrid.GridControl.FixedFooterRows ) )
+          ( this.IsMasterGrid( persistedDetailGrid ) && this.IsChildOfRowList( comp, persistedDetailGrid.GridControl.FixedFooterRows ) ) )
       {
         return true;
       }
