@@ -119,7 +119,7 @@ namespace Xceed.Grid.Design
 			// to be moved together so the preview stays in step with the saved grid.
 			Row currentDropSourceAsPersistedTemplateEditor = GetTemplateEditorOf( currentDropSourceAsPersistedElement ) as Row;
 
-			Xceed.Grid.Collections.RowList currentDropSourceAsPersistedTemplateEditorRowList = GetParentRowList( currentDropSourceAsPersistedTemplateEditor );
+			Xceed.Grid.Collections.RowList currentDropSourceAsPersistedTemplateEditorRowList = ( currentDropSourceAsPersistedTemplateEditor != null ) ? GetParentRowList( currentDropSourceAsPersistedTemplateEditor ) : null;
 			Xceed.Grid.Collections.RowList currentDropSourceAsPersistedElementRowList = GetParentRowList( currentDropSourceAsPersistedElement, ref parentGroupProperty );
 			Xceed.Grid.Collections.RowList dropRowListAsPersistedEditorRowList = GetEditorRowList( m_dropRowList );
 			// This fills rowListProperty and rowListComponent, which are then used to raise the
@@ -129,7 +129,7 @@ namespace Xceed.Grid.Design
 
 			// The parent group is only taken as the changed component when it is not the master
 			// grid. Otherwise the whole grid control is reported as changed.
-			if( ( currentDropSourceAsPersistedElement.ParentGroup != null ) && ( !IsMasterGrid( currentDropSourceAsPersistedTemplateEditor.ParentGroup ) ) )
+			if( ( currentDropSourceAsPersistedElement.ParentGroup != null ) && ( currentDropSourceAsPersistedTemplateEditor != null ) && ( !IsMasterGrid( currentDropSourceAsPersistedTemplateEditor.ParentGroup ) ) )
 			{
 				componentOfBaseElement = currentDropSourceAsPersistedElement.ParentGroup;
 			}
