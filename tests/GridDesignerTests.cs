@@ -106,6 +106,14 @@ namespace Tests
           Assert.Contains( rows, r => r.GetType() == kind && r.Site != null );
         Assert.Equal( 2, rows.Count( r => r is GroupByRow ) );
         Assert.Equal( 2, rows.Count( r => r is ColumnManagerRow ) );
+
+        // The master grid's fixed sections, reached as a detail grid: the editor's grid shows the row.
+        GridControlEditor editor = EditorOf( grid );
+        Row header = editor.AddDetailRow( grid.RowSelectorPane.ParentGrid, typeof( TextRow ), true, true );
+        Row footer = editor.AddDetailRow( grid.RowSelectorPane.ParentGrid, typeof( TextRow ), false, true );
+        Assert.Contains( header, editor.IDEGridControl.FixedHeaderRows.Cast<Row>() );
+        Assert.Contains( footer, editor.IDEGridControl.FixedFooterRows.Cast<Row>() );
+        Assert.All( grid.FixedHeaderRows.Cast<Row>().Concat( grid.FixedFooterRows.Cast<Row>() ), r => Assert.NotNull( r.Site ) );
       }
     }
 

@@ -736,7 +736,7 @@ namespace Xceed.Grid.Design
               persistedMasterGrid.FixedHeaderRows.Add( newRow );
               this.ComponentChangeService.OnComponentChanged( persistedMasterGrid, prop, null, null );
 
-              insertedRow = this.AddRowEditor( -1, persistedMasterGrid.FixedHeaderRows, newRow );
+              insertedRow = this.AddRowEditor( -1, this.IDEGridControl.FixedHeaderRows, newRow );
             }
             else
             {
@@ -759,7 +759,7 @@ namespace Xceed.Grid.Design
               persistedMasterGrid.FixedFooterRows.Add( newRow );
               this.ComponentChangeService.OnComponentChanged( persistedMasterGrid, prop, null, null );
 
-              insertedRow = this.AddRowEditor( -1, persistedMasterGrid.FixedFooterRows, newRow );
+              insertedRow = this.AddRowEditor( -1, this.IDEGridControl.FixedFooterRows, newRow );
             }
             else
             {
