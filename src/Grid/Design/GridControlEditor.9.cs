@@ -769,7 +769,8 @@ namespace Xceed.Grid.Design
     {
       // Children are destroyed first, between BeginInit and EndInit of the IDE editor. Only
       // afterwards does the grid itself leave its parent's DetailGridTemplates.
-      ideDetailGridEditor.BeginInit();
+      if( ideDetailGridEditor != null )
+        ideDetailGridEditor.BeginInit();
       for( int i = persistedDetailGrid.Columns.Count - 1; i >= 0; i-- )
       {
         this.DestroyComponent( persistedDetailGrid.Columns[ i ] );
@@ -800,10 +801,11 @@ namespace Xceed.Grid.Design
       {
         this.DestroyComponent( persistedDetailGrid.FooterRows[ i ] );
       }
-      ideDetailGridEditor.EndInit();
+      if( ideDetailGridEditor != null )
+        ideDetailGridEditor.EndInit();
 
       DetailGrid persistedParentGrid = persistedDetailGrid.ParentGrid;
-      DetailGrid ideParentGridEditor = ideDetailGridEditor.ParentGrid;
+      DetailGrid ideParentGridEditor = ( ideDetailGridEditor != null ) ? ideDetailGridEditor.ParentGrid : null;
 
       bool isTopGrid = this.IsMasterGrid( persistedParentGrid );
 
