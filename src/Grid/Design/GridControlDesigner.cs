@@ -253,15 +253,15 @@ namespace Xceed.Grid.Design
       Version v = Environment.Version;
 
       // Before .NET 2.0 the converter is named by an assembly-qualified string built from the
-      // running runtime version.
+      // name of the loaded System.Design assembly.
       if( v.Major < 2 )
       {
         // This is not an ideal solution, I would prefer finding the attribute only once and
         // generating the hashtable, but this way we can be sure that in further versions of the framework
         // everything will always be up to date no matter what.
 
-        Attribute tca = new TypeConverterAttribute( "System.Windows.Forms.Design.DataSourceConverter, System.Design, Version="
-                                                      + v.ToString() + ", Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a" );
+        Attribute tca = new TypeConverterAttribute( "System.Windows.Forms.Design.DataSourceConverter, "
+                                                      + typeof( ControlDesigner ).Assembly.FullName );
 
         properties[ "DataSource" ] = TypeDescriptor.CreateProperty( typeof( GridControl ), (System.ComponentModel.PropertyDescriptor)properties[ "DataSource" ], tca );
       }
