@@ -290,9 +290,10 @@ namespace Xceed.Grid.Design
 
     private void GridDesigner_AboutVerb( object sender, System.EventArgs e )
     {
-      AboutBox box = new AboutBox();
-
-      box.ShowDialog();
+      using( AboutBox box = new AboutBox() )
+      {
+        box.ShowDialog();
+      }
     }
 
     private void GridDesigner_AddGroupVerb( object sender, System.EventArgs e )
