@@ -685,7 +685,8 @@ namespace Xceed.Grid.Design
         }
 
         //the value for the selector margin will be the editor for the IDEGridControl itself...
-        this.m_templateEditorDictionary.Remove( this.IDEGridControl.RowSelectorPane );
+        if( this.IDEGridControl != null )
+          this.m_templateEditorDictionary.Remove( this.IDEGridControl.RowSelectorPane );
       }
       finally
       {
