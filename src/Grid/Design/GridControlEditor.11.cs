@@ -354,8 +354,15 @@ namespace Xceed.Grid.Design
 						}
 					}
 				}
+			}
+			catch( System.Exception )
+			{
+			}
+			finally
+			{
 				// Raises the changed half for the bounds announced as changing in
-				// m_changeService_ComponentChanging, keeping the queued old values paired.
+				// m_changeService_ComponentChanging, keeping the queued old values paired even
+				// when a setter above throws.
 				if( e.Component is Row )
 				{
 					if( e.Member.Name == "MinHeight" )
@@ -382,12 +389,6 @@ namespace Xceed.Grid.Design
 						InvokeComponentChanged( e.Component, "Width" );
 					}
 				}
-			}
-			catch( System.Exception )
-			{
-			}
-			finally
-			{
 				m_suppressComponentModification = false;
 			}
 
