@@ -196,10 +196,10 @@ namespace Xceed.Editors.Design
       }
       else
       {
-        // The assembly version in the type name follows the running runtime version.
+        // The type name carries the loaded System.Design assembly's name.
         Attribute typeConverterAttrib =
            new TypeConverterAttribute( "System.Windows.Forms.Design.DataSourceConverter, " +
-                                       "System.Design, Version=" + netVersion.ToString() + ", Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a" );
+                                       typeof( ControlDesigner ).Assembly.FullName );
 
         properties[ "DataSource" ] = TypeDescriptor.CreateProperty(
            typeof( Xceed.Editors.WinComboBox ),

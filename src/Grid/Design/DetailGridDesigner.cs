@@ -85,7 +85,7 @@ namespace Xceed.Grid.Design
       Version version = Environment.Version;
 
       // On runtime version 2 or later the attributes are copied from IListSource; earlier runtimes
-      // name the converter type with the runtime's own version.
+      // name the converter type with the loaded System.Design assembly's name.
       if( version.Major >= 2 )
       {
         object[] arrayAttributes = typeof( IListSource ).GetCustomAttributes( false );
@@ -102,8 +102,7 @@ namespace Xceed.Grid.Design
       else
       {
         Attribute attr = new TypeConverterAttribute(
-          "System.Windows.Forms.Design.DataSourceConverter, System.Design, Version=" +
-          version.ToString() + ", Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a" );
+          "System.Windows.Forms.Design.DataSourceConverter, " + typeof( ComponentDesigner ).Assembly.FullName );
 
         properties[ "DataSource" ] = TypeDescriptor.CreateProperty( typeof( DetailGrid ),
           ( PropertyDescriptor )properties[ "DataSource" ], attr );
