@@ -69,6 +69,37 @@ namespace Tests
       }
     }
 
+    /// <summary>
+    /// A component added to the host outside a verb, as a paste does. Mono's host raises
+    /// ComponentAdding before it sites the component, which the editor takes for its own host's
+    /// add and skips; the editor's ComponentAdded handler is then raised for the sited component.
+    /// </summary>
+    private static void Paste( DesignHost host, GridControl grid, IComponent component )
+    {
+      host.Host.Container.Add( component );
+      typeof( GridControlEditor ).GetMethod( "m_changeService_ComponentAdded", BindingFlags.NonPublic | BindingFlags.Instance )
+        .Invoke( AllEditors.Editors[ grid ], new object[] { host.Host, new ComponentEventArgs( component ) } );
+    }
+
+    [Fact]
+    public void ComponentsAddedOutsideAVerbGoToTheSelectedDetailGrid()
+    {
+      using( DesignHost host = HostTests.Open() )
+      {
+        GridControl grid = HostTests.AddGrid( host );
+        HostTests.Invoke( host, grid, "Add detail grid" );
+        DetailGrid detailGrid = grid.DetailGridTemplates.Single();
+        DetailGrid editorGrid = ( ( GridControlEditor )AllEditors.Editors[ grid ] ).IDEGridControl.DetailGridTemplates.Single();
+        host.Selection.SetSelectedComponents( new object[] { detailGrid } );
+
+        TextRow textRow = new TextRow();
+        detailGrid.FooterRows.Add( textRow );
+        Paste( host, grid, textRow );
+        Assert.Equal( new Row[] { textRow }, detailGrid.FooterRows.Cast<Row>() );
+        Assert.Single( editorGrid.FooterRows );
+      }
+    }
+
     [Fact]
     public void InsertDataRowStyleInsertsANewStyleBeforeTheChosenOne()
     {

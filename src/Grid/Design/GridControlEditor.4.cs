@@ -921,7 +921,7 @@ namespace Xceed.Grid.Design
         {
           // The persisted rows change only when the row's grid differs. The editor row is then
           // added to the matching section of the preview detail grid.
-          if( persistedRow.ParentGrid != selectedDetailGrid.ParentGrid )
+          if( persistedRow.ParentGrid != selectedDetailGrid )
           {
             if( index > -1 )
               ( ( GroupBase )selectedDetailGrid ).FooterRows.Insert( index, persistedRow );
@@ -933,7 +933,7 @@ namespace Xceed.Grid.Design
         }
         else
         {
-          if( persistedRow.ParentGrid != selectedDetailGrid.ParentGrid )
+          if( persistedRow.ParentGrid != selectedDetailGrid )
           {
             if( index > -1 )
               ( ( GroupBase )selectedDetailGrid ).HeaderRows.Insert( index, persistedRow );
