@@ -97,6 +97,11 @@ namespace Tests
         Paste( host, grid, textRow );
         Assert.Equal( new Row[] { textRow }, detailGrid.FooterRows.Cast<Row>() );
         Assert.Single( editorGrid.FooterRows );
+
+        Paste( host, grid, new VisualGridElementStyle() );
+        Assert.Empty( grid.DataRowTemplateStyles );
+        Assert.Single( detailGrid.DataRowTemplateStyles );
+        Assert.Single( editorGrid.DataRowTemplateStyles );
       }
     }
 

@@ -580,7 +580,7 @@ namespace Xceed.Grid.Design
     private void AttachAddedDataRowStyle( VisualGridElementStyle persistedDataRowStyle )
     {
       object selectedGridComponent = this.SelectedComponent;
-      if( selectedGridComponent is GridElement )
+      if( ( selectedGridComponent is GridElement ) && !( selectedGridComponent is DetailGrid ) )
         selectedGridComponent = ( ( GridElement )selectedGridComponent ).ParentGrid;
 
       if( selectedGridComponent is VisualGridElementStyle )
@@ -607,7 +607,7 @@ namespace Xceed.Grid.Design
         && ( ( ( DetailGrid )selectedGridComponent ).DataRowTemplateStyles.Contains( persistedDataRowStyle ) == false ) )
       {
         ( ( DetailGrid )selectedGridComponent ).DataRowTemplateStyles.Add( persistedDataRowStyle );
-        this.AddDataRowStyleEditor( -1, persistedDataRowStyle );
+        this.AddDataRowStyleEditor( this.GetTemplateEditorOf( ( DetailGrid )selectedGridComponent ) as DetailGrid, -1, persistedDataRowStyle );
         this.Build( true );
       }
 
