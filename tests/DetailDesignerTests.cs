@@ -102,6 +102,12 @@ namespace Tests
         Assert.Empty( grid.DataRowTemplateStyles );
         Assert.Single( detailGrid.DataRowTemplateStyles );
         Assert.Single( editorGrid.DataRowTemplateStyles );
+
+        DataRow dataRow = new DataRow();
+        dataRow.Height = 33;
+        Paste( host, grid, dataRow );
+        Assert.Same( dataRow, detailGrid.DataRowTemplate );
+        Assert.Equal( 33, editorGrid.DataRowTemplate.Height );
       }
     }
 

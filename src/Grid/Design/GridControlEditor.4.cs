@@ -556,8 +556,9 @@ namespace Xceed.Grid.Design
         else
         {
           persistedTargetGrid.DataRowTemplate = persistedDataRow;
-          this.CopyComponentProperties( persistedDataRow, persistedTargetGrid.DataRowTemplate );
-          this.CopyComponentProperties( persistedDataRow.RowSelector, persistedTargetGrid.DataRowTemplate.RowSelector );
+          DetailGrid ideTargetGrid = ( DetailGrid )this.GetTemplateEditorOf( persistedTargetGrid );
+          this.CopyComponentProperties( persistedDataRow, ideTargetGrid.DataRowTemplate );
+          this.CopyComponentProperties( persistedDataRow.RowSelector, ideTargetGrid.DataRowTemplate.RowSelector );
         }
       }
 
