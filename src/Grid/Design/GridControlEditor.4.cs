@@ -743,16 +743,16 @@ namespace Xceed.Grid.Design
               fixedRow = true;
               footerRow = true;
 
-              index = row.GridControl.FixedFooterRows.IndexOf( persistedRow );
+              index = row.GridControl.FixedFooterRows.IndexOf( row );
               break;
             case RowLocation.FixedHeader:
               fixedRow = true;
               footerRow = false;
 
-              index = row.GridControl.FixedHeaderRows.IndexOf( persistedRow );
+              index = row.GridControl.FixedHeaderRows.IndexOf( row );
               break;
             case RowLocation.Footer:
-              index = row.ParentGrid.FooterRows.IndexOf( persistedRow );
+              index = row.ParentGrid.FooterRows.IndexOf( row );
               fixedRow = false;
               footerRow = true;
               break;
@@ -760,7 +760,7 @@ namespace Xceed.Grid.Design
               fixedRow = false;
               footerRow = false;
 
-              index = row.ParentGrid.HeaderRows.IndexOf( persistedRow );
+              index = row.ParentGrid.HeaderRows.IndexOf( row );
               break;
           }
 
