@@ -839,7 +839,7 @@ namespace Xceed.Grid.Design
             index = persistedRow.GridControl.FixedHeaderRows.IndexOf( persistedRow );
             break;
           case RowLocation.Footer:
-            index = persistedRow.ParentGroup.FooterRows.IndexOf( persistedRow );
+            index = ( ( persistedRow.ParentGroup != null ) ? persistedRow.ParentGroup : persistedRow.ParentGrid ).FooterRows.IndexOf( persistedRow );
             fixedRow = false;
             footerRow = true;
             break;
@@ -847,7 +847,7 @@ namespace Xceed.Grid.Design
             fixedRow = false;
             footerRow = false;
 
-            index = persistedRow.ParentGroup.HeaderRows.IndexOf( persistedRow );
+            index = ( ( persistedRow.ParentGroup != null ) ? persistedRow.ParentGroup : persistedRow.ParentGrid ).HeaderRows.IndexOf( persistedRow );
             break;
         }
       }
