@@ -82,7 +82,7 @@ namespace Tests
     }
 
     [Fact]
-    public void ComponentsAddedOutsideAVerbGoToTheSelectedDetailGrid()
+    public void ComponentsAddedOutsideAVerbGoToTheSelectedGrid()
     {
       using( DesignHost host = HostTests.Open() )
       {
@@ -108,6 +108,13 @@ namespace Tests
         Paste( host, grid, dataRow );
         Assert.Same( dataRow, detailGrid.DataRowTemplate );
         Assert.Equal( 33, editorGrid.DataRowTemplate.Height );
+
+        host.Selection.SetSelectedComponents( new object[] { grid } );
+        TextRow masterRow = new TextRow();
+        grid.FooterRows.Add( masterRow );
+        Paste( host, grid, masterRow );
+        Assert.Equal( new Row[] { masterRow }, grid.FooterRows.Cast<Row>() );
+        Assert.Single( ( ( GridControlEditor )AllEditors.Editors[ grid ] ).IDEGridControl.FooterRows );
       }
     }
 

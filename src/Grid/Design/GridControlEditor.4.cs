@@ -812,7 +812,7 @@ namespace Xceed.Grid.Design
       // The row's own place, when it already has one, overrides what was taken from the selection.
       // Inside a detail-grid group it is looked for among the footer rows first, then the header
       // rows.
-      if( ( persistedRow.ParentGroup != null )
+      if( ( persistedRow.ParentGroup != null ) && ( this.IsMasterGrid( persistedRow.ParentGroup ) == false )
         && ( this.IsMasterGrid( persistedRow.ParentGroup.ParentGrid ) == false ) )
       {
         index = persistedRow.ParentGroup.FooterRows.IndexOf( persistedRow );
