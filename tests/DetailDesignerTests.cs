@@ -69,16 +69,13 @@ namespace Tests
       }
     }
 
-    /// <summary>
-    /// A component added to the host outside a verb, as a paste does. Mono's host raises
-    /// ComponentAdding before it sites the component, which the editor takes for its own host's
-    /// add and skips; the editor's ComponentAdded handler is then raised for the sited component.
-    /// </summary>
-    private static void Paste( DesignHost host, GridControl grid, IComponent component )
+    // A component added to the host outside a verb, as a paste does: sited already, so the editor
+    // takes it for the designed grid's.
+    private static void Paste( DesignHost host, IComponent component )
     {
+      new Container().Add( component );
       host.Host.Container.Add( component );
-      typeof( GridControlEditor ).GetMethod( "m_changeService_ComponentAdded", BindingFlags.NonPublic | BindingFlags.Instance )
-        .Invoke( AllEditors.Editors[ grid ], new object[] { host.Host, new ComponentEventArgs( component ) } );
+      HostTests.Settle();
     }
 
     [Fact]
@@ -94,25 +91,26 @@ namespace Tests
 
         TextRow textRow = new TextRow();
         detailGrid.FooterRows.Add( textRow );
-        Paste( host, grid, textRow );
+        Paste( host, textRow );
         Assert.Equal( new Row[] { textRow }, detailGrid.FooterRows.Cast<Row>() );
         Assert.Single( editorGrid.FooterRows );
 
-        Paste( host, grid, new VisualGridElementStyle() );
+        Paste( host, new VisualGridElementStyle() );
         Assert.Empty( grid.DataRowTemplateStyles );
         Assert.Single( detailGrid.DataRowTemplateStyles );
         Assert.Single( editorGrid.DataRowTemplateStyles );
 
         DataRow dataRow = new DataRow();
         dataRow.Height = 33;
-        Paste( host, grid, dataRow );
+        // The paste asks before it replaces the data row template.
+        HostTests.WithDialog( () => Paste( host, dataRow ), message => HostTests.All( message ).OfType<Button>().First( b => b.Text == "Yes" ).PerformClick() );
         Assert.Same( dataRow, detailGrid.DataRowTemplate );
         Assert.Equal( 33, editorGrid.DataRowTemplate.Height );
 
         host.Selection.SetSelectedComponents( new object[] { grid } );
         TextRow masterRow = new TextRow();
         grid.FooterRows.Add( masterRow );
-        Paste( host, grid, masterRow );
+        Paste( host, masterRow );
         Assert.Equal( new Row[] { masterRow }, grid.FooterRows.Cast<Row>() );
         Assert.Single( ( ( GridControlEditor )AllEditors.Editors[ grid ] ).IDEGridControl.FooterRows );
       }
