@@ -69,15 +69,6 @@ namespace Tests
       }
     }
 
-    // A component added to the host outside a verb, as a paste does: sited already, so the editor
-    // takes it for the designed grid's.
-    private static void Paste( DesignHost host, IComponent component )
-    {
-      new Container().Add( component );
-      host.Host.Container.Add( component );
-      HostTests.Settle();
-    }
-
     [Fact]
     public void ComponentsAddedOutsideAVerbGoToTheSelectedGrid()
     {
@@ -86,16 +77,17 @@ namespace Tests
         GridControl grid = HostTests.AddGrid( host );
         HostTests.Invoke( host, grid, "Add detail grid" );
         DetailGrid detailGrid = grid.DetailGridTemplates.Single();
-        DetailGrid editorGrid = ( ( GridControlEditor )AllEditors.Editors[ grid ] ).IDEGridControl.DetailGridTemplates.Single();
+        GridControlEditor editor = ( GridControlEditor )AllEditors.Editors[ grid ];
+        DetailGrid editorGrid = editor.IDEGridControl.DetailGridTemplates.Single();
         host.Selection.SetSelectedComponents( new object[] { detailGrid } );
 
         TextRow textRow = new TextRow();
         detailGrid.FooterRows.Add( textRow );
-        Paste( host, textRow );
+        HostTests.Paste( host, textRow );
         Assert.Equal( new Row[] { textRow }, detailGrid.FooterRows.Cast<Row>() );
         Assert.Single( editorGrid.FooterRows );
 
-        Paste( host, new VisualGridElementStyle() );
+        HostTests.Paste( host, new VisualGridElementStyle() );
         Assert.Empty( grid.DataRowTemplateStyles );
         Assert.Single( detailGrid.DataRowTemplateStyles );
         Assert.Single( editorGrid.DataRowTemplateStyles );
@@ -103,16 +95,16 @@ namespace Tests
         DataRow dataRow = new DataRow();
         dataRow.Height = 33;
         // The paste asks before it replaces the data row template.
-        HostTests.WithDialog( () => Paste( host, dataRow ), message => HostTests.All( message ).OfType<Button>().First( b => b.Text == "Yes" ).PerformClick() );
+        HostTests.WithDialog( () => HostTests.Paste( host, dataRow ), message => HostTests.All( message ).OfType<Button>().First( b => b.Text == "Yes" ).PerformClick() );
         Assert.Same( dataRow, detailGrid.DataRowTemplate );
         Assert.Equal( 33, editorGrid.DataRowTemplate.Height );
 
         host.Selection.SetSelectedComponents( new object[] { grid } );
         TextRow masterRow = new TextRow();
         grid.FooterRows.Add( masterRow );
-        Paste( host, masterRow );
+        HostTests.Paste( host, masterRow );
         Assert.Equal( new Row[] { masterRow }, grid.FooterRows.Cast<Row>() );
-        Assert.Single( ( ( GridControlEditor )AllEditors.Editors[ grid ] ).IDEGridControl.FooterRows );
+        Assert.Single( editor.IDEGridControl.FooterRows );
       }
     }
 

@@ -78,9 +78,7 @@ namespace Tests
         // A sited style moved in with the grid selected, not by a verb, joins its data row styles.
         host.Selection.SetSelectedComponents( new[] { grid } );
         VisualGridElementStyle added = new VisualGridElementStyle();
-        new Container().Add( added );
-        host.Host.Container.Add( added );
-        HostTests.Settle();
+        HostTests.Paste( host, added );
         Assert.Same( added, grid.DataRowTemplateStyles[ grid.DataRowTemplateStyles.Count - 1 ] );
         Assert.Equal( grid.DataRowTemplateStyles.Count, EditorOf( grid ).IDEGridControl.DataRowTemplateStyles.Count );
       }

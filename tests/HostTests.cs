@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Linq;
 using System.Windows.Forms;
@@ -63,7 +64,18 @@ namespace Tests
       Settle();
     }
 
-    public static string[] VerbTexts( DesignHost host, object component )
+    /// <summary>
+    /// Adds a component to the host outside a verb, as a paste does: sited already, so the grid
+    /// editors take it for the designed grid's.
+    /// </summary>
+    public static void Paste( DesignHost host, IComponent component )
+    {
+      new Container().Add( component );
+      host.Host.Container.Add( component );
+      Settle();
+    }
+
+        public static string[] VerbTexts( DesignHost host, object component )
     {
       return host.VerbsOf( component ).Cast<DesignerVerb>().Select( v => v.Text ).ToArray();
     }
